@@ -1,0 +1,56 @@
+using UnityEngine;
+
+public class EditMap : MonoBehaviour
+{
+	// 參數
+	[SerializeField]
+	private Transform prefab_ground;
+	[SerializeField]
+	private Transform tran_ground;
+
+
+	// Use this for initialization
+	private void Awake()
+	{
+	}
+	private void Start()
+	{
+		RefleshGround(4);
+	}
+
+	// 重新載入地圖
+	private void RefleshGround(int id_map)
+	{
+		// hide old
+		foreach (Transform tran in tran_ground)
+			MonoBehaviour.Destroy(tran.gameObject);
+
+		// show new
+		MapDataStruct mdata = ReadMapData.get().getData(id_map);
+		// The map is a 96 by 96 grid stored row-major, so 9216 entries; index 200 is row 2, column
+		// 8.
+		for (int i = 0; i < 9216; i++)
+		{
+			int row = i / 96;
+			int col = i % 96;
+			int id = mdata.dataList[i];
+
+			// Tile prefabs are named by the id in hex, such as 26 giving "0x1A"; unknown ids fall
+			// back to "0xother" but keep the hex name.
+			string prefab_name = "0x" + id.ToString("X");
+			Transform prefab = prefab_ground.Find(prefab_name);
+			GameObject _go;
+			if (prefab == null)
+			{
+				prefab = prefab_ground.Find("0xother");
+				_go = GameObject.Instantiate(prefab.gameObject, tran_ground);
+				_go.name = prefab_name;
+			}
+			else
+			{
+				_go = GameObject.Instantiate(prefab.gameObject, tran_ground);
+			}
+			_go.transform.localPosition = MapController.GetPosFromXY(col, row);
+		}
+	}
+}
