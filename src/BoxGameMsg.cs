@@ -212,7 +212,7 @@ public class BoxGameMsg : MonoBehaviour
     // ---- store
     public void ShowStore(StoreID id_store, float time_base = 1f)
     {
-        if(id_store == StoreID.None) { return; }
+        if(id_store == StoreID.Null) { return; }
 
         this.transform.SetAsLastSibling();
         this.gameObject.SetActive(true);

@@ -234,7 +234,7 @@ public class GameData
 			t.map_pos = temp2 * 96 + temp_int;
 			byte.TryParse(temps[index++], out tb);
 			t.map_dir = (MapDir)tb;
-			t.name = ((t.id == MasterID.LiuBag) ? "劉備" : ((t.id == MasterID.SouSou) ? "曹操" : ((t.id == MasterID.SonKen) ? "孫權" : ((t.id == MasterID.DonChow) ? "董卓" : ""))));
+			t.name = ((t.id == MasterID.LiuBe) ? "劉備" : ((t.id == MasterID.SouSou) ? "曹操" : ((t.id == MasterID.SonKen) ? "孫權" : ((t.id == MasterID.DonChow) ? "董卓" : ""))));
 			master_info[t.id] = t;
 		}
 		// Every pair of distinct rulers starts at friendship 50.
@@ -376,7 +376,7 @@ public class GameData
 		m_game_message_list.Add(msg);
 	}
 
-	public void AddGameMessage(string msg_no_params, string[] str_params)
+	public void AddGameMessage(string msg_no_params, params string[] str_params)
 	{
 		string temps = BoxGameMsg.GetParamsMsg(msg_no_params, str_params);
 		AddGameMessage(temps);
@@ -387,13 +387,13 @@ public class GameData
 		AddGameMessage(msg_no_params, new string[1] { str_param });
 	}
 
-	public void AddGameCityUpMessage(string msg_no_params, string[] str_params)
+	public void AddGameCityUpMessage(string msg_no_params, params string[] str_params)
 	{
 		string temps = BoxGameMsg.GetParamsMsg(msg_no_params, str_params);
 		m_game_message_city_up_list.Add(temps);
 	}
 
-	public void AddGameCityDownMessage(string msg_no_params, string[] str_params)
+	public void AddGameCityDownMessage(string msg_no_params, params string[] str_params)
 	{
 		string temps = BoxGameMsg.GetParamsMsg(msg_no_params, str_params);
 		m_game_message_city_down_list.Add(temps);
@@ -963,7 +963,7 @@ public class GameData
 			// is null here.
 			MasterData m = GetMasterData(c.m_owner);
 			int temp = c.GetCityTax() - c.GetCityOut();
-			c.AddMoney(temp, addr: true);
+			c.AddMoney(temp, check_lv: true);
 			m.month_add_tax += temp;
 			c.CalCityTran();
 			int temp2 = c.GetCityRecruit();
@@ -1262,6 +1262,14 @@ public class GameData
 			string path_file_music = ("Musics/FJ-" + ((id < 10) ? "0" : "") + id).ToString();
 			MusicController.get().PlayMusic(path_file_music, true);
 		}
+	}
+
+	/// <summary>
+	/// Sound ids that the scripts hand to PlaySound.
+	/// </summary>
+	public static class SoundID
+	{
+		public const int endLv = 10;
 	}
 
 	public static void StopMusic(float smoothTime = 0f)

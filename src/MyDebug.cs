@@ -7,11 +7,11 @@ public static class MyDebug {
 	/// </summary>
 	[Conditional("UNITY_EDITOR")]
 	public static void Log(object msg){
-		Debug.Log(msg);
+		UnityEngine.Debug.Log(msg);
 	}
 
 	[Conditional("UNITY_EDITOR")]
 	public static void LogError(object msg){
-		Debug.LogError(msg);
+		UnityEngine.Debug.LogError(msg);
 	}
 }

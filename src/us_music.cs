@@ -1,0 +1,7 @@
+/// <summary>
+/// Music ids for GameData.PlayMusic (Musics/FJ-nn).
+/// </summary>
+public static class us_music
+{
+	public const int Home = 1;
+}
