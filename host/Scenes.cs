@@ -10,6 +10,8 @@ public static class Scenes
     public static void Register()
     {
         Runtime.RegisterScene("Scenes/Title", Title);
+        // no script of the game belongs to the story scenes
+        for (int chap = 1; chap <= 4; chap++) Runtime.RegisterScene("Scenes/Story_Chap_" + chap, () => { });
     }
 
     /// <summary>A component on the object at path below parent (made where missing).</summary>

@@ -16,6 +16,26 @@ public class MapController : MonoBehaviour
 		instance = this;
 	}
 
+	// 地塊編碼: 0x00 平地, 0x01 道路, 0x02 河流, 0x03 橋 (道路+河流), 0x10 + StoreID 商店
+	public static bool Get_Is_Road(ushort ground)
+	{
+		return ground < 0x10 && (ground & 0x01) != 0;
+	}
+
+	public static bool Get_Is_River(ushort ground)
+	{
+		return ground < 0x10 && (ground & 0x02) != 0;
+	}
+
+	public static StoreID Get_Store_ID(ushort ground)
+	{
+		if (ground < 0x10 || ground > 0x10 + (int)StoreID.King)
+		{
+			return StoreID.Null;
+		}
+		return (StoreID)(ground - 0x10);
+	}
+
 	/// <summary>
 	/// The arrows' directions on the map, the list that the save file holds.
 	/// </summary>
