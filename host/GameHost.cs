@@ -149,7 +149,13 @@ public sealed class GameHost
         {
             foreach (var m in type.GetMethods(BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static).Where(m => m.Name == member))
                 if (TryArguments(m.GetParameters(), values, out object[] parameters))
-                    return Format(m.Invoke(m.IsStatic ? null : target, parameters), 0);
+                {
+                    object result = m.Invoke(m.IsStatic ? null : target, parameters);
+                    // a coroutine is run as the turn loop would run it
+                    if (result is IEnumerator routine && target is MonoBehaviour runner)
+                        return runner.StartCoroutine(routine) != null ? "started " + member : "not started";
+                    return m.ReturnType == typeof(void) ? "called " + member : Format(result, 0);
+                }
             var field = type.GetField(member, BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static);
             if (field != null) return Format(field.GetValue(field.IsStatic ? null : target), 0);
             var prop = type.GetProperty(member, BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static);

@@ -1,3 +1,4 @@
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -10,6 +11,8 @@ public static class Scenes
     public static void Register()
     {
         Runtime.RegisterScene("Scenes/Title", Title);
+        Runtime.RegisterScene("Scenes/MainGame", MainGame);
+        Runtime.RegisterScene("Scenes/EditMap", EditMapScene);
         // no script of the game belongs to the story scenes
         for (int chap = 1; chap <= 4; chap++) Runtime.RegisterScene("Scenes/Story_Chap_" + chap, () => { });
     }
@@ -19,6 +22,24 @@ public static class Scenes
     {
         return parent.Find(path).gameObject.AddComponent<T>();
     }
+
+    /// <summary>A serialized value or reference that the scene would hold.</summary>
+    static void Set(Component component, string field, object value)
+    {
+        component.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(component, value);
+    }
+
+    /// <summary>A ruler's row as the title's selection and the month report read it.</summary>
+    static void MasterRow(Transform row)
+    {
+        Add<Button>(row, "group_bt_auto/bt_man");
+        Add<Button>(row, "group_bt_auto/bt_pc");
+        Add<Text>(row, "txt_order");
+        foreach (var name in new[] { "txt_money", "txt_soldier", "txt_city", "txt_gen" })
+            Add<Text>(row, "group_info/" + name);
+    }
+
+    static readonly Color[] MasterColors = { new Color(0.1f, 0.7f, 0.2f), new Color(0.2f, 0.3f, 1f), new Color(1f, 0.2f, 0.2f), new Color(0.6f, 0.2f, 0.8f) };
 
     /// <summary>Moves the named children of from under to.</summary>
     static void Move(Transform from, Transform to, params string[] names)
@@ -47,19 +68,107 @@ public static class Scenes
         for (int i = 0; i < 4; i++)
         {
             Transform row = select.Find("group_master/" + i);
-            Add<Button>(row, "group_bt_auto/bt_man");
-            Add<Button>(row, "group_bt_auto/bt_pc").interactable = false;
-            Add<Text>(row, "txt_order");
-            foreach (var name in new[] { "txt_money", "txt_soldier", "txt_city", "txt_gen" })
-                Add<Text>(row, "group_info/" + name);
+            MasterRow(row);
+            row.Find("group_bt_auto/bt_pc").GetComponent<Button>().interactable = false;
+            // the character menu lights a row under the pointer
+            var light = row.gameObject.AddComponent<UIElementHighlighter>();
+            Set(light, "img_highlight", Resources.Load<Sprite>("Images/ui/row_light"));
+            Set(light, "group_text", row.Find("group_info"));
+            Set(light, "col_txt_origin", Color.white);
+            Set(light, "col_txt_light", new Color(1f, 0.9f, 0.3f));
         }
         Add<Text>(select, "group_no_man/board/Text");
         Transform box = root.Find("group_box_saveload");
         SaveLoadSlots(box);
         box.gameObject.SetActive(false);
 
+        AudioSources();
+    }
+
+    /// <summary>The persistent music, sound and voice players; a second copy destroys itself.</summary>
+    static void AudioSources()
+    {
         new GameObject("MusicSource").AddComponent<MusicController>();
         new GameObject("SoundSource").AddComponent<SoundController>();
         new GameObject("LiveSource").AddComponent<LiveController>();
+    }
+
+    static void MainGame()
+    {
+        Transform root = new GameObject("MainGame").AddComponent<GameController>().transform;
+        AudioSources();
+        var cam = new GameObject("Main Camera");
+        cam.AddComponent<Camera>();
+        var fit = cam.AddComponent<CameraAutoSize>();
+        Set(fit, "m_width", 1280);
+        Set(fit, "m_height", 720);
+
+        var small = Add<BoardSmallMap>(root, "BoardSmallMap");
+        Transform prefab = small.transform.Find("prefab_item");
+        foreach (var name in new[] { "road", "river", "store", "king", "city", "master" }) Add<Image>(prefab, name);
+        prefab.gameObject.SetActive(false);
+        Set(small, "color_city_empty", new Color(0.5f, 0.5f, 0.5f));
+        Set(small, "color_city_master", MasterColors);
+        Set(small, "color_master", MasterColors);
+
+        // three faces a point, 1 to 12
+        Transform dice = root.Find("BoardRollDice");
+        for (int i = 0; i < 36; i++) Add<Image>(dice, "" + i);
+        dice.gameObject.AddComponent<BoardRollDice>();
+
+        Transform msg = Add<BoxGameMsg>(root, "BoxGameMsg").transform.Find("group_board");
+        foreach (var name in new[] { "msg_small", "msg_mid", "msg_big" }) Add<Text>(msg, name + "/txt_msg");
+        Add<Image>(msg, "genlvup/img_gen");
+        foreach (var name in new[] { "txt_msg", "txt_addstr", "txt_addiq", "txt_addtran" }) Add<Text>(msg, "genlvup/" + name);
+        msg.Find("get_city");
+        for (int i = 0; i < 4; i++) Add<Image>(msg, "thing/group_master/" + i);
+        Add<Text>(msg, "thing/txt_msg");
+        msg.Find("map_info").gameObject.AddComponent<Image>();
+
+        Add<BoxOnlyYesNo>(root, "BoxOnlyYesNo");
+
+        Transform month = Add<BoxMonthWindow>(root, "BoxMonthWindow").transform;
+        Transform info = month.Find("group_master_info"), rank = month.Find("group_master_rank");
+        Move(month, info, "img_master", "txt_master_name", "txt_total_money", "txt_total_soldier", "txt_total_city", "txt_total_gen", "txt_month_tax", "txt_month_soldier", "txt_month_bankmoney");
+        Move(month, rank, "group_master", "group_talk", "bt_select_exit");
+        for (int i = 0; i < 4; i++)
+        {
+            Transform row = rank.Find("group_master/" + i);
+            MasterRow(row);
+            Add<Image>(row, "img_master");
+            Add<Image>(row, "img_name_master");
+            Add<ItemTalk>(rank, "group_talk/" + i);
+        }
+
+        Transform city = Add<BoxCityMsg>(root, "BoxCityMsg").transform;
+        Move(city, city.Find("group_board_city"), "img_city_name", "txt_master_name", "txt_leader_name", "txt_soldier", "txt_pass_pay");
+
+        // the big map's pieces: a city marker for each city, an arrow for each of the game's arrows
+        Transform pieces = new GameObject("Map").transform;
+        foreach (var data in GameData.get().city_info.Values)
+        {
+            var piece = Add<MapCity>(pieces, "city_" + data.id);
+            piece.gameObject.AddComponent<Animator>();
+            Add<Animator>(piece.transform, "flag");
+            piece.Init(data, data.map_pos % GameData.map_width < GameData.map_width / 2);
+            piece.transform.localPosition = MapController.GetPosFromXY(data.map_pos % GameData.map_width, data.map_pos / GameData.map_width);
+        }
+        for (int i = 0; i < GameData.get().arrow_info.Count; i++)
+        {
+            Transform arrow = pieces.Find("arrow_" + i);
+            for (int frame = 0; frame < 8; frame++) Add<Image>(arrow, "" + frame);
+            arrow.gameObject.AddComponent<MapArrow>().m_dir = GameData.get().arrow_info[i];
+        }
+    }
+
+    /// <summary>The map viewer: a tile prefab for every value of the map's encoding, and one for the rest.</summary>
+    static void EditMapScene()
+    {
+        Transform prefab = new GameObject("EditMap").AddComponent<EditMap>().transform.Find("prefab_ground");
+        foreach (int value in new[] { 0x00, 0x01, 0x02, 0x03 }) Add<Image>(prefab, "0x" + value.ToString("X"));
+        for (int store = (int)StoreID.Casino; store <= (int)StoreID.King; store++) Add<Image>(prefab, "0x" + (0x10 + store).ToString("X"));
+        Add<Image>(prefab, "0xother");
+        prefab.gameObject.SetActive(false);
+        new GameObject("Main Camera").AddComponent<Camera>();
     }
 }

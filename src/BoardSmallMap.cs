@@ -79,18 +79,18 @@ public class BoardSmallMap : MonoBehaviour
             {
                 StoreID store_id = MapController.Get_Store_ID(ground);
                 switch(store_id){
-                 case StoreID.WeaponShop:
-                 case StoreID.Inn:
-                 case StoreID.Church:
+                 case StoreID.Weapon:
+                 case StoreID.GetGen:
+                 case StoreID.Heal:
                  case StoreID.Bank:
-                 case StoreID.Mineral:
-                 case StoreID.ArtExhibit:
-                 case StoreID.MagicShop:
-                 case StoreID.FashionShop:
-                 case StoreID.MarineBase:
-                 case StoreID.Library:
-                 case StoreID.Cemetery:
-                 case StoreID.SteelPavilion:
+                 case StoreID.Mount:
+                 case StoreID.Casino:
+                 case StoreID.Method:
+                 case StoreID.Horse:
+                 case StoreID.Soldier:
+                 case StoreID.Book:
+                 case StoreID.Gym:
+                 case StoreID.Trap:
                     prefab_instance = prefab_item.Find("store").GetComponent<Image>();
                     break;
                  case StoreID.King:

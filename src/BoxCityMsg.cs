@@ -1,7 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using StoreID = MyDefine.StoreID;
-using CityData = DataDefine.CityData;
 
 public class BoxCityMsg : MonoBehaviour
 {

@@ -43,13 +43,13 @@ public class BoxGameMsg : MonoBehaviour
         txt_msg.text = MyGameTool.get().StrShow(msg);
 
         float wait_auto_close = GameData.GetMsgWaitTime();
+        // A newer message cancels the earlier auto-close timer so it cannot close the new one
+        // early.
+        StopAllCoroutines();
         // A negative wait setting or a negative time_base keeps the box open until closed by hand;
         // otherwise the delay is the setting times time_base.
         if (wait_auto_close >= 0 && time_base >= 0)
         {
-            // A newer message cancels the earlier auto-close timer so it cannot close the new one
-            // early.
-            StopAllCoroutines();
             StartCoroutine(PlayAutoClose(wait_auto_close * time_base));
         }
     }
@@ -134,9 +134,9 @@ public class BoxGameMsg : MonoBehaviour
         b_select.Find("txt_msg").GetComponent<Text>().text = MyGameTool.get().StrShow(msg);
         //
         float wait_auto_close = GameData.GetMsgWaitTime();
+        StopAllCoroutines();
         if (wait_auto_close >= 0 && time_base >= 0)
         {
-            StopAllCoroutines();
             StartCoroutine(PlayAutoClose(wait_auto_close * time_base));
         }
         

@@ -37,6 +37,23 @@ public class MapController : MonoBehaviour
 	}
 
 	/// <summary>
+	/// A tile's place in the world: isometric tiles of 0.64 by 0.32.
+	/// </summary>
+	public static Vector3 GetPosFromXY(int col, int row)
+	{
+		return new Vector3((col - row) * 0.32f, -(col + row) * 0.16f, 0);
+	}
+
+	/// <summary>
+	/// The ruler's column and row.
+	/// </summary>
+	public Vector2 GetMasterMapPos(MasterID id)
+	{
+		MasterData mdata = GameData.get().GetMasterData(id);
+		return new Vector2(mdata.map_pos % GameData.map_width, mdata.map_pos / GameData.map_width);
+	}
+
+	/// <summary>
 	/// The arrows' directions on the map, the list that the save file holds.
 	/// </summary>
 	public List<MapDir> GetAllArrowData()

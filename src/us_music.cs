@@ -4,4 +4,5 @@
 public static class us_music
 {
 	public const int Home = 1;
+	public const int Map = 2;
 }

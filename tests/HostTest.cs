@@ -34,6 +34,16 @@ public abstract class HostTest : IDisposable
         return said;
     }
 
+    /// <summary>A new game of the chapter from the title, ruler 0 human, then the main scene.</summary>
+    protected void NewGame(int chap)
+    {
+        const string select = "Title/group_select_master/";
+        Run("click Title/group_menu/bt_newgame_" + chap, "click " + select + "group_master/0/group_bt_auto/bt_man",
+            "click " + select + "bt_select_ok", "wait 2.1", "scene Scenes/MainGame");
+    }
+
+    protected static UnityEngine.GameObject Find(string path) { return GameHost.Find(path); }
+
     public void Dispose()
     {
         Assert.Empty(UnityEngine.Runtime.errors);

@@ -208,6 +208,31 @@ namespace UnityEngine
         public Vector3 ScreenToWorldPoint(Vector3 position) { return position; }
     }
 
+    /// <summary>Nothing is drawn: a material only keeps the values set on it.</summary>
+    public class Material : Object
+    {
+        readonly Dictionary<string, int> ints = new Dictionary<string, int>();
+        public Material(Material source) { if (source != null) ints = new Dictionary<string, int>(source.ints); }
+        public void SetInt(string name, int value) { ints[name] = value; }
+    }
+
+    public class GUIStyleState
+    {
+        public Color textColor;
+        public Texture2D background;
+    }
+
+    public class GUIStyle
+    {
+        public GUIStyleState normal = new GUIStyleState();
+        public int fontSize;
+    }
+
+    public static class GUILayout
+    {
+        public static void Label(string text, GUIStyle style) { }
+    }
+
     public sealed class AudioSource : Behaviour
     {
         public AudioClip clip;
@@ -229,6 +254,11 @@ namespace UnityEngine
         public string state;
         public void Play(string stateName) { state = stateName; }
     }
+}
+
+namespace UnityEngine.Rendering
+{
+    public enum CompareFunction { Disabled, Never, Less, Equal, LessEqual, Greater, NotEqual, GreaterEqual, Always }
 }
 
 namespace UnityEngine.SceneManagement

@@ -43,6 +43,8 @@ namespace UnityEngine.UI
     {
         [SerializeField] Color m_Color = Color.white;
         public Color color { get { return m_Color; } set { m_Color = value; } }
+        public Material material { get; set; }
+        public virtual Material materialForRendering { get { return material; } }
     }
 
     public class Text : Graphic
