@@ -140,6 +140,17 @@ public static class Scenes
             Add<ItemTalk>(rank, "group_talk/" + i);
         }
 
+        Transform option = Add<BoxOption>(root, "BoxOption").transform;
+        foreach (var name in new[] { "slider_game_speed", "slider_msg_speed" })
+        {
+            var speed = option.Find(name).GetComponent<Slider>();
+            speed.maxValue = 10;
+            speed.wholeNumbers = true;
+        }
+        // the save/load box is a box of its own, beside the options
+        Move(option, root, "box_save_load");
+        SaveLoadSlots(root.Find("box_save_load"));
+
         Transform city = Add<BoxCityMsg>(root, "BoxCityMsg").transform;
         Move(city, city.Find("group_board_city"), "img_city_name", "txt_master_name", "txt_leader_name", "txt_soldier", "txt_pass_pay");
 

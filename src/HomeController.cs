@@ -75,6 +75,7 @@ public class HomeController : MonoBehaviour
 	private void Start()
 	{
 		GameData.PlayMusic(us_music.Home);
+		FileSaveLoad.get().InitSaveFile();
 		Cursor.visible = true;
 		txt_ver.text = Application.version;
 	}
