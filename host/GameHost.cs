@@ -85,14 +85,17 @@ public sealed class GameHost
             Show(child, path + "/" + child.name, sb);
     }
 
-    /// <summary>The object at a path that starts with a scene root's name; null where there is none.</summary>
+    /// <summary>The object at a path that starts with a scene root's name ("#N" names a group's N-th
+    /// child, as in a list's rows); null where there is none.</summary>
     public static GameObject Find(string path)
     {
-        string[] parts = path.Split('/', 2);
+        string[] parts = path.Split('/');
         foreach (var root in Runtime.Roots.ToArray())
         {
-            if (root.name != parts[0]) continue;
-            Transform t = parts.Length == 1 ? root.transform : root.transform.FindExisting(parts[1]);
+            Transform t = root.name == parts[0] ? root.transform : null;
+            for (int i = 1; i < parts.Length && t != null; i++)
+                t = !parts[i].StartsWith("#") ? t.FindExisting(parts[i])
+                    : int.TryParse(parts[i].Substring(1), out int n) && n >= 0 && n < t.childCount ? t.GetChild(n) : null;
             if (t != null) return t.gameObject;
         }
         return null;

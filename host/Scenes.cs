@@ -20,7 +20,38 @@ public static class Scenes
     /// <summary>A component on the object at path below parent (made where missing).</summary>
     static T Add<T>(Transform parent, string path) where T : Component
     {
-        return parent.Find(path).gameObject.AddComponent<T>();
+        return (path == "" ? parent : parent.Find(path)).gameObject.AddComponent<T>();
+    }
+
+    /// <summary>Children "0".. of group carrying T, placed apart (the FindClick methods pick the nearest).</summary>
+    static void Rows<T>(Transform group, int count, string path = "") where T : Component
+    {
+        for (int i = 0; i < count; i++) Add<T>(group.Find("" + i), path);
+        Apart(group);
+    }
+
+    static void Apart(Transform group)
+    {
+        for (int i = 0; i < group.childCount; i++) group.GetChild(i).localPosition = new Vector3(0, -40 * i, 0);
+    }
+
+    /// <summary>A list's prefab row (inactive, pressed with a click); the box's group_item is the list's content.</summary>
+    static void List(Component box, string field)
+    {
+        Transform list = box.transform.Find(field), prefab = list.Find("prefab_item"), own = box.transform.FindExisting("group_item");
+        prefab.gameObject.AddComponent<Button>();
+        ((RectTransform)prefab).sizeDelta = new Vector2(600, 40);
+        prefab.gameObject.SetActive(false);
+        if (own == null) return;
+        Set(box, "group_item", list.Find("group_item"));
+        Object.Destroy(own.gameObject);
+    }
+
+    /// <summary>The label that follows the mouse while something is dragged; a click on it drops it.</summary>
+    static void Drag(Transform box)
+    {
+        Add<Button>(box, "group_drag");
+        Add<Text>(box, "drag_name/txt_name");
     }
 
     /// <summary>A serialized value or reference that the scene would hold.</summary>
@@ -151,6 +182,8 @@ public static class Scenes
         Move(option, root, "box_save_load");
         SaveLoadSlots(root.Find("box_save_load"));
 
+        RulerScreens(root);
+
         Transform city = Add<BoxCityMsg>(root, "BoxCityMsg").transform;
         Move(city, city.Find("group_board_city"), "img_city_name", "txt_master_name", "txt_leader_name", "txt_soldier", "txt_pass_pay");
 
@@ -170,6 +203,60 @@ public static class Scenes
             for (int frame = 0; frame < 8; frame++) Add<Image>(arrow, "" + frame);
             arrow.gameObject.AddComponent<MapArrow>().m_dir = GameData.get().arrow_info[i];
         }
+    }
+
+    /// <summary>The ruler's screens: overview, cities, generals, advisor, weapons, traps and the pickers.</summary>
+    static void RulerScreens(Transform root)
+    {
+        Rows<Text>(Add<BoxMasterView>(root, "BoxMasterView").transform.Find("group_info_friend"), 4);
+
+        var cities = Add<BoxCityView>(root, "BoxCityView");
+        Rows<Button>(cities.transform.Find("group_bt_master"), 4);
+        List(cities, "board_city_list");
+
+        Transform info = Add<BoxCityInfo>(root, "BoxCityInfo").transform;
+        // constructs in ConstructID order, and the 5 general slots that one button covers
+        for (int i = 0; i < 6; i++)
+        {
+            Transform construct = info.Find("group_construct/" + i);
+            Add<Button>(construct, "bt");
+            Add<Image>(construct, "img");
+            Add<Text>(construct, "txt_cost");
+        }
+        Move(info, info.Find("group_info_b"), "txt_gen_leader", "txt_gen_teacher", "txt_gen_other_0", "txt_gen_other_1", "txt_gen_other_2");
+        Apart(info.Find("group_info_b"));
+        Add<BoxSetCityMoney>(root, "BoxSetCityMoney");
+        Add<BoxSetCitySoldier>(root, "BoxSetCitySoldier");
+
+        var defend = Add<BoxSelectDefend>(root, "BoxSelectDefend");
+        Rows<Image>(defend.transform.Find("group_img_city"), 5);
+        Rows<Text>(defend.transform.Find("group_defend_list"), 5);
+        List(defend, "board_gen_list");
+        Drag(defend.transform);
+
+        var gens = Add<BoxGenView>(root, "BoxGenView");
+        Rows<Button>(gens.transform.Find("group_bt_master"), 4);
+        List(gens, "board_gen_list");
+        Add<BoxGenInfo>(root, "BoxGenInfo");
+        List(Add<BoxSelectTeacher>(root, "BoxSelectTeacher"), "board_gen_list");
+
+        var weapon = Add<BoxSelectWeapon>(root, "BoxSelectWeapon");
+        Rows<Text>(weapon.transform.Find("group_weapon_list"), 10);
+        List(weapon, "board_gen_list");
+        Drag(weapon.transform);
+
+        Transform trap = Add<BoxSelectTrap>(root, "BoxSelectTrap").transform;
+        Rows<Text>(trap.Find("group_trap_list"), 10, "txt_trap");
+        Rows<Text>(trap.Find("group_trap_use"), 2, "txt_trap");
+
+        var force = Add<BoxSelectAttCityGen>(root, "BoxSelectAttCityGen");
+        Rows<Text>(force.transform.Find("group_select_gen"), 5);
+        Rows<Text>(force.transform.Find("group_select_trap"), 2);
+        List(force, "board_gen_list");
+
+        List(Add<BoxChooseGen>(root, "BoxChooseGen"), "board_gen_list");
+        List(Add<BoxSelectGen>(root, "BoxSelectGen"), "board_gen_list");
+        Rows<MyButton>(Add<BoxSelectMaster>(root, "BoxSelectMaster").transform.Find("group_bt"), 4);
     }
 
     /// <summary>The map viewer: a tile prefab for every value of the map's encoding, and one for the rest.</summary>
