@@ -218,6 +218,12 @@ public sealed class GameHost
             value = array;
             return true;
         }
+        if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>))
+        {
+            bool ok = TryConvert(s, t.GetGenericArguments()[0].MakeArrayType(), out object items);
+            value = ok ? Activator.CreateInstance(t, items) : null;
+            return ok;
+        }
         if (t.IsEnum) return Enum.TryParse(t, s, out value);
         if (t == typeof(string)) { value = s; return true; }
         if (t == typeof(bool)) { bool ok = bool.TryParse(s, out bool b); value = b; return ok; }

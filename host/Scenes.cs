@@ -183,6 +183,7 @@ public static class Scenes
         SaveLoadSlots(root.Find("box_save_load"));
 
         RulerScreens(root);
+        Stores(root);
 
         Transform city = Add<BoxCityMsg>(root, "BoxCityMsg").transform;
         Move(city, city.Find("group_board_city"), "img_city_name", "txt_master_name", "txt_leader_name", "txt_soldier", "txt_pass_pay");
@@ -257,6 +258,76 @@ public static class Scenes
         List(Add<BoxChooseGen>(root, "BoxChooseGen"), "board_gen_list");
         List(Add<BoxSelectGen>(root, "BoxSelectGen"), "board_gen_list");
         Rows<MyButton>(Add<BoxSelectMaster>(root, "BoxSelectMaster").transform.Find("group_bt"), 4);
+    }
+
+    /// <summary>A store's rows of goods, each with a name and a price.</summary>
+    static void Goods(Transform group, int count, string name = "txt_name")
+    {
+        for (int i = 0; i < count; i++)
+        {
+            Add<Text>(group, i + "/" + name);
+            Add<Text>(group, i + "/txt_money");
+        }
+        Apart(group);
+    }
+
+    static void Stores(Transform root)
+    {
+        Add<BoxStoreBank>(root, "BoxStoreBank");
+
+        Transform book = Add<BoxStoreBook>(root, "BoxStoreBook").transform;
+        Move(book, book.Find("group_board_gen"), "txt_num", "board_gen_list", "bt_gen_ok", "bt_gen_exit");
+        Move(book, book.Find("group_board_book"), "item_talk", "group_store_list", "area_bt_store", "img_gen", "txt_gen_name", "txt_gen_hp",
+            "txt_gen_iq", "txt_gen_war_ground", "txt_gen_war_tree", "txt_gen_war_water", "bt_book_exit");
+        Goods(book.Find("group_board_book/group_store_list"), 10);
+        List(book.GetComponent<BoxStoreBook>(), "group_board_gen/board_gen_list");
+
+        // the casino's bet cells lie on a grid inside the betting area; three bowls over the six dice faces
+        Transform casino = Add<BoxStoreCasino>(root, "BoxStoreCasino").transform;
+        for (int i = 1; i <= 3; i++) Add<Image>(casino, "group_bowl_dice/img_bowl_" + i).transform.localPosition = new Vector3(200 * i - 400, 0, 0);
+        for (int i = 1; i <= 6; i++) Add<Image>(casino, "group_dice/" + i);
+        var cells = new[] { "bet_bowl_1", "bet_bowl_2", "bet_bowl_3", "bet_point_1", "bet_point_2", "bet_point_3", "bet_point_4", "bet_point_5", "bet_point_6", "bet_odd", "bet_even" };
+        for (int i = 0; i < cells.Length; i++)
+            Add<Text>(casino, "group_bet_list/" + cells[i] + "/txt_money").transform.parent.localPosition = new Vector3(100 * (i % 4) - 150, -300 - 60 * (i / 4), 0);
+        casino.Find("area_bt_bet").localPosition = new Vector3(0, -360, 0);
+        ((RectTransform)casino.Find("area_bt_bet")).sizeDelta = new Vector2(600, 300);
+
+        Transform tavern = Add<BoxStoreGetgen>(root, "BoxStoreGetgen").transform;
+        Rows<Image>(tavern.Find("group_store_list"), 4);
+        Rows<Text>(tavern.Find("group_store_list"), 4, "txt_name");
+        Rows<ItemTalk>(tavern.Find("group_talk"), 4);
+
+        List(Add<BoxStoreGym>(root, "BoxStoreGym"), "board_gen_list");
+        List(Add<BoxStoreHeal>(root, "BoxStoreHeal"), "board_gen_list");
+
+        // five lanes: a horse on the ground, its marker right of the finish (x 0), its row of bets
+        Transform horse = Add<BoxStoreHorse>(root, "BoxStoreHorse").transform;
+        for (int i = 0; i < 5; i++)
+        {
+            Add<Animator>(horse, "img_ground/" + i).transform.localPosition = new Vector3(1170, -60 * i, 0);
+            Add<Image>(horse, "group_point_map/" + i).transform.localPosition = new Vector3(680, -20 * i, 0);
+            foreach (var name in new[] { "txt_horse_name", "txt_last_rank", "txt_my_bet", "txt_total_bet", "txt_rate" })
+                Add<Text>(horse, "group_info_list/" + i + "/" + name);
+        }
+        Apart(horse.Find("group_info_list"));
+        ((RectTransform)horse.Find("group_info_list")).sizeDelta = new Vector2(600, 400);
+
+        Transform method = Add<BoxStoreMethod>(root, "BoxStoreMethod").transform;
+        Goods(method.Find("group_store_list"), 10);
+        Goods(method.Find("group_master_list"), 10);
+
+        Transform soldier = Add<BoxStoreSoldier>(root, "BoxStoreSoldier").transform;
+        Move(soldier, soldier.Find("board_soldier_menu"), "txt_info", "bt_add", "bt_free", "bt_exit");
+        Move(soldier, soldier.Find("board_add_soldier"), "txt_add_money", "txt_add_soldier", "slider_add_soldier", "txt_add_info", "bt_add_ok", "bt_add_exit");
+        Move(soldier, soldier.Find("board_free_soldier"), "txt_free_money", "txt_free_soldier", "slider_free_soldier", "txt_free_info", "bt_free_ok", "bt_free_exit");
+
+        Transform trap = Add<BoxStoreTrap>(root, "BoxStoreTrap").transform;
+        Goods(trap.Find("group_store_list"), 10, "txt_trap");
+        Goods(trap.Find("group_master_list"), 10, "txt_trap");
+
+        Transform weapon = Add<BoxStoreWeapon>(root, "BoxStoreWeapon").transform;
+        Goods(weapon.Find("group_store_list"), 10);
+        Goods(weapon.Find("group_master_list"), 10);
     }
 
     /// <summary>The map viewer: a tile prefab for every value of the map's encoding, and one for the rest.</summary>

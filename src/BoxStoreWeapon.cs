@@ -43,7 +43,7 @@ public class BoxStoreWeapon : MonoBehaviour
 	private GameObject board_noclick;
 	public short[] id_store_item = new short[10];
 	private	bool origin_has_cursor = false;
-	private	MasterID m_master_id = MasterID.null_this; // 進門的人
+	private	MasterID m_master_id = MasterID.Null; // 進門的人
 	private MasterData m_mdata;
 	// Talk
 	private List<string>	m_talk_begin = new List<string>();
