@@ -184,6 +184,7 @@ public static class Scenes
 
         RulerScreens(root);
         Stores(root);
+        Battles(root);
 
         Transform city = Add<BoxCityMsg>(root, "BoxCityMsg").transform;
         Move(city, city.Find("group_board_city"), "img_city_name", "txt_master_name", "txt_leader_name", "txt_soldier", "txt_pass_pay");
@@ -328,6 +329,64 @@ public static class Scenes
         Transform weapon = Add<BoxStoreWeapon>(root, "BoxStoreWeapon").transform;
         Goods(weapon.Find("group_store_list"), 10);
         Goods(weapon.Find("group_master_list"), 10);
+    }
+
+    /// <summary>A battle board's general card: name, hp bar and talk bubble.</summary>
+    static void Card(Transform card)
+    {
+        Add<Text>(card, "txt_name");
+        Add<Image>(card, "img_hp");
+        Add<Text>(card, "board_talk/txt_talk");
+    }
+
+    /// <summary>Prefabs wait in an inactive holder; their clones are shown.</summary>
+    static Transform Prefab(Transform box, string name)
+    {
+        Transform holder = box.Find("prefabs"), prefab = box.Find(name);
+        prefab.SetParent(holder, false);
+        holder.gameObject.SetActive(false);
+        return prefab;
+    }
+
+    /// <summary>A result's team names (one per ruler, and one for none) and its win/lose/draw marks.</summary>
+    static void TeamAndResult(Transform box, string side)
+    {
+        foreach (var name in new[] { "0", "1", "2", "3", "none" }) Add<Image>(box, "group_" + side + "_team_name/" + name);
+        foreach (var name in new[] { "win", "lose", "draw" }) Add<Image>(box, "group_" + side + "_result/" + name);
+    }
+
+    static void Battles(Transform root)
+    {
+        Transform act = Add<BoxSelectCityAct>(root, "BoxSelectCityAct").transform;
+        foreach (var board in new[] { "board_normal", "board_nopay", "board_nofield", "board_nosoldier", "board_nopayfield", "board_onlypay", "board_onlysf", "board_sffield" })
+            foreach (var bt in new[] { "bt_go_pay", "bt_go_sf", "bt_go_field", "bt_go_city" })
+                Add<MyButton>(act, "group_board/" + board + "/" + bt);
+        Add<MyButton>(act, "group_board/attcity/bt_go_defcity_fight");
+        Add<MyButton>(act, "group_board/attcity/bt_go_defcity_base");
+
+        var pk = Add<BoxBoardPK>(root, "BoxBoardPK");
+        Set(pk, "prefab_anim_gen_att", new[] { Add<Animator>(pk.transform, "prefabs/gen_att") });
+        Set(pk, "prefab_anim_gen_def", new[] { Add<Animator>(pk.transform, "prefabs/gen_def") });
+        Prefab(pk.transform, "prefabs/gen_att");
+        var field = Add<BoxBoardField>(root, "BoxBoardField");
+        foreach (var name in new[] { "img_ground", "img_tree", "img_water" }) Add<Image>(field.transform, "group_bk/" + name);
+        var city = Add<BoxBoardAttCity>(root, "BoxBoardAttCity");
+        foreach (Component board in new Component[] { pk, field, city })
+        {
+            Card(board.transform.Find("img_gen_att"));
+            Card(board.transform.Find("img_gen_def"));
+            if (!(board is BoxBoardPK)) Prefab(board.transform, "prefab_anim_soldier").gameObject.AddComponent<SpriteRenderer>();
+        }
+
+        foreach (Component result in new Component[] { Add<BoxResultSf>(root, "BoxResultSf"), Add<BoxResultField>(root, "BoxResultField"), Add<BoxResultAttCity>(root, "BoxResultAttCity") })
+        {
+            TeamAndResult(result.transform, "att");
+            TeamAndResult(result.transform, "def");
+        }
+        Transform siege = root.Find("BoxResultAttCity");
+        foreach (var side in new[] { "group_att", "group_def" })
+            for (int i = 0; i < 5; i++)
+                foreach (var name in new[] { "txt_name", "txt_cost_hp", "txt_add_exp" }) Add<Text>(siege, side + "/" + i + "/" + name);
     }
 
     /// <summary>The map viewer: a tile prefab for every value of the map's encoding, and one for the rest.</summary>

@@ -1272,6 +1272,16 @@ public class GameData
 		public const int endLv = 10;
 	}
 
+	public enum MUSIC
+	{
+		ATTCITY = 7
+	}
+
+	public enum SOUND
+	{
+		MARCH = 24
+	}
+
 	public static void StopMusic(float smoothTime = 0f)
 	{
 		if (smoothTime <= 0f)

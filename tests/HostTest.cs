@@ -43,6 +43,8 @@ public abstract class HostTest : IDisposable
     }
 
     protected static UnityEngine.GameObject Find(string path) { return GameHost.Find(path); }
+    protected static string Text(string path) { return Find(path).GetComponent<UnityEngine.UI.Text>().text; }
+    protected static GameData Data { get { return GameData.get(); } }
 
     public void Dispose()
     {

@@ -6,10 +6,8 @@ using Xunit;
 public class RulerScreenTests : HostTest
 {
     const string M = "MainGame/";
-    GameData Data { get { return GameData.get(); } }
 
     static string[] Names(string content) { return Find(content).transform.Cast<Transform>().Select(t => t.Find("txt_name").GetComponent<Text>().text).ToArray(); }
-    static string Text(string path) { return Find(path).GetComponent<Text>().text; }
 
     [Fact]
     public void RulerOverviewShowsTheFiguresAndItsOwnButtonsWork()

@@ -9,11 +9,9 @@ using Xunit;
 public class StoreTests : HostTest
 {
     const string M = "MainGame/", YesNo = "MainGame/BoxOnlyYesNo/";
-    GameData Data { get { return GameData.get(); } }
     MasterData Me { get { return Data.GetMasterData(MasterID.LiuBe); } }
     MasterData Cao { get { return Data.GetMasterData(MasterID.SouSou); } }
 
-    static string Text(string path) { return Find(path).GetComponent<Text>().text; }
 
     /// <summary>The text at path holds one of the Talk file's lines of that category.</summary>
     static void Said(string path, string file, char category) { Assert.True(Holds(path, file, category), path + ": " + Text(path)); }

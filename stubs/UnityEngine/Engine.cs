@@ -247,6 +247,13 @@ namespace UnityEngine
         public void PlayOneShot(AudioClip shot) { if (shot != null) played.Add(shot.name); }
     }
 
+    /// <summary>Nothing is drawn: a sprite renderer keeps its colour.</summary>
+    public sealed class SpriteRenderer : Component
+    {
+        [SerializeField] Color m_Color = Color.white;
+        public Color color { get { return m_Color; } set { m_Color = value; } }
+    }
+
     public sealed class Animator : Behaviour
     {
         public float speed = 1f;
