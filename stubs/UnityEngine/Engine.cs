@@ -11,8 +11,6 @@ namespace UnityEngine
     public static class Time
     {
         public static float time { get; internal set; }
-        public static float deltaTime { get { return Runtime.FrameTime; } }
-        public static int frameCount { get { return Runtime.frameCount; } }
     }
 
     public static class Random

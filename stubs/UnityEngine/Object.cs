@@ -45,8 +45,6 @@ namespace UnityEngine
             if (go != null) go.transform.root.gameObject.dontDestroy = true;
         }
 
-        public static T Instantiate<T>(T original) where T : Object { return Instantiate(original, null); }
-
         /// <summary>Clones the original's whole tree; references inside the tree point at the copies.</summary>
         public static T Instantiate<T>(T original, Transform parent) where T : Object
         {
@@ -249,7 +247,6 @@ namespace UnityEngine
         public Transform transform { get { return m_gameObject.transform; } }
         public override string name { get { return m_gameObject.name; } set { m_gameObject.name = value; } }
         public T GetComponent<T>() { return gameObject.GetComponent<T>(); }
-        public Component GetComponent(Type type) { return gameObject.GetComponent(type); }
     }
 
     public class Behaviour : Component
