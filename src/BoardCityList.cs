@@ -18,14 +18,15 @@ public class BoardCityList : MonoBehaviour
 	private List<ItemCityList> m_items = new List<ItemCityList>();
 
 	/// <summary>
-	/// The ruler's cities (MasterID.All: every city); flag reverses the order.
+	/// What Refresh lists: the ruler's cities (MasterID.All: every city); flag reverses the order.
+	/// The rows it had are cleared.
 	/// </summary>
 	public void Init(MasterID master, SortWayCity sort, bool flag = false)
 	{
 		m_master_id = master;
 		m_sort = sort;
 		m_flag = flag;
-		Refresh(true);
+		RemoveItem();
 	}
 
 	/// <summary>

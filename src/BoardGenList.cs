@@ -19,8 +19,9 @@ public class BoardGenList : MonoBehaviour
 	private List<ItemGenList> m_items = new List<ItemGenList>();
 
 	/// <summary>
-	/// city -1: the ruler's generals at his side; -2: the dead; 9999: all the ruler's generals
-	/// (MasterID.All: every general); else those posted in that city. flag reverses the order.
+	/// What Refresh lists: for city -1 the ruler's generals at his side; -2 the dead; 9999 all the
+	/// ruler's generals (MasterID.All: every general); else those posted in that city. flag reverses
+	/// the order. The rows it had are cleared.
 	/// </summary>
 	public void Init(MasterID master, int city, SortWayID sort, bool flag = false)
 	{
@@ -28,7 +29,7 @@ public class BoardGenList : MonoBehaviour
 		m_city = city;
 		m_sort = sort;
 		m_flag = flag;
-		Refresh(true);
+		RemoveItem();
 	}
 
 	/// <summary>
