@@ -35,7 +35,7 @@ public sealed class GameHost
         string said;
         switch (words[0])
         {
-            case "show": return Show();
+            case "show": return Show(rest);
             case "quit": Application.Quit(); return "bye";
             case "wait":
                 Runtime.Run(float.Parse(rest, CultureInfo.InvariantCulture));
@@ -60,21 +60,40 @@ public sealed class GameHost
 
     // ---- the screen
 
-    /// <summary>Every active Text that holds text, every Button, every Slider, and the music.</summary>
-    public string Show()
+    /// <summary>Every active Text that holds text, every Button, every Slider, and the music; under a
+    /// path, also every active Image (its sprite's name, else its own, and its colour where it isn't
+    /// white) and every Animator's state.</summary>
+    public string Show(string path = "")
     {
         var sb = new StringBuilder();
+        if (path != "")
+        {
+            var go = Find(path);
+            if (go == null) return "nothing at " + path;
+            Show(go.transform, path, sb, true);
+            return sb.ToString().TrimEnd('\n');
+        }
         foreach (var root in Runtime.Roots.ToArray())
-            Show(root.transform, root.name, sb);
+            Show(root.transform, root.name, sb, false);
         var music = GameObject.Find("MusicSource");
         if (music != null && music.TryGetComponent(out AudioSource source) && source.isPlaying)
             sb.Append("music ").Append(source.clip.name).Append('\n');
         return sb.ToString().TrimEnd('\n');
     }
 
-    static void Show(Transform t, string path, StringBuilder sb)
+    static void Show(Transform t, string path, StringBuilder sb, bool images)
     {
         if (!t.gameObject.activeInHierarchy) return;
+        if (images && t.gameObject.TryGetComponent(out Image image) && image.enabled)
+        {
+            sb.Append("image ").Append(path).Append(": ").Append(image.sprite != null ? image.sprite.name : t.name);
+            Color c = image.color;
+            if (c != Color.white)
+                sb.Append(" RGBA(").Append(string.Join(", ", new[] { c.r, c.g, c.b, c.a }.Select(x => x.ToString("0.000", CultureInfo.InvariantCulture)))).Append(')');
+            sb.Append('\n');
+        }
+        if (images && t.gameObject.TryGetComponent(out Animator animator) && animator.enabled && animator.state != null)
+            sb.Append("animator ").Append(path).Append(": ").Append(animator.state).Append('\n');
         if (t.gameObject.TryGetComponent(out Text text) && text.enabled && text.text != "")
             sb.Append("text ").Append(path).Append(": ").Append(text.text.Replace("\n", "\\n")).Append('\n');
         if (t.gameObject.TryGetComponent(out Button button))
@@ -82,7 +101,7 @@ public sealed class GameHost
         if (t.gameObject.TryGetComponent(out Slider slider))
             sb.Append("slider ").Append(path).Append(": ").Append(slider.value.ToString(CultureInfo.InvariantCulture)).Append('\n');
         foreach (Transform child in t)
-            Show(child, path + "/" + child.name, sb);
+            Show(child, path + "/" + child.name, sb, images);
     }
 
     /// <summary>The object at a path that starts with a scene root's name ("#N" names a group's N-th
@@ -157,6 +176,9 @@ public sealed class GameHost
                     // a coroutine is run as the turn loop would run it
                     if (result is IEnumerator routine && target is MonoBehaviour runner)
                         return runner.StartCoroutine(routine) != null ? "started " + member : "not started";
+                    // the out parameters, each by its name
+                    var outs = m.GetParameters().Where(p => p.IsOut).Select(p => p.Name + "=" + Format(parameters[p.Position], 1)).ToArray();
+                    if (outs.Length > 0) return string.Join(" ", outs);
                     return m.ReturnType == typeof(void) ? "called " + member : Format(result, 0);
                 }
             var field = type.GetField(member, BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static);
@@ -186,29 +208,37 @@ public sealed class GameHost
         return null;
     }
 
+    /// <summary>The typed values in the order of the parameters; out parameters are not typed.</summary>
     static bool TryArguments(ParameterInfo[] ps, string[] values, out object[] parameters)
     {
         parameters = new object[ps.Length];
-        if (values.Length > ps.Length) return false;
+        int next = 0;
         for (int i = 0; i < ps.Length; i++)
         {
-            if (i >= values.Length)
+            if (ps[i].IsOut) continue;
+            if (next >= values.Length)
             {
                 if (!ps[i].HasDefaultValue) return false;
                 parameters[i] = ps[i].DefaultValue;
             }
-            else if (!TryConvert(values[i], ps[i].ParameterType, out parameters[i])) return false;
+            else if (!TryConvert(values[next++], ps[i].ParameterType, out parameters[i])) return false;
         }
-        return true;
+        return next == values.Length;
     }
 
-    /// <summary>Numbers, true/false, enum names and comma lists for arrays.</summary>
+    /// <summary>Numbers, true/false, enum names, comma lists for arrays ("[]" an empty one), a general
+    /// by his id and a ruler by his id name.</summary>
     static bool TryConvert(string s, Type t, out object value)
     {
         value = null;
+        if (t == typeof(GenData))
+            value = short.TryParse(s, out short gen) ? GameData.get().GetGenData(gen) : null;
+        if (t == typeof(MasterData))
+            value = Enum.TryParse(s, out MasterID master) ? GameData.get().GetMasterData(master) : null;
+        if (t == typeof(GenData) || t == typeof(MasterData)) return value != null;
         if (t.IsArray)
         {
-            string[] items = s.Split(',');
+            string[] items = s == "[]" ? new string[0] : s.Split(',');
             var array = Array.CreateInstance(t.GetElementType(), items.Length);
             for (int i = 0; i < items.Length; i++)
             {

@@ -47,11 +47,13 @@ public static class Scenes
         Object.Destroy(own.gameObject);
     }
 
-    /// <summary>The label that follows the mouse while something is dragged; a click on it drops it.</summary>
+    /// <summary>The label that follows the mouse while something is dragged (it goes with the drop); a
+    /// click on it drops it.</summary>
     static void Drag(Transform box)
     {
         Add<Button>(box, "group_drag");
         Add<Text>(box, "drag_name/txt_name");
+        Move(box, box.Find("group_drag"), "drag_name");
     }
 
     /// <summary>A serialized value or reference that the scene would hold.</summary>
@@ -142,9 +144,9 @@ public static class Scenes
         Set(small, "color_city_master", MasterColors);
         Set(small, "color_master", MasterColors);
 
-        // three faces a point, 1 to 12
+        // three faces a point, 1 to 12; the first is shown
         Transform dice = root.Find("BoardRollDice");
-        for (int i = 0; i < 36; i++) Add<Image>(dice, "" + i);
+        for (int i = 0; i < 36; i++) Add<Image>(dice, "" + i).gameObject.SetActive(i == 0);
         dice.gameObject.AddComponent<BoardRollDice>();
 
         Transform msg = Add<BoxGameMsg>(root, "BoxGameMsg").transform.Find("group_board");
@@ -189,8 +191,11 @@ public static class Scenes
         Transform city = Add<BoxCityMsg>(root, "BoxCityMsg").transform;
         Move(city, city.Find("group_board_city"), "img_city_name", "txt_master_name", "txt_leader_name", "txt_soldier", "txt_pass_pay");
 
-        // the big map's pieces: a city marker for each city, an arrow for each of the game's arrows
-        Transform pieces = new GameObject("Map").transform;
+        // the big map (the small map's mapController) with its pieces: a city marker for each city, an
+        // arrow for each of the game's arrows
+        Transform pieces = small.transform.Find("mapController");
+        pieces.SetParent(null, false);
+        pieces.gameObject.name = "Map";
         foreach (var data in GameData.get().city_info.Values)
         {
             var piece = Add<MapCity>(pieces, "city_" + data.id);

@@ -30,16 +30,10 @@ public class BoardCityList : MonoBehaviour
 	}
 
 	/// <summary>
-	/// is_init: lists the cities anew; else the rows keep their cities and show their new data.
+	/// Lists the cities anew from the data, whatever is_init says, and keeps the light.
 	/// </summary>
 	public void Refresh(bool is_init = true)
 	{
-		if (!is_init)
-		{
-			foreach (ItemCityList item in m_items) item.Refresh();
-			SetLight(m_light);
-			return;
-		}
 		RemoveItem();
 		List<CityData> list = new List<CityData>();
 		foreach (var pair in GameData.get().city_info)

@@ -33,16 +33,10 @@ public class BoardGenList : MonoBehaviour
 	}
 
 	/// <summary>
-	/// is_init: lists the generals anew; else the rows keep their generals and show their new data.
+	/// Lists the generals anew from the data, whatever is_init says, and keeps the light.
 	/// </summary>
 	public void Refresh(bool is_init = true)
 	{
-		if (!is_init)
-		{
-			foreach (ItemGenList item in m_items) item.Refresh();
-			SetLight(m_light);
-			return;
-		}
 		RemoveItem();
 		List<GenData> list = new List<GenData>();
 		foreach (var pair in GameData.get().gen_info)

@@ -109,6 +109,7 @@ public class BoxSelectWeapon : MonoBehaviour
 	void OnClickWeaponNameList()
 	{
 		int now_idx = FindClickListIdx();
+		bool is_drag = group_drag.activeSelf;
 		if (group_drag.activeSelf)
 		{
 			OnClickGroupDrag();
@@ -116,10 +117,11 @@ public class BoxSelectWeapon : MonoBehaviour
 			if (idx_drag == now_idx) return;
 		}
 
-		// Dropping on an empty slot moves the dragged weapon there; an occupied slot starts a new
-		// drag from that slot.
+		// Dropping on an empty slot moves the dragged weapon there (with nothing dragged it changes
+		// nothing); an occupied slot starts a new drag from that slot.
 		if (GameData.get().GetWeaponData(m_mdata.m_id_weapon[now_idx]) == null)
 		{
+			if (!is_drag) return;
 			m_mdata.m_id_weapon[now_idx] = m_mdata.m_id_weapon[idx_drag];
 			m_mdata.DelWeaponIdx(idx_drag);
 			Refresh(false);

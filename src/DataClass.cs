@@ -413,6 +413,11 @@ public class MasterData{
 			return;
 		}
 		this.m_id_trap[idx] = -1;
+		for(int i = 0;i < this.m_trap_use_idx.Length;i++){
+			if(this.m_trap_use_idx[i] == idx){
+				this.m_trap_use_idx[i] = -1;
+			}
+		}
 	}
 
 	public TrapData GetUseTrapData(int idx){

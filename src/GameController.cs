@@ -49,7 +49,7 @@ public class GameController : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Shows the ruler whose turn it is and recolours the small map's cities.
+	/// Shows the ruler whose turn it is, on the small map too, and recolours the small map's cities.
 	/// </summary>
 	public void Refresh_master_info()
 	{
@@ -58,6 +58,7 @@ public class GameController : MonoBehaviour
 		txt_master_money.text = mdata.m_money + "";
 		txt_master_soldier.text = mdata.m_soldier + "";
 		BoardSmallMap.get().RefreshGroundItem();
+		BoardSmallMap.get().ShowMoveMaster(mdata.id);
 	}
 
 	/// <summary>

@@ -531,13 +531,13 @@ public class GameData
 			// one; reaching -5 steps loses the duel even with HP left.
 			if (deltaHP_def > deltaHP_att + 3)
 			{
-				step_att++;
-				step_def--;
+				step_def++;
+				step_att--;
 			}
 			else if (deltaHP_att > deltaHP_def + 3)
 			{
-				step_def++;
-				step_att--;
+				step_att++;
+				step_def--;
 			}
 			hp_att -= deltaHP_def;
 			hp_def -= deltaHP_att;

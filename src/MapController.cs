@@ -54,10 +54,16 @@ public class MapController : MonoBehaviour
 	}
 
 	/// <summary>
-	/// The arrows' directions on the map, the list that the save file holds.
+	/// The directions that the map's arrows (this object's MapArrow children, in arrow_info's order)
+	/// show now: the list that the save file holds.
 	/// </summary>
 	public List<MapDir> GetAllArrowData()
 	{
-		return GameData.get().arrow_info;
+		List<MapDir> list = new List<MapDir>();
+		foreach (MapArrow arrow in GetComponentsInChildren<MapArrow>())
+		{
+			list.Add(arrow.GetDir());
+		}
+		return list;
 	}
 }

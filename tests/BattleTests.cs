@@ -11,10 +11,15 @@ public class BattleTests : HostTest
 
     static string[] Shown(string group) { return Find(group).transform.Cast<Transform>().Where(t => t.gameObject.activeSelf).Select(t => t.name).ToArray(); }
 
+    /// <summary>What a call printed of its out parameters, by name.</summary>
+    System.Collections.Generic.Dictionary<string, string> Outs(string call)
+    {
+        return Run("call " + call).Split(' ').ToDictionary(w => w.Split('=')[0], w => w.Split('=')[1]);
+    }
+
     void Act(MasterID master, short city)
     {
-        Data.GetOtherCityAct(master, city, out bool pay, out bool sf, out bool field, out bool take);
-        BoxSelectCityAct.get().Show(pay, sf, field, take);
+        Run("call BoxSelectCityAct.Show " + string.Join(" ", Outs("GameData.GetOtherCityAct " + master + " " + city).Values));
     }
 
     [Fact]
@@ -70,9 +75,10 @@ public class BattleTests : HostTest
         NewGame(1);
         GenData zhang = Data.GetGenData(1), xiahou = Data.GetGenData(3);
         CityData city = Data.GetCityData(2);
-        Data.MakePKRecord(1, 3, false, false, out short win, out int hp_att, out int hp_def);
+        var said = Outs("GameData.MakePKRecord 1 3 false false");
+        string win = said["id_gen_win"], hp_att = said["hp_att"], hp_def = said["hp_def"];
         var last = Data.m_record_pk_list.Last();
-        Assert.Equal(1, win);
+        Assert.Equal("1", win);
         Run("call BoxBoardPK.Show 1 3 " + win, "wait 1.5");
         Assert.Equal("張飛", Text(M + "BoxBoardPK/img_gen_att/txt_name"));
         Assert.Contains(Text(M + "BoxBoardPK/img_gen_att/board_talk/txt_talk"), System.IO.File.ReadAllLines(System.IO.Path.Combine(System.AppContext.BaseDirectory, "Resources/GameData/Talk/SFTALK.txt")).Select(l => l.Substring(1).Trim()));
@@ -85,8 +91,8 @@ public class BattleTests : HostTest
         int caught = soldiers - city.m_soldier;
         Assert.InRange(caught, 1, soldiers);
         Assert.Equal(3000 + caught, Liu.m_soldier);
-        Assert.Equal(hp_att, zhang.m_hp);
-        Assert.Equal(hp_def, xiahou.m_hp);
+        Assert.Equal(last.hp_att, zhang.m_hp);
+        Assert.Equal(last.hp_def, xiahou.m_hp);
         Assert.InRange(zhang.m_exp - exp, 15, 20);
         Assert.Equal("免繳過路費", Text(M + "BoxResultSf/txt_att_pay_msg"));
         Assert.Equal(new[] { "win" }, Shown(M + "BoxResultSf/group_att_result"));
@@ -126,7 +132,15 @@ public class BattleTests : HostTest
             var records = data.m_record_pk_list;
             var last = records.Last();
             Assert.InRange(records.Count, 1, 29);
-            Assert.All(records, r => Assert.Equal(0, r.step_att + r.step_def));
+            // a round won by more than 3 HP steps its winner forward and its loser back
+            int before_att = 200 - seed * 4, before_def = before_att, step = 0;
+            foreach (var r in records)
+            {
+                int lost_att = before_att - r.hp_att, lost_def = before_def - r.hp_def;
+                step += lost_def > lost_att + 3 ? 1 : lost_att > lost_def + 3 ? -1 : 0;
+                Assert.Equal((step, -step), (r.step_att, r.step_def));
+                (before_att, before_def) = (r.hp_att, r.hp_def);
+            }
             Assert.Equal(last.hp_att, hp_att);
             if (last.hp_att <= 0 && last.hp_def <= 0) Assert.Equal(-1, win);
             else if (last.hp_att <= 0 || last.step_att <= -5) Assert.Equal(3, win);
@@ -142,7 +156,8 @@ public class BattleTests : HostTest
         NewGame(1);
         GenData zhang = Data.GetGenData(1);
         CityData city = Data.GetCityData(2);
-        Data.MakeFieldRecord(1, 3, FieldLWWID.Tree, false, false, out short win, out int cost_att, out int cost_def);
+        var said = Outs("GameData.MakeFieldRecord 1 3 Tree false false");
+        int win = int.Parse(said["id_gen_win"]), cost_att = int.Parse(said["cost_soldier_att"]), cost_def = int.Parse(said["cost_soldier_def"]);
         Run("call BoxBoardField.Show 1 3 " + win + " Tree " + cost_att + " " + cost_def, "wait 1");
         Assert.Equal(new[] { "img_tree" }, Shown(M + "BoxBoardField/group_bk"));
         Run("wait 60");
@@ -163,7 +178,8 @@ public class BattleTests : HostTest
     public void FieldBattleAgainstBanditsChangesFame()
     {
         NewGame(1);
-        Data.MakeFieldRecord(1, -1, FieldLWWID.Ground, false, false, out short win, out int cost_att, out int cost_def);
+        var said = Outs("GameData.MakeFieldRecord 1 -1 Ground false false");
+        int win = int.Parse(said["id_gen_win"]), cost_att = int.Parse(said["cost_soldier_att"]), cost_def = int.Parse(said["cost_soldier_def"]);
         Run("call BoxBoardField.Show 1 -1 " + win + " Ground " + cost_att + " " + cost_def, "wait 1");
         Assert.Equal("山賊", Text(M + "BoxBoardField/img_gen_def/txt_name"));
         Run("wait 60");
@@ -205,7 +221,9 @@ public class BattleTests : HostTest
         short[] gens = force.id_select_gen_list;
         CityData city = Data.GetCityData(2);
         int city_soldiers = city.m_soldier;
-        Data.MakeAttCityRecord(Liu, 2, FieldLWWID.Ground, gens, force.num_fight_soldier, true, false, false, out MasterID win, out int cost_att, out int cost_def);
+        var said = Outs("GameData.MakeAttCityRecord LiuBe 2 Ground " + string.Join(",", gens) + " " + force.num_fight_soldier + " true false false");
+        var win = System.Enum.Parse<MasterID>(said["id_master_win"]);
+        int cost_att = int.Parse(said["cost_soldier_att"]), cost_def = int.Parse(said["cost_soldier_def"]);
         Run("call BoxBoardAttCity.Show " + string.Join(",", gens) + " 2 " + win + " " + force.num_fight_soldier + " " + city_soldiers + " " + cost_att + " " + cost_def, "wait 60");
         Assert.False(Find(M + "BoxBoardAttCity").activeSelf);
         Assert.Contains("music Musics/FJ-0" + us_music.Map, Run("show"));

@@ -41,6 +41,12 @@ public class MainGameTests : HostTest
         var byOwner = data.city_info.Values.GroupBy(c => c.m_owner).ToList();
         Assert.All(byOwner, g => Assert.Single(g.Select(c => colour[c.map_pos]).Distinct()));
         Assert.Equal(byOwner.Count, byOwner.Select(g => colour[g.First().map_pos]).Distinct().Count());
+        // each ruler's marker at his place in his colour; the current ruler's white and on top
+        var markers = items.Cast<Transform>().Where(t => t.name == "master(Clone)")
+            .ToDictionary(t => (int)(48 - t.localPosition.y / 4) * 96 + (int)(48 + t.localPosition.x / 4));
+        Assert.Equal(markers[current.map_pos], items.Cast<Transform>().Last());
+        foreach (var m in data.master_info.Values)
+            Assert.Equal(m == current ? Color.white : colour[data.city_info.Values.First(c => c.m_owner == m.id).map_pos], markers[m.map_pos].GetComponent<Image>().color);
     }
 
     [Fact]
@@ -82,7 +88,7 @@ public class MainGameTests : HostTest
         NewGame(1);
         GenData gen = GameData.get().GetGenData(0);
         gen.flag_lvup_AddStr = 3;
-        BoxGameMsg.get().ShowGenLvUp(gen);
+        Run("call BoxGameMsg.ShowGenLvUp 0");
         string screen = Run("show");
         Assert.Contains(Msg + "genlvup/txt_msg: <color=#c00000>" + gen.name + "</color>升級了\n", screen);
         Assert.Contains(Msg + "genlvup/txt_addstr: 3\n", screen);
@@ -130,12 +136,13 @@ public class MainGameTests : HostTest
         NewGame(1);
         Transform dice = Find("MainGame/BoardRollDice").transform;
         string Face() { return dice.Cast<Transform>().Single(t => t.gameObject.activeSelf).name; }
+        Assert.Equal("image MainGame/BoardRollDice/0: 0", Run("show MainGame/BoardRollDice"));
         Run("call BoardRollDice.GoWait");
         string first = Face();
         Run("wait 0.2");
         Assert.NotEqual(first, Face());
         Run("call BoardRollDice.PlayGoDice 5", "wait 4");
-        Assert.Equal("12", Face());
+        Assert.Equal("image MainGame/BoardRollDice/12: 12", Run("show MainGame/BoardRollDice"));
         Assert.Contains("Sounds/M0" + enPlaySoundType.Dice, Find("SoundSource").GetComponent<AudioSource>().played);
     }
 
@@ -213,8 +220,7 @@ public class MainGameTests : HostTest
 
         CityData city = GameData.get().GetCityData(2);
         Find("Map/city_2").GetComponent<MapCity>().Refresh();
-        Assert.Equal("lv_" + city.GetLevel() + "_left", Find("Map/city_2").GetComponent<Animator>().state);
-        Assert.Equal("flag_1", Find("Map/city_2/flag").GetComponent<Animator>().state);
+        Assert.Equal("animator Map/city_2: lv_" + city.GetLevel() + "_left\nanimator Map/city_2/flag: flag_1", Run("show Map/city_2"));
         Find("Map/city_8").GetComponent<MapCity>().Refresh();
         Assert.Equal("flag_null", Find("Map/city_8/flag").GetComponent<Animator>().state);
     }

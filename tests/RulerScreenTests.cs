@@ -117,11 +117,15 @@ public class RulerScreenTests : HostTest
         Assert.Equal(1, city.m_gen_list[2]);
         Assert.Equal(1, Data.GetGenData(1).locate);
         Assert.Equal("張飛", Text(D + "group_defend_list/2"));
+        // posted, he leaves the list, so he can't be posted twice
+        Assert.Equal(new[] { "諸葛亮" }, Names(D + "board_gen_list/group_item"));
         Run("click " + D + "bt_exit");
         Assert.Contains("txt_msg: 請先指定城主", Run("show"));
         Assert.True(Find(D.TrimEnd('/')).activeSelf);
-        // taking him out picks him up; he is put down as the lord
-        Run("click " + D + "area_drag_defend", "mouse " + D + "group_defend_list/0", "click " + D + "area_drag_defend", "click " + D + "bt_exit");
+        // taking him out picks him up; dropped on the list he is back in it; then he is put down as the lord
+        Run("click " + D + "area_drag_defend", "click " + D + "area_drag_list");
+        Assert.Equal(new[] { "諸葛亮", "張飛" }, Names(D + "board_gen_list/group_item"));
+        Run("mouse " + D + "board_gen_list/group_item/#1", "click " + D + "area_drag_list", "mouse " + D + "group_defend_list/0", "click " + D + "area_drag_defend", "click " + D + "bt_exit");
         Assert.Equal(new short[] { 1, -1, -1, -1, -1 }, city.m_gen_list);
         Assert.False(Find(D.TrimEnd('/')).activeSelf);
     }
@@ -170,18 +174,26 @@ public class RulerScreenTests : HostTest
         me.m_id_weapon[0] = 5;
         Run("call BoxSelectWeapon.Show LiuBe");
         Assert.Equal(Data.GetWeaponData(5).name, Text(W + "group_weapon_list/0"));
+        // with nothing dragged, a click on an empty slot changes nothing
+        Run("mouse " + W + "group_weapon_list/5", "click " + W + "area_drag_list");
+        Assert.Equal(new short[] { 5, -1 }, me.m_id_weapon[..2]);
+        Assert.Equal(-1, me.m_id_weapon[5]);
         short first = Find(Rows + "#0").GetComponent<ItemGenList>().GetId(), second = Find(Rows + "#1").GetComponent<ItemGenList>().GetId();
-        Run("mouse " + W + "group_weapon_list/0", "click " + W + "area_drag_list", "mouse " + Rows + "#0", "click " + W + "area_drag_target");
+        // the list is sorted by strength with the weapon, so a general's row can move
+        string Row(short id) { return "mouse " + Rows + "#" + Find(Rows.TrimEnd('/')).transform.Cast<Transform>().ToList().FindIndex(t => t.GetComponent<ItemGenList>().GetId() == id); }
+        Run("mouse " + W + "group_weapon_list/0", "click " + W + "area_drag_list", Row(first), "click " + W + "area_drag_target");
         Assert.Equal(5, Data.GetGenData(first).m_weapon);
         Assert.Equal(-1, me.m_id_weapon[0]);
         // his weapon is picked up and handed to the next general
-        Run("click " + W + "area_drag_target", "mouse " + Rows + "#1", "click " + W + "area_drag_target");
+        Run(Row(first), "click " + W + "area_drag_target");
+        Run(Row(second), "click " + W + "area_drag_target");
         Assert.Equal(-1, Data.GetGenData(first).m_weapon);
         Assert.Equal(5, Data.GetGenData(second).m_weapon);
         // and back to the ruler's slots
-        Run("click " + W + "area_drag_target", "click " + W + "group_drag");
+        Run(Row(second), "click " + W + "area_drag_target", "click " + W + "group_drag");
         Assert.Equal(-1, Data.GetGenData(second).m_weapon);
         Assert.Equal(5, me.m_id_weapon[0]);
+        Assert.DoesNotContain("drag_name", Run("show"));
     }
 
     [Fact]

@@ -18,7 +18,6 @@ public class SaveLoadTests : HostTest
         data.GetMasterData(MasterID.LiuBe).m_id_weapon[0] = 3;
         data.GetCityData(0).SetGenGoDef(1, 2);
         data.GetCityData(8).ChangeCityOwner(MasterID.SonKen);
-        data.arrow_info.Add(MapDir.Down);
         data.roaditem_info[3000] = RoadItemID.Twister;
         data.round_day = 395;
         data.idx_order = 2;
@@ -75,8 +74,6 @@ public class SaveLoadTests : HostTest
         Assert.Equal(0, data.GetGenData(1).locate);
         Assert.Equal(1, data.GetCityData(0).m_gen_list[2]);
         Assert.Equal(MasterID.SonKen, data.GetCityData(8).m_owner);
-        Assert.Equal(new[] { MapDir.Down }, data.arrow_info);
-        Assert.NotNull(Find("Map/arrow_0"));
         Assert.Equal(RoadItemID.Twister, data.roaditem_info[3000]);
         Assert.Equal(395, data.round_day);
         Assert.Equal(2, data.idx_order);
@@ -95,6 +92,18 @@ public class SaveLoadTests : HostTest
         Run("click " + Box + "bt_cancel", "click MainGame/BoxOption/bt_load", "click " + Box + "group_item/2", "wait 0.1");
         Assert.Equal(4321, GameData.get().GetMasterData(MasterID.SouSou).m_soldier);
         Assert.False(Find("MainGame/BoxOption").activeSelf);
+    }
+
+    [Fact]
+    public void AnArrowTurnedOnTheMapIsSavedTurned()
+    {
+        NewGame(1);
+        GameData.get().arrow_info.AddRange(new[] { MapDir.Down, MapDir.Up });
+        Run("scene Scenes/MainGame", "call MapArrow.SetDir Left true");
+        SaveTo(2);
+        Run("click " + Box + "bt_cancel", "click MainGame/BoxOption/bt_load", "click " + Box + "group_item/2", "wait 0.1");
+        Assert.Equal(new[] { MapDir.Left, MapDir.Up }, GameData.get().arrow_info);
+        Assert.Equal("image Map/arrow_0/4: 4", Run("show Map/arrow_0"));
     }
 
     [Fact]

@@ -366,8 +366,11 @@ public class StoreTests : HostTest
         Assert.Equal(trap.id, Me.m_id_trap[0]);
         Assert.Equal(5000 - trap.m_price, Me.m_money);
         Assert.Equal("" + trap.m_price * 2 / 3, Text(T + "group_master_list/0/txt_money"));
+        Me.m_trap_use_idx[1] = 0;
         Run("mouse " + T + "group_master_list/0", "click " + T + "area_bt_master", "click " + YesNo + "bt_yes");
         Assert.Equal(0, Me.GetNumTrap());
+        // sold, it is out of use
+        Assert.Equal(new[] { -1, -1 }, Me.m_trap_use_idx);
         Assert.Equal(5000 - trap.m_price + trap.m_price * 2 / 3, Me.m_money);
     }
 
@@ -385,9 +388,9 @@ public class StoreTests : HostTest
         Assert.Equal(8000 + Data.GetTrapData(9).GetSellMoney() - bought.m_price, Cao.m_money);
         Assert.False(Find(M + "BoxStoreTrap").activeSelf);
         Computer(false);
-        Run("call BoxStoreTrap.Show SouSou", "call BoxStoreTrap.Decide 0 0");
+        Run("call BoxStoreTrap.Show SouSou", "call BoxStoreTrap.Decide [] 0");
         Assert.Contains("進機關房買賣攻城機關", Run("show"));
-        Assert.Equal(1, Cao.GetNumTrap());
+        Assert.Equal(2, Cao.GetNumTrap());
     }
 
     [Fact]

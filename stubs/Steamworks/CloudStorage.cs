@@ -25,7 +25,6 @@ namespace Steamworks
     {
         public SteamAPICall_t m_hFileReadAsync;
         public EResult m_eResult;
-        public uint m_nOffset;
         public uint m_cubRead;
     }
 
@@ -80,7 +79,7 @@ namespace Steamworks
 
         public static SteamAPICall_t FileReadAsync(string pchFile, uint nOffset, uint cubToRead)
         {
-            var result = new RemoteStorageFileReadAsyncComplete_t { m_eResult = EResult.k_EResultFileNotFound, m_nOffset = nOffset };
+            var result = new RemoteStorageFileReadAsyncComplete_t { m_eResult = EResult.k_EResultFileNotFound };
             var call = new SteamAPICall_t(lastCall + 1);
             if (FileExists(pchFile))
             {

@@ -161,23 +161,19 @@ namespace UnityEngine
     /// <summary>No mouse: the host places the pointer and lets a button go up for one frame.</summary>
     public static class Input
     {
-        static readonly bool[] up = new bool[3], down = new bool[3], held = new bool[3];
+        static readonly bool[] up = new bool[3];
         public static Vector3 mousePosition { get; set; }
-        public static bool GetMouseButton(int button) { return held[button]; }
-        public static bool GetMouseButtonDown(int button) { return down[button]; }
         public static bool GetMouseButtonUp(int button) { return up[button]; }
-        public static void ReleaseButton(int button) { up[button] = true; held[button] = false; }
+        public static void ReleaseButton(int button) { up[button] = true; }
 
         internal static void EndFrame()
         {
             Array.Clear(up, 0, 3);
-            Array.Clear(down, 0, 3);
         }
 
         internal static void Reset()
         {
             EndFrame();
-            Array.Clear(held, 0, 3);
             mousePosition = Vector3.zero;
         }
     }

@@ -247,6 +247,15 @@ namespace UnityEngine
         public Transform transform { get { return m_gameObject.transform; } }
         public override string name { get { return m_gameObject.name; } set { m_gameObject.name = value; } }
         public T GetComponent<T>() { return gameObject.GetComponent<T>(); }
+
+        /// <summary>This object's and its active children's components of type T, depth first.</summary>
+        public T[] GetComponentsInChildren<T>()
+        {
+            var found = new List<T>(gameObject.GetComponents<T>());
+            foreach (Transform child in transform)
+                if (child.gameObject.activeInHierarchy) found.AddRange(child.GetComponentsInChildren<T>());
+            return found.ToArray();
+        }
     }
 
     public class Behaviour : Component
@@ -265,8 +274,6 @@ namespace UnityEngine
         internal bool awoken, live, started;
 
         public Coroutine StartCoroutine(IEnumerator routine) { return Runtime.StartCoroutine(this, routine); }
-        public void StopCoroutine(Coroutine routine) { if (routine != null) routine.Stop(); }
-        public void StopCoroutine(IEnumerator routine) { Runtime.StopCoroutines(this, routine); }
-        public void StopAllCoroutines() { Runtime.StopCoroutines(this, null); }
+        public void StopAllCoroutines() { Runtime.StopCoroutines(this); }
     }
 }

@@ -25,7 +25,6 @@ namespace UnityEngine
         internal int waitFrame;
         internal float waitTime;
         internal Coroutine waitFor;
-        internal void Stop() { done = true; }
     }
 
     /// <summary>Runs posted continuations during the frames, as Unity's context does; a frame waits for
@@ -198,7 +197,7 @@ namespace UnityEngine
                     b.live = live;
                     Send(b, live ? "OnEnable" : "OnDisable");
                 }
-                if (!b.gameObject.activeInHierarchy) StopCoroutines(b, null);
+                if (!b.gameObject.activeInHierarchy) StopCoroutines(b);
             }
         }
 
@@ -239,7 +238,7 @@ namespace UnityEngine
             {
                 if (b.live) { b.live = false; Send(b, "OnDisable"); }
                 if (b.awoken) Send(b, "OnDestroy");
-                StopCoroutines(b, null);
+                StopCoroutines(b);
                 updatable.Remove(b);
             }
             c.destroyed = true;
@@ -278,10 +277,10 @@ namespace UnityEngine
             else if (y is IEnumerator e) co.waitFor = StartCoroutine(co.owner, e);
         }
 
-        internal static void StopCoroutines(MonoBehaviour owner, IEnumerator routine)
+        internal static void StopCoroutines(MonoBehaviour owner)
         {
             foreach (var co in coroutines)
-                if (co.owner == (object)owner && (routine == null || co.routine == routine)) co.done = true;
+                if (co.owner == (object)owner) co.done = true;
         }
     }
 }
