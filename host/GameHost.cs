@@ -232,10 +232,15 @@ public sealed class GameHost
     {
         value = null;
         if (t == typeof(GenData))
+        {
             value = short.TryParse(s, out short gen) ? GameData.get().GetGenData(gen) : null;
+            return value != null;
+        }
         if (t == typeof(MasterData))
+        {
             value = Enum.TryParse(s, out MasterID master) ? GameData.get().GetMasterData(master) : null;
-        if (t == typeof(GenData) || t == typeof(MasterData)) return value != null;
+            return value != null;
+        }
         if (t.IsArray)
         {
             string[] items = s == "[]" ? new string[0] : s.Split(',');
