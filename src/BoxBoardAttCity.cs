@@ -282,7 +282,7 @@ public class BoxBoardAttCity : MonoBehaviour
 
 			pos_att_start = GetPosAtt(cost_total_att, cost_total_def);
 			pos_def_start = GetPosDef(cost_total_att, cost_total_def);
-			pos_att_target = pos_att_start + new Vector2(0, 0.15f);
+			pos_att_target = pos_att_start + new Vector2(0, -0.15f);
 			pos_def_target = pos_def_start + new Vector2(0, 0.15f);
 			time_start = Time.time;
 			time_total = 1;

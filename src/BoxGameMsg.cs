@@ -87,9 +87,9 @@ public class BoxGameMsg : MonoBehaviour
         gdata.ClearFlagLvup();
         // ===========
         float wait_auto_close = GameData.GetMsgWaitTime();
+        StopAllCoroutines();
         if (wait_auto_close >= 0 && time_base >= 0)
         {
-            StopAllCoroutines();
             StartCoroutine(PlayAutoClose(wait_auto_close * time_base));
         }
     }
@@ -98,6 +98,7 @@ public class BoxGameMsg : MonoBehaviour
     {
         this.transform.SetAsLastSibling();
         this.gameObject.SetActive(true);
+        StopAllCoroutines();
         SelectBoard("get_city");
     }
 
@@ -203,9 +204,9 @@ public class BoxGameMsg : MonoBehaviour
         img.transform.position = new Vector3(click_pos.x, click_pos.y, 0);
         // =======
         float wait_auto_close = GameData.GetMsgWaitTime();
+        StopAllCoroutines();
         if (wait_auto_close >= 0 && time_base >= 0)
         {
-            StopAllCoroutines();
             StartCoroutine(PlayAutoClose(wait_auto_close * time_base));
         }
     }
@@ -228,9 +229,9 @@ public class BoxGameMsg : MonoBehaviour
         img.transform.position = new Vector3(click_pos.x, click_pos.y, 0);
         // =======
         float wait_auto_close = GameData.GetMsgWaitTime();
+        StopAllCoroutines();
         if (wait_auto_close >= 0 && time_base >= 0)
         {
-            StopAllCoroutines();
             StartCoroutine(PlayAutoClose(wait_auto_close * time_base));
         }
     }

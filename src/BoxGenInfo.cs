@@ -118,6 +118,7 @@ public class BoxGenInfo : MonoBehaviour
         {
             img_gen.gameObject.SetActive(false);
             img_hp_gen.fillAmount = 0;
+            return;
         }
         else
         {

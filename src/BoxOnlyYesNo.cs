@@ -46,6 +46,8 @@ public class BoxOnlyYesNo : MonoBehaviour
         Cursor.visible = true;
 
         board_noclick.SetActive(false);
+        // A pending DelayClose from an earlier Decide must not close the box shown again.
+        StopAllCoroutines();
         is_yes = false;
 
         m_fun_yes = _funyes;

@@ -109,6 +109,8 @@ public class BoxSelectWeapon : MonoBehaviour
 	void OnClickWeaponNameList()
 	{
 		int now_idx = FindClickListIdx();
+		// Rows past the last weapon slot, which Refresh leaves unused, take no click.
+		if (now_idx >= m_mdata.m_id_weapon.Length) return;
 		bool is_drag = group_drag.activeSelf;
 		if (group_drag.activeSelf)
 		{

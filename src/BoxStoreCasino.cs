@@ -70,9 +70,11 @@ public class BoxStoreCasino : MonoBehaviour
 
     void GoSetBet()
     {
-        // Clicks are ignored while a round is running, or while any talk bubble, game message or
-        // yes/no box is open.
+        // Clicks are ignored while a round is running, during the computer's turn, or while any
+        // talk bubble, game message or yes/no box is open.
         if (m_is_can_bet == false)
+            return;
+        if (board_noclick.activeSelf)
             return;
         if (item_talk.gameObject.activeSelf)
             return;

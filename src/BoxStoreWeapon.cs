@@ -82,16 +82,25 @@ public class BoxStoreWeapon : MonoBehaviour
 		Dictionary<short, int> dic = WeaponData.Num_useing_list();
 
 		// Rolls ten slots from weapon ids 0 to 27, counting each pick against the weapon's total
-		// stock so no id is offered past m_num. A full id re-rolls by stepping i back, so if every
-		// id is used up this loop never ends.
+		// stock so no id is offered past m_num. A full id re-rolls by stepping i back; once the
+		// stock left is used up, the remaining slots stay empty (-1).
+		int num_left = 0;
+		for (short id = 0; id < 28; id++)
+			num_left += Mathf.Max(0, GameData.get().GetWeaponData(id).m_num - dic[id]);
 		for (int i = 0; i < id_store_item.Length; i++)
 		{
+			if (num_left == 0)
+			{
+				id_store_item[i] = -1;
+				continue;
+			}
 			short id = (short)UnityEngine.Random.Range(0, 28);
 			WeaponData wdata = GameData.get().GetWeaponData(id);
 			// dic must hold every id in 0..27, or the indexer throws.
 			if (dic[id] < wdata.m_num)
 			{
 				dic[id] += 1;
+				num_left--;
 				id_store_item[i] = id;
 			}
 			else

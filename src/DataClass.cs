@@ -628,14 +628,14 @@ public class GenData{
 	public int GetLv(){
 
 		// This returns the index before the first threshold that m_exp has not reached, so exp 0
-		// to 79 is level 0. Exp at or beyond the last entry returns the array length (21), not 20.
+		// to 79 is level 0. Exp at or beyond the last entry is the top level, 20.
 		for(int i = 0;i < exp_lv_list.Length;i++){
 			if(this.m_exp < exp_lv_list[i]){
 				return i - 1;
 			}
 		}
 
-		return exp_lv_list.Length;
+		return exp_lv_list.Length - 1;
 	}
 
 	public string GetNextLvupExp(){

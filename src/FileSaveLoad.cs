@@ -113,9 +113,15 @@ public class FileSaveLoad
         {
             return false;
         }
-        // Runs outside the try block, so a corrupt or short file throws from LoadFile rather than
-        // returning false.
-        SetGameByteData(bytes_data);
+        // A corrupt or short file returns false, though InitGame may already have reset the game.
+        try
+        {
+            SetGameByteData(bytes_data);
+        }
+        catch (Exception)
+        {
+            return false;
+        }
         return true;
     }
 
@@ -549,9 +555,9 @@ public class FileSaveLoad
                 {
                     return;
                 }
-                // After upload the local mtime is set to cloudFileModifiedTime, which is 0 when
-                // the cloud had no file, rather than to the upload's own time.
-                System.IO.File.SetLastWriteTimeUtc(localFilePath, Tools.UnixTimeToDate(cloudFileModifiedTime));
+                // After upload the local mtime is set to the uploaded copy's cloud timestamp, so
+                // the next sync sees them as equal and copies nothing.
+                System.IO.File.SetLastWriteTimeUtc(localFilePath, Tools.UnixTimeToDate(Steamworks.SteamRemoteStorage.GetFileTimestamp(cloudFilePath)));
             });
         }
     }

@@ -172,6 +172,8 @@ public class HomeController : MonoBehaviour
 		}
 
 		//------------------------------
+		// Pressed once: a second press during the drum roll would draw the order again.
+		bt_select_ok.interactable = false;
 		StartCoroutine(RunStartGame());
 	}// end func
 

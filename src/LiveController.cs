@@ -15,7 +15,7 @@ public class LiveController : AudioController {
 	}
 
 	void Awake(){
-		if(instance != null){
+		if(instance != null && instance != this){
 			Destroy(gameObject);
 			return;
 		}

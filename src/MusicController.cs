@@ -15,7 +15,7 @@ public class MusicController : AudioController {
 	}
 
 	void Awake(){
-		if(instance != null){
+		if(instance != null && instance != this){
 			Destroy(gameObject);
 			return;
 		}

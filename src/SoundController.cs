@@ -20,7 +20,7 @@ public class SoundController : AudioController
     {
         // A second copy, for example from reloading a scene, destroys itself so one persistent
         // source remains.
-        if (instance != null)
+        if (instance != null && instance != this)
         {
             Destroy(gameObject);
             return;

@@ -294,7 +294,7 @@ public class Tools {
             // After the 14-char opening "<font color="#", '>' at offset 23 means 8 hex digits plus
             // a quote, and '>' at offset 21 means 6 hex digits plus a quote. Any other shape stops
             // the loop and leaves the tag in place.
-            if (rTxt.Substring(i + 23, 1) == ">")
+            if (rTxt.Length > i + 23 && rTxt.Substring(i + 23, 1) == ">")
                 rTxt = rTxt.Substring(0, i) + rTxt.Substring(i + 24);
             else if (rTxt.Substring(i + 21, 1) == ">")
                 rTxt = rTxt.Substring(0, i) + rTxt.Substring(i + 22);
@@ -319,7 +319,7 @@ public class Tools {
                 break;
             // Only the first 6 hex digits are copied, so the last two of an 8-digit colour are
             // dropped.
-            if (rTxt.Substring(i + 23, 1) == ">")
+            if (rTxt.Length > i + 23 && rTxt.Substring(i + 23, 1) == ">")
                 rTxt = rTxt.Substring(0, i) + "<color=#" + rTxt.Substring(i + 14, 6) + ">" + rTxt.Substring(i + 24);
             else if (rTxt.Substring(i + 21, 1) == ">")
                 rTxt = rTxt.Substring(0, i) + "<color=#" + rTxt.Substring(i + 14, 6) + ">" + rTxt.Substring(i + 22);

@@ -80,6 +80,11 @@ public class MainGameTests : HostTest
         Assert.Contains(Msg + "msg_big/", Run("show"));
         Run("click MainGame/BoxGameMsg/bt_close");
         Assert.DoesNotContain("BoxGameMsg", Run("show"));
+        // an earlier message's timer closes neither the city question nor a waiting thing
+        Run("call BoxGameMsg.Show 你好", "call BoxGameMsg.WaitAskGetCity", "wait 2");
+        Assert.True(Find(Msg + "get_city").activeInHierarchy);
+        Run("call BoxGameMsg.ShowThing SonKen 得到", "call BoxGameMsg.WaitAskThing SonKen 等", "wait 2");
+        Assert.True(Find(Msg + "thing").activeInHierarchy);
     }
 
     [Fact]

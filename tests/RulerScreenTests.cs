@@ -148,6 +148,10 @@ public class RulerScreenTests : HostTest
         Assert.Equal("華雄", Text(M + "BoxGenInfo/txt_gen_name"));
         Run("click " + M + "BoxGenInfo/bt_page_up", "click " + M + "BoxGenInfo/bt_page_up");
         Assert.Equal("呂布", Text(M + "BoxGenInfo/txt_gen_name"));
+        // no general with that id: the card hides the photo and empties the bar
+        Assert.Equal("called Show", Run("call BoxGenInfo.Show -1"));
+        Assert.False(Find(M + "BoxGenInfo/img_gen").activeSelf);
+        Assert.Equal(0, Find(M + "BoxGenInfo/img_hp_gen").GetComponent<Image>().fillAmount);
     }
 
     [Fact]
@@ -193,6 +197,11 @@ public class RulerScreenTests : HostTest
         Run(Row(second), "click " + W + "area_drag_target", "click " + W + "group_drag");
         Assert.Equal(-1, Data.GetGenData(second).m_weapon);
         Assert.Equal(5, me.m_id_weapon[0]);
+        Assert.DoesNotContain("drag_name", Run("show"));
+        // a list row past the last slot takes no click
+        Transform extra = Object.Instantiate(Find(W + "group_weapon_list/0").transform, Find(W + "group_weapon_list").transform);
+        extra.localPosition = new Vector3(0, -400, 0);
+        Run("mouse " + W + "group_weapon_list/#10", "click " + W + "area_drag_list");
         Assert.DoesNotContain("drag_name", Run("show"));
     }
 

@@ -62,8 +62,10 @@ public class SaveLoadTests : HostTest
         ChangeTheGame();
         var order = GameData.get().master_info.Values.ToDictionary(m => m.id, m => m.m_order);
         SaveTo(1);
+        // a damaged slot is not loaded
+        File.WriteAllBytes(Path.Combine(dataDir, "save_4.dat"), File.ReadAllBytes(Path.Combine(dataDir, "save_1.dat"))[..20]);
         Run("scene Scenes/Title", "click Title/group_menu/bt_newgame_2", "click Title/group_select_master/bt_select_exit");
-        Run("click Title/group_menu/bt_load", "click " + TitleBox + "group_item/3", "wait 0.1");
+        Run("click Title/group_menu/bt_load", "click " + TitleBox + "group_item/3", "click " + TitleBox + "group_item/4", "wait 0.1");
         Assert.Equal("Scenes/Title", Runtime.activeScene);
         Run("click " + TitleBox + "group_item/1", "wait 0.1");
         Assert.Equal("Scenes/MainGame", Runtime.activeScene);
@@ -201,6 +203,19 @@ public class OptionTests : HostTest
         Start("Scenes/Title");
         Assert.Equal(0.3f, Find("MusicSource").GetComponent<AudioSource>().volume, 3);
         Assert.Equal(0.6f, Find("SoundSource").GetComponent<AudioSource>().volume, 3);
+        // players that a script looks up before they wake keep themselves and their volumes
+        Runtime.Reset();
+        Runtime.Build(() =>
+        {
+            new GameObject("MusicSource").AddComponent<MusicController>();
+            new GameObject("SoundSource").AddComponent<SoundController>();
+            new GameObject("LiveSource").AddComponent<LiveController>();
+            MusicController.get(); SoundController.get(); LiveController.get();
+        });
+        Runtime.Frame();
+        Assert.Equal(0.3f, Find("MusicSource").GetComponent<AudioSource>().volume, 3);
+        Assert.Equal(0.6f, Find("SoundSource").GetComponent<AudioSource>().volume, 3);
+        Assert.Equal(0.7f, Find("LiveSource").GetComponent<AudioSource>().volume, 3);
     }
 
     [Fact]

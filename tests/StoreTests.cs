@@ -124,7 +124,11 @@ public class StoreTests : HostTest
     {
         NewGame(1);
         Computer(true);
-        Run("call BoxStoreCasino.Show SouSou", "call BoxStoreCasino.Decide", "wait 18");
+        Run("call BoxStoreCasino.Show SouSou", "call BoxStoreCasino.Decide", "wait 1.6");
+        // the player's clicks during the computer's turn place no bet: only the computer's 1000 is down
+        Run("mouse " + M + "BoxStoreCasino/group_bet_list/bet_even", "release left");
+        Assert.Equal(7000, Cao.m_money);
+        Run("wait 16.4");
         Assert.False(Find(M + "BoxStoreCasino").activeSelf);
         Assert.Contains(Cao.m_money - 7000, new[] { 0, 2000, 3000, 6000 });
         Computer(false);
@@ -413,6 +417,11 @@ public class StoreTests : HostTest
         Run("mouse " + W + "group_master_list/0", "click " + W + "area_bt_master", "click " + YesNo + "bt_yes");
         Assert.Equal(0, Me.GetNumWeapon());
         Assert.Equal(5000 - weapon.m_price + weapon.m_price * 2 / 3, Me.m_money);
+        // with three left in the world's stock, the other seven slots stay empty
+        used = WeaponData.Num_useing_list();
+        foreach (var w in Data.weapon_info.Values) w.m_num = used[w.id] + (w.id == 0 ? 3 : 0);
+        Run("call BoxStoreWeapon.Show LiuBe");
+        Assert.Equal(new short[] { -1, -1, -1, -1, -1, -1, -1, 0, 0, 0 }, store.id_store_item.OrderBy(id => id));
     }
 
     [Fact]
