@@ -412,7 +412,7 @@ public class GameData
 		// A city with no generals can be entered directly. Friendship of 100 or more with enough
 		// money means passing by paying; a ruler with no generals can only pay, even without
 		// enough money.
-		bool haveFriendship = (md.GetFriendship(m.id) >= 100);
+		bool haveFriendship = (m != null && md.GetFriendship(m.id) >= 100);
 		bool is_money_enough = (md.m_money >= ct.GetPassCost());
 		if (ct.GetNumGen() == 0)
 		{

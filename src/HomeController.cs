@@ -139,6 +139,8 @@ public class HomeController : MonoBehaviour
 	//==========================================================
 	private void OnBtAuto( int idx , bool isAuto)
 	{
+		// Once OK has started the game, the choices stay as they were.
+		if( !bt_select_ok.interactable ) return;
 		Transform tr_group_bt_auto = group_master.GetChild( idx ).Find("group_bt_auto");
 		Button bt_man = tr_group_bt_auto.Find("bt_man").GetComponent<Button>();
 		Button bt_pc = tr_group_bt_auto.Find("bt_pc").GetComponent<Button>();
@@ -255,6 +257,7 @@ public class HomeController : MonoBehaviour
 
 	private void OnBtSelectExit()
 	{
+		if( !bt_select_ok.interactable ) return;
 		group_menu.SetActive(true);
 		group_select_master.SetActive(false);
 	}// end func

@@ -56,8 +56,9 @@ public class BattleTests : HostTest
             return new[] { pay, sf, field, take };
         }
         Assert.Equal(new[] { true, true, true, true }, Choices(2));
-        // a city without generals is simply entered
+        // a city without generals is simply entered, and so is one without a ruler
         Assert.Equal(new[] { false, false, false, true }, Choices(3));
+        Assert.Equal(new[] { false, false, false, true }, Choices(8));
         data.GetCityData(2).m_soldier = 499;
         Assert.Equal(new[] { true, true, false, true }, Choices(2));
         data.GetMasterData(MasterID.LiuBe).SetFriendship(MasterID.SouSou, 100);

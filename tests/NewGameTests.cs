@@ -56,7 +56,9 @@ public class NewGameTests : HostTest
     public void StartWithHumansDrawsTheTurnOrderAndOpensTheStory()
     {
         Run("click Title/group_menu/bt_newgame_3", "click " + Row(0, "group_bt_auto/bt_man"),
-            "click " + Row(2, "group_bt_auto/bt_man"), "click " + Select + "bt_select_ok", "wait 1");
+            "click " + Row(2, "group_bt_auto/bt_man"), "click " + Select + "bt_select_ok");
+        // once started, the choices and the screen stay
+        Run("click " + Row(0, "group_bt_auto/bt_pc"), "click " + Select + "bt_select_exit", "wait 1");
         string screen = Run("show");
         var data = GameData.get();
         var shown = Enumerable.Range(0, 4).Select(i => screen.Split(Row(i, "txt_order: "))[1].Split('\n')[0]).ToArray();
