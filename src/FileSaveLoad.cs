@@ -113,13 +113,15 @@ public class FileSaveLoad
         {
             return false;
         }
-        // A corrupt or short file returns false, though InitGame may already have reset the game.
+        // A corrupt or short file returns false, and a game that is running is put back as it was.
+        byte[] bytes_now = MapController.get() != null ? GetGameByteData() : null;
         try
         {
             SetGameByteData(bytes_data);
         }
         catch (Exception)
         {
+            if (bytes_now != null) SetGameByteData(bytes_now);
             return false;
         }
         return true;

@@ -94,6 +94,10 @@ public class SaveLoadTests : HostTest
         Run("click " + Box + "bt_cancel", "click MainGame/BoxOption/bt_load", "click " + Box + "group_item/2", "wait 0.1");
         Assert.Equal(4321, GameData.get().GetMasterData(MasterID.SouSou).m_soldier);
         Assert.False(Find("MainGame/BoxOption").activeSelf);
+        // a damaged slot leaves the running game as it was
+        File.WriteAllBytes(Path.Combine(dataDir, "save_4.dat"), File.ReadAllBytes(Path.Combine(dataDir, "save_2.dat"))[..20]);
+        Run("call BoxOption.Show", "click MainGame/BoxOption/bt_load", "click " + Box + "group_item/4", "wait 0.1");
+        Assert.Equal(4321, GameData.get().GetMasterData(MasterID.SouSou).m_soldier);
     }
 
     [Fact]
@@ -152,6 +156,8 @@ public class CloudSaveTests : HostTest
         Run("wait 0.1");
         Assert.Equal(new byte[] { 2, 10, 0, 0, 0 }, File.ReadAllBytes(Local(2)));
         Assert.Equal(new byte[] { 3, 30, 0, 0, 0 }, File.ReadAllBytes(Cloud(3)));
+        // the uploaded slot takes the cloud copy's time, so the next start copies nothing back
+        Assert.Equal(File.GetLastWriteTimeUtc(Cloud(3)), File.GetLastWriteTimeUtc(Local(3)), TimeSpan.FromSeconds(1));
         Assert.Equal(new byte[] { 4, 41, 0, 0, 0 }, File.ReadAllBytes(Local(4)));
         Run("click Title/group_menu/bt_load");
         Assert.Contains("group_item/2/board/txt_chap: 群雄割據", Run("show"));
