@@ -80,24 +80,24 @@ public class AudioController : MonoBehaviour {
 		var saveAcNum = saveACList.Count;
 		for(int i = 0;i < saveAcNum;i++){
 			if(path.Equals(saveACList[i].pathName)){
-				var remove_ac = saveACList[i];
+				var hit = saveACList[i];
 				saveACList.RemoveAt(i);
-				saveACList.Add(remove_ac);
+				saveACList.Add(hit);
 				// A repeat request for the same path within 0.1 s returns null, so callers play
 				// nothing; the hit still counts as recent use.
-				if(Time.time < remove_ac.last_play_time + 0.1f){ return null; }
-				remove_ac.last_play_time = Time.time;
-				return remove_ac.ac;
+				if(Time.time < hit.last_play_time + 0.1f){ return null; }
+				hit.last_play_time = Time.time;
+				return hit.ac;
 			}
 		}
-		var rtn = Resources.Load<AudioClip>(path);
+		var clip = Resources.Load<AudioClip>(path);
 		// A maxNumSaveAC of zero or less disables caching; clips that fail to load are never
 		// cached.
-		if(maxNumSaveAC > 0 && rtn != null){
-			saveACList.Add(new SaveACData(path, rtn));
+		if(maxNumSaveAC > 0 && clip != null){
+			saveACList.Add(new SaveACData(path, clip));
 			if(saveACList.Count > maxNumSaveAC){ saveACList.RemoveAt(0); }
 		}
-		return rtn;
+		return clip;
 	}
 
 	//=============================================== ボリュームコントローラ

@@ -11,24 +11,24 @@ public class Connection
     {
         int allByteLength = 0;
 
-        foreach (byte[] TmpArray in byteArrayArray) {
+        foreach (byte[] piece in byteArrayArray) {
             // Null pieces are skipped, not treated as an error, so an absent section simply
             // contributes zero bytes.
-            if (TmpArray != null)
+            if (piece != null)
             {
-                allByteLength += TmpArray.Length;
+                allByteLength += piece.Length;
             }
         }
 
         byte[] outArray = new byte[allByteLength];
         int copyPos = 0;
 
-        foreach (byte[] TmpArray in byteArrayArray)
+        foreach (byte[] piece in byteArrayArray)
         {
-            if (TmpArray != null)
+            if (piece != null)
             {
-                Array.Copy(TmpArray, 0, outArray, copyPos, TmpArray.Length);
-                copyPos += TmpArray.Length;
+                Array.Copy(piece, 0, outArray, copyPos, piece.Length);
+                copyPos += piece.Length;
             }
         }
 

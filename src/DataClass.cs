@@ -80,7 +80,7 @@ public class MasterData{
 		foreach(var gen_item in GameData.get().gen_info){
 			GenData gen_data = gen_item.Value;
 			// Officers with locate -1 are serving at the ruler's side, not posted to a city.
-			if(gen_data.work_id == this.id && gen_data.locate == -1){
+			if(gen_data.work_id == this.id && gen_data.locate == GenData.Locate_Master){
 				r++;
 			}
 		}
@@ -91,7 +91,7 @@ public class MasterData{
 		List<short> r = new List<short>();
 		foreach(var gen_item in GameData.get().gen_info){
 			GenData gen_data = gen_item.Value;
-			if(gen_data.work_id == this.id && gen_data.locate == -1){
+			if(gen_data.work_id == this.id && gen_data.locate == GenData.Locate_Master){
 				r.Add(gen_data.id);
 			}
 		}
@@ -528,7 +528,7 @@ public class MasterData{
 		List<short> list_gen = new List<short>();
 		foreach(var gen_item in GameData.get().gen_info){
 			GenData gen_data = gen_item.Value;
-			if(gen_data.work_id == this.id && gen_data.locate == -1){
+			if(gen_data.work_id == this.id && gen_data.locate == GenData.Locate_Master){
 				list_gen.Add(gen_data.id);
 			}
 		}
@@ -713,17 +713,17 @@ public class GenData{
 			// Each gain is the starting stat above 70 divided by 6, never below 0, plus a random
 			// bonus. Range's upper bound is exclusive, so str and iq get +2..3 and tran gets
 			// +2..4. Several levels gained at once still grant only one increase.
-			int n1 = (this.m_begin_str - 70)/6;
-			int n2 = (this.m_begin_iq - 70)/6;
-			int n3 = (this.m_begin_tran - 70)/6;
-			if(n1 < 0){ n1 = 0;}
-			if(n2 < 0){ n2 = 0;}
-			if(n3 < 0){ n3 = 0;}
+			int str_add = (this.m_begin_str - 70)/6;
+			int iq_add = (this.m_begin_iq - 70)/6;
+			int tran_add = (this.m_begin_tran - 70)/6;
+			if(str_add < 0){ str_add = 0;}
+			if(iq_add < 0){ iq_add = 0;}
+			if(tran_add < 0){ tran_add = 0;}
 
 
-			this.flag_lvup_AddStr = n1 + UnityEngine.Random.Range(2,4);
-			this.flag_lvup_AddIq = n2 + UnityEngine.Random.Range(2,4);
-			this.flag_lvup_AddTran = n3 + UnityEngine.Random.Range(2,5);
+			this.flag_lvup_AddStr = str_add + UnityEngine.Random.Range(2,4);
+			this.flag_lvup_AddIq = iq_add + UnityEngine.Random.Range(2,4);
+			this.flag_lvup_AddTran = tran_add + UnityEngine.Random.Range(2,5);
 			this.AddAttStr(this.flag_lvup_AddStr);
 			this.AddAttIq(this.flag_lvup_AddIq);
 			this.AddAttTran(this.flag_lvup_AddTran);
@@ -1068,7 +1068,7 @@ public class CityData{
 		if(gen_data == null){
 			return;
 		}
-		gen_data.locate = -1;
+		gen_data.locate = GenData.Locate_Master;
 	}
 
 
@@ -1077,7 +1077,7 @@ public class CityData{
 			GenData gen_data = GameData.get().GetGenData(this.m_gen_list[i]);
 			this.m_gen_list[i] = -1;
 			if(gen_data != null){
-				gen_data.locate = -1;
+				gen_data.locate = GenData.Locate_Master;
 			}
 		}
 		this.m_owner = new_mid;
@@ -1094,7 +1094,7 @@ public class CityData{
 			GenData gen_data = GameData.get().GetGenData(this.m_gen_list[i]);
 			this.m_gen_list[i] = -1;
 			if(gen_data != null){
-				gen_data.locate = -1;
+				gen_data.locate = GenData.Locate_Master;
 			}
 		}
 	}
@@ -1113,7 +1113,7 @@ public class CityData{
 		for(int i = 0;i < this.m_gen_list.Length;i++){
 			GenData gen_data = GameData.get().GetGenData(this.m_gen_list[i]);
 			if(gen_data != null){
-				gen_data.locate = -1;
+				gen_data.locate = GenData.Locate_Master;
 			}
 			this.m_gen_list[i] = -1;
 		}
@@ -1236,21 +1236,21 @@ public class CityData{
 
 		// The before and after counts are taken before any set call runs. Morale is then
 		// reweighted from the pre-transfer size of the receiving side, using the sender's morale.
-		int soldier_origin_after = this.m_soldier;
+		int soldier_origin_city = this.m_soldier;
 		int soldier_origin_master = master_data.m_soldier;
-		int soldier_after_after = soldier_origin_after + addv;
+		int soldier_after_city = soldier_origin_city + addv;
 		int soldier_after_master = soldier_origin_master - addv;
 
 		//計算新的士氣(tran)
 		if(addv > 0){
-			this.m_tran = CityData.FindNewTran(soldier_origin_after, this.m_tran, addv, master_data.m_tran);
+			this.m_tran = CityData.FindNewTran(soldier_origin_city, this.m_tran, addv, master_data.m_tran);
 		}else if(addv < 0){
 			master_data.m_tran = CityData.FindNewTran(soldier_origin_master, master_data.m_tran, -addv, this.m_tran);
 		}
 
 		// Both sides are set from the precomputed totals, so the transfer stays symmetric unless
 		// the clamps in SetSoldier cut in.
-		this.SetSoldier(soldier_after_after);
+		this.SetSoldier(soldier_after_city);
 		master_data.SetSoldier(soldier_after_master);
 	}
 
@@ -1262,12 +1262,12 @@ public class CityData{
 		}
 		// Products like soldier_origin * tran_origin would overflow int for very large armies, so
 		// both counts are scaled down by the larger one / 1000 first. Example: origin 2,000,000
-		// and add 500,000 give idv 2000, so the counts become 1000 and 250 while keeping their
+		// and add 500,000 give divisor 2000, so the counts become 1000 and 250 while keeping their
 		// ratio.
 		if(soldier_origin >= 1000000 || soldier_add >= 1000000){
-			int idv = Mathf.Max(soldier_origin, soldier_add) / 1000;
-			soldier_origin = soldier_origin / idv;
-			soldier_add = soldier_add / idv;
+			int divisor = Mathf.Max(soldier_origin, soldier_add) / 1000;
+			soldier_origin = soldier_origin / divisor;
+			soldier_add = soldier_add / divisor;
 		}
 		// This is a soldier-weighted average of morale. Example: 300 soldiers at 60 plus 100 at
 		// 100 gives (18000 + 10000) / 400 = 70. The division is already integer, so it truncates

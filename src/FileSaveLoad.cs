@@ -24,7 +24,7 @@ public class FileSaveLoad
         // Header byte packs the chapter id in the low bits and the cheat flag in bit 7; the reader
         // masks with 0xf, so chapter ids above 15 would not round-trip.
         return Connection.MergeArray(
-            new byte[] { (byte)(((int)GameData.get().m_id_chap) | (GameData.get().m_is_cheat ? 0x80 : 0)) },
+            new byte[] { (byte)(GameData.get().m_id_chap | (GameData.get().m_is_cheat ? 0x80 : 0)) },
             BitConverter.GetBytes(GameData.get().round_day),
             new byte[] { (byte)GameData.get().idx_order, (byte)GameData.get().bank_rate },
             WriteMasterDataBytes(GameData.get().master_info),
@@ -42,12 +42,12 @@ public class FileSaveLoad
     void SetGameByteData(byte[] bytes_data)
     {
         int readPos = 0;
-        int tmpData = Connection.GetByte(bytes_data, ref readPos);
-        int chapId = tmpData & 0xf;
+        int header = Connection.GetByte(bytes_data, ref readPos);
+        int chapId = header & 0xf;
         // InitGame runs before any other read so the master, general and city dictionaries already
         // hold their entries; the readers fill existing entries and never add keys.
         GameData.get().InitGame(chapId);
-        GameData.get().m_is_cheat = (tmpData & 0x80) != 0;
+        GameData.get().m_is_cheat = (header & 0x80) != 0;
         GameData.get().round_day = Connection.GetInt(bytes_data, ref readPos);
         GameData.get().idx_order = Connection.GetByte(bytes_data, ref readPos);
         GameData.get().bank_rate = Connection.GetByte(bytes_data, ref readPos);
@@ -154,8 +154,8 @@ public class FileSaveLoad
         int readPos = 0;
         int id = Connection.GetByte(bytes_data, ref readPos) & 0xf ;
         int day = Connection.GetInt(bytes_data, ref readPos);
-        string chap_name = GameData.GetChapName((int)id);
-        int start_year = GameData.GetChapStartYear((int)id);
+        string chap_name = GameData.GetChapName(id);
+        int start_year = GameData.GetChapStartYear(id);
         int y = 0; int m = 0; int d = 0;
         GameData.GetGameDate(start_year, day,out y,out m,out d);
         // Result is "chapter|year|month|day" with '|' as separator; an empty string means the slot
@@ -428,7 +428,7 @@ public class FileSaveLoad
         for (int i = 0; i < count; i++)
         {
             int key = Connection.GetShort(bytes_data, ref readPos);
-            roaditem_info[key] =(RoadItemID)(int)Connection.GetByte(bytes_data, ref readPos);
+            roaditem_info[key] =(RoadItemID)Connection.GetByte(bytes_data, ref readPos);
         }
     }
 

@@ -22,7 +22,7 @@ public class GameData
 
 	public const int map_height = 96;
 
-	public ushort[] map_data = new ushort[9216];
+	public ushort[] map_data = new ushort[map_size];
 
 	public const int map_size = 9216;
 
@@ -99,10 +99,9 @@ public class GameData
 
 	private void InitGenData(int chap)
 	{
-		string[] temp = (Resources.Load("GameData/gen" + chap) as TextAsset).text.Split('\n');
+		string[] lines = (Resources.Load("GameData/gen" + chap) as TextAsset).text.Split('\n');
 		gen_info.Clear();
-		string[] array = temp;
-		foreach (string line in array)
+		foreach (string line in lines)
 		{
 			// Blank lines and lines starting with '/' are skipped. Any other line must hold every
 			// '|' field or indexing temps throws; fields that fail to parse are left at 0.
@@ -128,14 +127,14 @@ public class GameData
 			t.hope_id = (MasterID)temp_int;
 			short.TryParse(temps[index++], out t.locate);
 			int.TryParse(temps[index++], out t.m_exp);
-			t.m_hp = 200;
+			t.m_hp = GenData.max_hp;
 			t.m_begin_str = t.m_str;
 			t.m_begin_iq = t.m_iq;
 			t.m_begin_tran = t.m_tran;
 			// Each level already reached replays a level-up: every stat gains 2, plus one per 6
 			// points of its starting value above 70; e.g. str 94 gives 2 + 4 = 6 per level.
-			int num = t.GetLv();
-			for (int i2 = 0; i2 < num; i2++)
+			int lv = t.GetLv();
+			for (int i = 0; i < lv; i++)
 			{
 				int stradd = (t.m_begin_str - 70) / 6;
 				int iqadd = (t.m_begin_iq - 70) / 6;
@@ -162,10 +161,9 @@ public class GameData
 
 	private void InitCityData(int chap)
 	{
-		string[] temp = (Resources.Load("GameData/city" + chap) as TextAsset).text.Split('\n');
+		string[] lines = (Resources.Load("GameData/city" + chap) as TextAsset).text.Split('\n');
 		city_info.Clear();
-		string[] array = temp;
-		foreach (string line in array)
+		foreach (string line in lines)
 		{
 			if (line.Trim().Equals("") || line[0].Equals('/') || line[0].Equals('/'))
 			{
@@ -184,33 +182,32 @@ public class GameData
 			int temp_int = 0;
 			int.TryParse(temps[index++], out temp_int);
 			t.m_owner = (MasterID)temp_int;
-			int temp2 = 0;
-			int.TryParse(temps[index++], out temp2);
+			int pos_x = 0;
+			int.TryParse(temps[index++], out pos_x);
 			int.TryParse(temps[index++], out temp_int);
 			// The city file lists the column first, then the row; e.g. column 10, row 3 gives 3 *
 			// 96 + 10 = 298.
-			t.map_pos = temp_int * 96 + temp2;
+			t.map_pos = temp_int * map_width + pos_x;
 			city_info[t.id] = t;
 			// A city's first general is moved to the city's owner and location, so city data
 			// overrides the general file. This only works because generals load before cities.
-			GenData gt = GetGenData(t.m_gen_list[0]);
-			if (gt != null)
+			GenData leader = GetGenData(t.m_gen_list[0]);
+			if (leader != null)
 			{
-				gt.work_id = t.m_owner;
-				gt.locate = t.id;
+				leader.work_id = t.m_owner;
+				leader.locate = t.id;
 			}
 		}
-		foreach (KeyValuePair<short, CityData> cover in city_info)
+		foreach (KeyValuePair<short, CityData> pair in city_info)
 		{
 		}
 	}
 
 	private void InitMasterData(int chap)
 	{
-		string[] temp = (Resources.Load("GameData/master" + chap) as TextAsset).text.Split('\n');
+		string[] lines = (Resources.Load("GameData/master" + chap) as TextAsset).text.Split('\n');
 		master_info.Clear();
-		string[] array = temp;
-		foreach (string line in array)
+		foreach (string line in lines)
 		{
 			if (line.Trim().Equals("") || line[0].Equals('/') || line[0].Equals('/'))
 			{
@@ -219,34 +216,34 @@ public class GameData
 			string[] temps = line.Split('|');
 			int index = 0;
 			MasterData t = new MasterData();
-			byte tb = 0;
-			byte.TryParse(temps[index++], out tb);
-			t.id = (MasterID)tb;
+			byte temp_byte = 0;
+			byte.TryParse(temps[index++], out temp_byte);
+			t.id = (MasterID)temp_byte;
 			int.TryParse(temps[index++], out t.m_money);
 			int.TryParse(temps[index++], out t.m_soldier);
 			int.TryParse(temps[index++], out t.m_fame);
 			int.TryParse(temps[index++], out t.m_tran);
 			int temp_int = 0;
 			int.TryParse(temps[index++], out temp_int);
-			int temp2 = 0;
-			int.TryParse(temps[index++], out temp2);
+			int pos_y = 0;
+			int.TryParse(temps[index++], out pos_y);
 			// Unlike cities, the master file lists x before y.
-			t.map_pos = temp2 * 96 + temp_int;
-			byte.TryParse(temps[index++], out tb);
-			t.map_dir = (MapDir)tb;
+			t.map_pos = pos_y * map_width + temp_int;
+			byte.TryParse(temps[index++], out temp_byte);
+			t.map_dir = (MapDir)temp_byte;
 			t.name = ((t.id == MasterID.LiuBe) ? "劉備" : ((t.id == MasterID.SouSou) ? "曹操" : ((t.id == MasterID.SonKen) ? "孫權" : ((t.id == MasterID.DonChow) ? "董卓" : ""))));
 			master_info[t.id] = t;
 		}
 		// Every pair of distinct rulers starts at friendship 50.
-		foreach (KeyValuePair<MasterID, MasterData> cover in master_info)
+		foreach (KeyValuePair<MasterID, MasterData> pair in master_info)
 		{
-			MasterData ma = cover.Value;
-			foreach (KeyValuePair<MasterID, MasterData> cover2 in master_info)
+			MasterData master = pair.Value;
+			foreach (KeyValuePair<MasterID, MasterData> other_pair in master_info)
 			{
-				MasterData m2 = cover2.Value;
-				if (m2.id != ma.id)
+				MasterData other = other_pair.Value;
+				if (other.id != master.id)
 				{
-					ma.SetFriendship(m2.id, 50);
+					master.SetFriendship(other.id, 50);
 				}
 			}
 		}
@@ -265,13 +262,13 @@ public class GameData
 			{
 				break;
 			}
-			int x = idx % 96;
-			// Because y = (idx / 96) * 96 + (idx % 96) equals idx, tiles land in plain row-major
-			// order; e.g. idx 200 gives x 8, row 2, y 200.
-			int y = idx / 96 * 96 + x;
+			int x = idx % map_width;
+			// Because pos = (idx / 96) * 96 + (idx % 96) equals idx, tiles land in plain row-major
+			// order; e.g. idx 200 gives x 8, row 2, pos 200.
+			int pos = idx / map_width * map_width + x;
 			// Each tile is two bytes, low byte first; e.g. bytes 0x34, 0x12 give 0x1234. An
 			// odd-length file leaves bytes[i + 1] past the end on the last pair.
-			map_data[y] = (ushort)((bytes[i + 1] << 8) + bytes[i]);
+			map_data[pos] = (ushort)((bytes[i + 1] << 8) + bytes[i]);
 			i += 2;
 			idx++;
 		}
@@ -279,10 +276,9 @@ public class GameData
 
 	private void InitWeaponData()
 	{
-		string[] temp = (Resources.Load("GameData/weapon") as TextAsset).text.Split('\n');
+		string[] lines = (Resources.Load("GameData/weapon") as TextAsset).text.Split('\n');
 		weapon_info.Clear();
-		string[] array = temp;
-		foreach (string line in array)
+		foreach (string line in lines)
 		{
 			if (line.Trim().Equals("") || line[0].Equals('/') || line[0].Equals('/'))
 			{
@@ -302,10 +298,9 @@ public class GameData
 
 	private void InitTrapData()
 	{
-		string[] temp = (Resources.Load("GameData/trap") as TextAsset).text.Split('\n');
+		string[] lines = (Resources.Load("GameData/trap") as TextAsset).text.Split('\n');
 		trap_info.Clear();
-		string[] array = temp;
-		foreach (string line in array)
+		foreach (string line in lines)
 		{
 			if (line.Trim().Equals("") || line[0].Equals('/') || line[0].Equals('/'))
 			{
@@ -325,10 +320,9 @@ public class GameData
 
 	private void InitBookData()
 	{
-		string[] temp = (Resources.Load("GameData/book") as TextAsset).text.Split('\n');
+		string[] lines = (Resources.Load("GameData/book") as TextAsset).text.Split('\n');
 		book_info.Clear();
-		string[] array = temp;
-		foreach (string line in array)
+		foreach (string line in lines)
 		{
 			if (line.Trim().Equals("") || line[0].Equals('/') || line[0].Equals('/'))
 			{
@@ -349,10 +343,9 @@ public class GameData
 
 	private void InitMethodData()
 	{
-		string[] temp = (Resources.Load("GameData/method") as TextAsset).text.Split('\n');
+		string[] lines = (Resources.Load("GameData/method") as TextAsset).text.Split('\n');
 		method_info.Clear();
-		string[] array = temp;
-		foreach (string line in array)
+		foreach (string line in lines)
 		{
 			if (line.Trim().Equals("") || line[0].Equals('/') || line[0].Equals('/'))
 			{
@@ -378,8 +371,8 @@ public class GameData
 
 	public void AddGameMessage(string msg_no_params, params string[] str_params)
 	{
-		string temps = BoxGameMsg.GetParamsMsg(msg_no_params, str_params);
-		AddGameMessage(temps);
+		string msg = BoxGameMsg.GetParamsMsg(msg_no_params, str_params);
+		AddGameMessage(msg);
 	}
 
 	public void AddGameMessage(string msg_no_params, string str_param)
@@ -389,14 +382,14 @@ public class GameData
 
 	public void AddGameCityUpMessage(string msg_no_params, params string[] str_params)
 	{
-		string temps = BoxGameMsg.GetParamsMsg(msg_no_params, str_params);
-		m_game_message_city_up_list.Add(temps);
+		string msg = BoxGameMsg.GetParamsMsg(msg_no_params, str_params);
+		m_game_message_city_up_list.Add(msg);
 	}
 
 	public void AddGameCityDownMessage(string msg_no_params, params string[] str_params)
 	{
-		string temps = BoxGameMsg.GetParamsMsg(msg_no_params, str_params);
-		m_game_message_city_down_list.Add(temps);
+		string msg = BoxGameMsg.GetParamsMsg(msg_no_params, str_params);
+		m_game_message_city_down_list.Add(msg);
 	}
 
 	public void GetOtherCityAct(MasterID master_id_attack, short city_id, out bool can_pay, out bool can_sf, out bool can_field, out bool can_city)
@@ -451,7 +444,7 @@ public class GameData
 		int step_def = 0;
 		id_gen_win = -1;
 		m_record_pk_list.Clear();
-		for (int num = 1; num <= 30; num++)
+		for (int round = 1; round <= 30; round++)
 		{
 			// Damage dealt to the attacker this round, based on the defender's power; e.g. ap_def
 			// 120 and a roll of 7 give 120 * 7 / 60 - 5 = 9, then clamped to 0..20.
@@ -475,13 +468,13 @@ public class GameData
 			}
 			// Round 30 never applies damage or adds a record, so at most 29 rounds are recorded.
 			// Leaving the loop without a winner keeps id_gen_win at -1.
-			if (num >= 30)
+			if (round >= 30)
 			{
 				break;
 			}
 			// From round 11 on, power is recomputed from current HP and each round may end the
 			// duel at random, so long duels tend to finish before 30 rounds.
-			if (num > 10)
+			if (round > 10)
 			{
 				ap_att = ga.GetAPWithWeapon() / (is_att_strlow ? 4 : 2) + hp_att / 4;
 				ap_def = gd.GetAPWithWeapon() / (is_def_strlow ? 4 : 2) + hp_def / 4;
@@ -541,14 +534,14 @@ public class GameData
 			}
 			hp_att -= deltaHP_def;
 			hp_def -= deltaHP_att;
-			RecordPK temp = new RecordPK
+			RecordPK record_pk = new RecordPK
 			{
 				hp_att = hp_att,
 				hp_def = hp_def,
 				step_att = step_att,
 				step_def = step_def
 			};
-			m_record_pk_list.Add(temp);
+			m_record_pk_list.Add(record_pk);
 			// When both fall in the same round the duel ends with no winner (-1).
 			if (hp_att <= 0 && hp_def <= 0)
 			{
@@ -716,10 +709,10 @@ public class GameData
 			int trap_add = 0;
 			for (int j = 0; j < mdata_att.m_trap_use_idx.Length; j++)
 			{
-				TrapData temp = mdata_att.GetUseTrapData(j);
-				if (temp != null)
+				TrapData trap = mdata_att.GetUseTrapData(j);
+				if (trap != null)
 				{
-					trap_add += temp.m_attack;
+					trap_add += trap.m_attack;
 				}
 			}
 			// Against walls, traps add percent to attack power, and the city gains 20 percent per
@@ -742,18 +735,18 @@ public class GameData
 		int ap_gen_def = 0;
 		for (int k = 0; k < att_gen_id.Length; k++)
 		{
-			GenData targeGGc = get().GetGenData(att_gen_id[k]);
-			if (targeGGc != null)
+			GenData gen = get().GetGenData(att_gen_id[k]);
+			if (gen != null)
 			{
-				ap_gen_att += targeGGc.GetAPWithWeapon();
+				ap_gen_att += gen.GetAPWithWeapon();
 			}
 		}
 		for (int l = 0; l < cd.m_gen_list.Length; l++)
 		{
-			GenData fieldff = get().GetGenData(cd.m_gen_list[l]);
-			if (fieldff != null)
+			GenData gen = get().GetGenData(cd.m_gen_list[l]);
+			if (gen != null)
 			{
-				ap_gen_def += fieldff.GetAPWithWeapon();
+				ap_gen_def += gen.GetAPWithWeapon();
 			}
 		}
 		int unit_def;
@@ -812,11 +805,11 @@ public class GameData
 
 	public short FindCityData(int map_pos)
 	{
-		foreach (KeyValuePair<short, CityData> cover in city_info)
+		foreach (KeyValuePair<short, CityData> pair in city_info)
 		{
-			if (map_pos == cover.Value.map_pos)
+			if (map_pos == pair.Value.map_pos)
 			{
-				return cover.Key;
+				return pair.Key;
 			}
 		}
 		return -1;
@@ -920,9 +913,9 @@ public class GameData
 
 	public bool IsHaveComputer()
 	{
-		foreach (KeyValuePair<MasterID, MasterData> cover in master_info)
+		foreach (KeyValuePair<MasterID, MasterData> pair in master_info)
 		{
-			if (cover.Value.is_auto)
+			if (pair.Value.is_auto)
 			{
 				return true;
 			}
@@ -932,11 +925,11 @@ public class GameData
 
 	public void AddAllGeneralHP()
 	{
-		foreach (KeyValuePair<short, GenData> cover in gen_info)
+		foreach (KeyValuePair<short, GenData> pair in gen_info)
 		{
-			GenData g = cover.Value;
-			// Generals at location -2 do not recover HP.
-			if (g.locate != -2)
+			GenData g = pair.Value;
+			// Dead generals (location Locate_DIE, -2) do not recover HP.
+			if (g.locate != GenData.Locate_DIE)
 			{
 				g.AddHp(UnityEngine.Random.Range(2, 5));
 			}
@@ -945,16 +938,16 @@ public class GameData
 
 	public void OnMonthOver()
 	{
-		foreach (KeyValuePair<MasterID, MasterData> cover in master_info)
+		foreach (KeyValuePair<MasterID, MasterData> pair in master_info)
 		{
-			MasterData m2 = cover.Value;
-			m2.month_add_tax = 0;
-			m2.month_add_soldier = 0;
-			m2.month_add_bankmoney = 0;
+			MasterData master = pair.Value;
+			master.month_add_tax = 0;
+			master.month_add_soldier = 0;
+			master.month_add_bankmoney = 0;
 		}
-		foreach (KeyValuePair<short, CityData> cover2 in city_info)
+		foreach (KeyValuePair<short, CityData> pair in city_info)
 		{
-			CityData c = cover2.Value;
+			CityData c = pair.Value;
 			if (c.m_owner == MasterID.Null)
 			{
 				continue;
@@ -962,50 +955,50 @@ public class GameData
 			// This assumes every owner id found in a city has an entry in master_info; otherwise m
 			// is null here.
 			MasterData m = GetMasterData(c.m_owner);
-			int temp = c.GetCityTax() - c.GetCityOut();
-			c.AddMoney(temp, check_lv: true);
-			m.month_add_tax += temp;
+			int net_tax = c.GetCityTax() - c.GetCityOut();
+			c.AddMoney(net_tax, check_lv: true);
+			m.month_add_tax += net_tax;
 			c.CalCityTran();
-			int temp2 = c.GetCityRecruit();
-			c.AddSoldier(temp2);
-			m.month_add_soldier += temp2;
+			int recruit = c.GetCityRecruit();
+			c.AddSoldier(recruit);
+			m.month_add_soldier += recruit;
 			c.AddPeople(c.GetCityPopRate(), true);
 			if (c.has_construct[5])
 			{
 				for (int i = 0; i < c.m_gen_list.Length; i++)
 				{
-					GenData temp3 = GetGenData(c.m_gen_list[i]);
-					if (temp3 != null)
+					GenData gen = GetGenData(c.m_gen_list[i]);
+					if (gen != null)
 					{
-						temp3.AddAttIq(UnityEngine.Random.Range(0, 2));
+						gen.AddAttIq(UnityEngine.Random.Range(0, 2));
 					}
 				}
 			}
 		}
-		foreach (KeyValuePair<short, GenData> cover3 in gen_info)
+		foreach (KeyValuePair<short, GenData> pair in gen_info)
 		{
-			GenData g = cover3.Value;
+			GenData g = pair.Value;
 			// Only employed generals at a real location (>= 0) gain experience.
 			if (g.work_id != MasterID.Null && g.locate >= 0)
 			{
 				g.AddExp(UnityEngine.Random.Range(3, 6));
 			}
 		}
-		foreach (KeyValuePair<MasterID, MasterData> cover4 in master_info)
+		foreach (KeyValuePair<MasterID, MasterData> pair in master_info)
 		{
-			MasterData m3 = cover4.Value;
+			MasterData master = pair.Value;
 			// Interest rounds down to whole hundreds first; e.g. 12345 at rate 10 gives 123 * 10 =
 			// 1230, so a balance under 100 earns nothing.
-			int bankm = m3.bank_money / 100 * bank_rate;
-			m3.bank_money += bankm;
+			int bankm = master.bank_money / 100 * bank_rate;
+			master.bank_money += bankm;
 			// The balance is capped at 99999999, and the reported monthly gain is cut by the
 			// excess so it matches what was actually added.
-			if (m3.bank_money > 99999999)
+			if (master.bank_money > 99999999)
 			{
-				bankm -= m3.bank_money - 99999999;
-				m3.bank_money = 99999999;
+				bankm -= master.bank_money - 99999999;
+				master.bank_money = 99999999;
 			}
-			m3.month_add_bankmoney = bankm;
+			master.month_add_bankmoney = bankm;
 		}
 	}
 
@@ -1036,20 +1029,20 @@ public class GameData
 
 	public static string GetCityNameImgPath(string city_name)
 	{
-		int temp = m_table_city_name.IndexOf(city_name);
-		if (temp < 0)
+		int idx = m_table_city_name.IndexOf(city_name);
+		if (idx < 0)
 		{
 			return "";
 		}
 		// The file number is the name's index in the static city table, padded to three digits, so
 		// reordering the table changes which image is used.
-		return "Images/cityname/name_" + ((temp < 100) ? "0" : "") + ((temp < 10) ? "0" : "") + temp;
+		return "Images/cityname/name_" + ((idx < 100) ? "0" : "") + ((idx < 10) ? "0" : "") + idx;
 	}
 
 	public static string GetStoreImgPath(StoreID id_store)
 	{
-		int temp = (int)id_store;
-		return "Images/special/special_" + ((temp < 100) ? "0" : "") + ((temp < 10) ? "0" : "") + temp;
+		int idx = (int)id_store;
+		return "Images/special/special_" + ((idx < 100) ? "0" : "") + ((idx < 10) ? "0" : "") + idx;
 	}
 
 	static GameData()
@@ -1110,8 +1103,7 @@ public class GameData
 		}
 		set
 		{
-			int temp = value;
-			PlayerPrefs.SetInt("option_gamespeed", temp);
+			PlayerPrefs.SetInt("option_gamespeed", value);
 		}
 	}
 
@@ -1123,8 +1115,7 @@ public class GameData
 		}
 		set
 		{
-			int temp = value;
-			PlayerPrefs.SetInt("option_msgspeed", temp);
+			PlayerPrefs.SetInt("option_msgspeed", value);
 		}
 	}
 
@@ -1250,7 +1241,7 @@ public class GameData
 	{
 		if (!IsFastMode)
 		{
-			string path_file_sound = ("Sounds/M" + ((id < 10) ? "0" : "") + id).ToString();
+			string path_file_sound = "Sounds/M" + ((id < 10) ? "0" : "") + id;
 			SoundController.get().PlaySound(path_file_sound);
 		}
 	}
@@ -1259,7 +1250,7 @@ public class GameData
 	{
 		if (!IsFastMode)
 		{
-			string path_file_music = ("Musics/FJ-" + ((id < 10) ? "0" : "") + id).ToString();
+			string path_file_music = "Musics/FJ-" + ((id < 10) ? "0" : "") + id;
 			MusicController.get().PlayMusic(path_file_music, true);
 		}
 	}

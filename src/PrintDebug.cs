@@ -25,9 +25,9 @@ public class PrintDebug : MonoBehaviour {
 		// give chunks at 0, 100 and 200.
 		message = message.Replace("\r", "");
 		var splitStr = message.Split('\n');
-		foreach(var mb in splitStr){
+		foreach(var line in splitStr){
 			int startP = 0;
-			while(startP < mb.Length){
+			while(startP < line.Length){
 				int subEndP = startP + maxNumCharOnLine;
 				startP += maxNumCharOnLine;
 			}

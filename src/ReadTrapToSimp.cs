@@ -8,7 +8,7 @@ using System;
 /// 台灣繁體轉大陸簡體小工具
 /// </summary>
 
-public class ReadTrapToSimp//陷阱部分轉換
+public class ReadTrapToSimp
 {
 	/// <summary>
 	/// Created lazily by get(); both tables are loaded once and kept for the rest of the run.
@@ -38,11 +38,11 @@ public class ReadTrapToSimp//陷阱部分轉換
 	{
 		dataList.Clear ();
 		string data = (Resources.Load("Language/ReadTrapToSimp") as TextAsset).text;
-		string[] ss = data.Split ('\n');
-		foreach (var s in ss) {
-			var temp = s.Split ('|');
-			if (temp.Length >= 2)
-				dataList [temp [0]] = temp [1];
+		string[] lines = data.Split ('\n');
+		foreach (var line in lines) {
+			var cols = line.Split ('|');
+			if (cols.Length >= 2)
+				dataList [cols [0]] = cols [1];
 		}
 
 		// Only keys from the second table count toward getMaxLen, because the reset here discards
@@ -51,15 +51,15 @@ public class ReadTrapToSimp//陷阱部分轉換
 
 
 		string data2 = (Resources.Load("Language/ReadGenTrapToSimp") as TextAsset).text;
-		string[] ss2 = data2.Split ('\n');
-		foreach (var s in ss2) {
-			var temp = s.Split ('|');
-			if (temp.Length >= 2)
+		string[] lines2 = data2.Split ('\n');
+		foreach (var line in lines2) {
+			var cols = line.Split ('|');
+			if (cols.Length >= 2)
             {
 				// The second table is loaded after the first, so its entries override first-table
 				// entries with the same key.
-				dataList [temp [0]] = temp [1];
-				int len = temp[0].Length;
+				dataList [cols [0]] = cols [1];
+				int len = cols[0].Length;
                 if (len > len_max)
                     len_max = len;
             }

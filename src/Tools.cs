@@ -39,9 +39,9 @@ public class Tools {
 		//分鐘
 		int min = haveMinuteSec / 60;
 		
-		int Sec = haveMinuteSec % 60;
+		int sec = haveMinuteSec % 60;
 		
-		return hr.ToString("D2") + ":" + min.ToString("D2") + ":" + Sec.ToString("D2");
+		return hr.ToString("D2") + ":" + min.ToString("D2") + ":" + sec.ToString("D2");
 	}
 
 
@@ -107,10 +107,10 @@ public class Tools {
     /// <returns></returns>
     public static string secToString(int waitSec, byte format = 0)
     {
-        string temp = "";
+        string result = "";
         if (waitSec < 0)
         {
-            return temp;
+            return result;
         }
 
         int sec = waitSec;
@@ -124,46 +124,46 @@ public class Tools {
         if (format == 1)
         {
             //背包時間用 才會出現 hh:mm:ss
-            temp = (h.Length < 2 ? "0" : "") + h + ":" + (m.Length < 2 ? "0" : "") + m + ":" + (s.Length < 2 ? "0" : "") + s;
-            return temp;
+            result = (h.Length < 2 ? "0" : "") + h + ":" + (m.Length < 2 ? "0" : "") + m + ":" + (s.Length < 2 ? "0" : "") + s;
+            return result;
         }
 
         if (waitSec >= 86400)
         {
-            temp = da + " 天 " + h + " 小時";
+            result = da + " 天 " + h + " 小時";
         }
         else
         {
             if (waitSec >= 3600)
             {
-                temp = h + " 小時 " + m + " 分";
+                result = h + " 小時 " + m + " 分";
             }
             else
             {
                 if (waitSec >= 60)
                 {
-                    temp = m + " 分 " + s + " 秒";
+                    result = m + " 分 " + s + " 秒";
                 }
                 else
                 {
-                    temp = s + " 秒";
+                    result = s + " 秒";
                 }
             }
         }
 
-        return temp;
+        return result;
     }
 
     //取得今天日期
     public static string getTodayDate()
     {
-        DateTime CurDate = DateTime.Now;
+        DateTime curDate = DateTime.Now;
 
-        string month = CurDate.Month.ToString() ?? "";
-        string day = CurDate.Day.ToString() ?? "";
+        string month = curDate.Month.ToString();
+        string day = curDate.Day.ToString();
 
 
-        string year = CurDate.Year.ToString() ?? "";
+        string year = curDate.Year.ToString();
 
         if (month.Length < 2)
         {
@@ -219,13 +219,13 @@ public class Tools {
     /// <returns></returns>
     public static string getLimitLenString(string str,int maxLen)
 	{
-        int max_len = str.Length;
+        int strLen = str.Length;
         int curLen = 0;
-        int tempI = 0;
-        for (int i = 0; i < max_len; i++)
+        int cutLen = 0;
+        for (int i = 0; i < strLen; i++)
         {
-            char cc = str[i];
-            byte[] chr_ary = System.Text.Encoding.UTF8.GetBytes(new char[] { cc });
+            char c = str[i];
+            byte[] chr_ary = System.Text.Encoding.UTF8.GetBytes(new char[] { c });
             int chr_len = chr_ary.Length;
             if (chr_len == 0)
                 continue;
@@ -237,10 +237,10 @@ public class Tools {
             if (curLen > maxLen)//UTF8一個中文大約是2個字磅
                 break;
 
-            tempI = i + 1;
+            cutLen = i + 1;
         }
 
-        return str.Substring(0, tempI);
+        return str.Substring(0, cutLen);
 
     }
 

@@ -58,13 +58,13 @@ IPointerEnterHandler, IPointerExitHandler {
     }
     private void SetTxtColor(Transform tran, Color col)
     {
-        var temp = tran.GetComponent<Text>();
-        if (temp != null)
-            temp.color = col;
+        var text = tran.GetComponent<Text>();
+        if (text != null)
+            text.color = col;
         // Recurses through all descendants, so every nested Text takes the colour.
-        foreach (Transform t in tran)
+        foreach (Transform child in tran)
         {
-            SetTxtColor(t, col);
+            SetTxtColor(child, col);
 
         }
     }

@@ -36,16 +36,16 @@ public class WeaponData
     public static Dictionary<short, int> Num_useing_list()
     {
         Dictionary<short, int> ret = new Dictionary<short, int>();
-        foreach (var v in GameData.get().weapon_info)
+        foreach (var pair in GameData.get().weapon_info)
         {
             // Seeding each known id with zero makes unheld weapons appear and lets the increments
             // below index directly.
-            ret[v.Key] = 0;
+            ret[pair.Key] = 0;
         }
 
-        foreach (var care in GameData.get().master_info)
+        foreach (var pair in GameData.get().master_info)
         {
-            short[] ids = care.Value.m_id_weapon;
+            short[] ids = pair.Value.m_id_weapon;
             foreach (short id in ids)
             {
                 if (id >= 0)
