@@ -19,8 +19,7 @@ public class BoardRollDice : MonoBehaviour {
         m_obj_dice = new GameObject[m_total_page];
         for (int i = 0; i < m_total_page; i++)
         {
-            Transform obj = transform.GetChild(i);
-            m_obj_dice[i] = obj.gameObject;
+            m_obj_dice[i] = transform.GetChild(i).gameObject;
         }
     }
     public void GoWait()

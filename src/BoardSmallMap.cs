@@ -51,12 +51,12 @@ public class BoardSmallMap : MonoBehaviour
 
         // Only tiles within 30 of the centre are drawn, a 60 by 60 window of the 96 by 96 board.
         int radius = 30;
-        for (int ground_id = 0; ground_id < 96*96; ground_id++)
+        for (int ground_id = 0; ground_id < GameData.map_size; ground_id++)
         {
             // Tile ids are row major from the top left; id 0 gives x -48, y 48, and each tile
             // spans 4 UI units.
-            int map_pos_x = ground_id % 96 - 48;
-            int map_pos_y = -(ground_id / 96 - 48);
+            int map_pos_x = ground_id % GameData.map_width - 48;
+            int map_pos_y = -(ground_id / GameData.map_width - 48);
 
             // 超出顯示範圍
             if( map_pos_x < -radius || map_pos_x >= radius ||
@@ -104,8 +104,8 @@ public class BoardSmallMap : MonoBehaviour
             {
                 // Every created icon is a child of group_item, so the loop at the top clears it
                 // when the map is redrawn.
-                Image instance = UnityEngine.Object.Instantiate<Image>(prefab_instance, group_item) as Image;
-                RectTransform ground_rt = instance.GetComponent<RectTransform>();
+                Image icon = UnityEngine.Object.Instantiate<Image>(prefab_instance, group_item);
+                RectTransform ground_rt = icon.GetComponent<RectTransform>();
                 ground_rt.anchoredPosition = new Vector2(map_pos_x * 4, map_pos_y * 4);
             }
         }
@@ -116,13 +116,13 @@ public class BoardSmallMap : MonoBehaviour
         {
             CityData city_data = pair.Value;
             
-            int map_pos_x = city_data.map_pos % 96 - 48;
-            int map_pos_y = -(city_data.map_pos / 96 - 48);
+            int map_pos_x = city_data.map_pos % GameData.map_width - 48;
+            int map_pos_y = -(city_data.map_pos / GameData.map_width - 48);
 
 
             Image prefab_instance = prefab_item.Find("city").GetComponent<Image>();
 
-            Image image = UnityEngine.Object.Instantiate<Image>(prefab_instance, group_item) as Image;
+            Image image = UnityEngine.Object.Instantiate<Image>(prefab_instance, group_item);
             RectTransform ground_rt = image.GetComponent<RectTransform>();
             ground_rt.anchoredPosition = new Vector2(map_pos_x * 4, map_pos_y * 4);
             
@@ -135,12 +135,12 @@ public class BoardSmallMap : MonoBehaviour
         {
             MasterData masterData = pair.Value;
 
-            int map_pos_x = masterData.map_pos % 96 - 48;
-            int map_pos_y = -(masterData.map_pos / 96 - 48);
+            int map_pos_x = masterData.map_pos % GameData.map_width - 48;
+            int map_pos_y = -(masterData.map_pos / GameData.map_width - 48);
 
             Image prefab_instance = prefab_item.Find("master").GetComponent<Image>();
             
-            Image image = UnityEngine.Object.Instantiate<Image>(prefab_instance, group_item) as Image;
+            Image image = UnityEngine.Object.Instantiate<Image>(prefab_instance, group_item);
             RectTransform ground_rt = image.GetComponent<RectTransform>();
             ground_rt.anchoredPosition = new Vector2(map_pos_x * 4, map_pos_y * 4);
 
@@ -193,9 +193,9 @@ public class BoardSmallMap : MonoBehaviour
             // Uses the same mapping as DrawBackground, but with float board coordinates so markers
             // can sit between tiles.
             float pos_x = map_pos.x - 48f;
-            float pos_z = - (map_pos.y - 48f);
+            float pos_y = - (map_pos.y - 48f);
 
-            target.GetComponent<RectTransform>().anchoredPosition = new Vector2(pos_x * 4f, pos_z * 4f);
+            target.GetComponent<RectTransform>().anchoredPosition = new Vector2(pos_x * 4f, pos_y * 4f);
         }
 
     }

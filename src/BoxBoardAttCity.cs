@@ -118,10 +118,10 @@ public class BoxBoardAttCity : MonoBehaviour
 
 
         // HP is drawn against a full value of 200; at half or below the bar turns red.
-        img_hp_att.fillAmount = m_gdata_att.m_hp / 200f;
+        img_hp_att.fillAmount = m_gdata_att.m_hp / (float)GenData.max_hp;
         img_hp_att.color = img_hp_att.fillAmount > 0.5f ? Color.white : Color.red;
         // With no defending general the bar is shown full.
-        img_hp_def.fillAmount = m_gdata_def != null ? m_gdata_def.m_hp / 200f : 1f;
+        img_hp_def.fillAmount = m_gdata_def != null ? m_gdata_def.m_hp / (float)GenData.max_hp : 1f;
         img_hp_def.color = img_hp_def.fillAmount > 0.5f ? Color.white : Color.red;
 
 
@@ -210,32 +210,32 @@ public class BoxBoardAttCity : MonoBehaviour
 		int[] cost_soldier_step_att = new int[total_round];
 	    // Round up so any nonzero loss shows at least one unit, e.g. cost 130 at 50 per unit gives
 	    // 3 units.
-	    int v = (cost_soldier_att + num_soldier_per_unit - 1) / num_soldier_per_unit;
+	    int units_left = (cost_soldier_att + num_soldier_per_unit - 1) / num_soldier_per_unit;
 	    //防止没结束，门上就已经站满了人。
-	    if (cost_total_att + v >= 25 && num_soldier_att - cost_soldier_att > 0) v = 25 - cost_total_att - 1;
+	    if (cost_total_att + units_left >= 25 && num_soldier_att - cost_soldier_att > 0) units_left = 25 - cost_total_att - 1;
 	    // Clamp the loss so at least one unit stays in the group while the side still has soldiers
-	    // left, e.g. 10 units already gone and v of 20 becomes 25-10-1 = 14.
+	    // left, e.g. 10 units already gone and units_left of 20 becomes 25-10-1 = 14.
 	    for (int i = 0; i < total_round; i ++)
 	    {
-	    	// With total_round at 1 this is the whole of v; with more rounds each round takes a
+	    	// With total_round at 1 this is the whole of units_left; with more rounds each round takes a
 	    	// share of what remains and the last round takes the exact rest.
-	    	int c = v / (total_round - i);
+	    	int units_now = units_left / (total_round - i);
 	        // Jitter every round but the last by 0.6 to 1.4; the last round is never jittered, so
-	        // it absorbs the rounding and the sum still equals v.
-	        if (i < total_round - 1) c = Mathf.RoundToInt(UnityEngine.Random.Range(0.6f, 1.4f) * c);
-	    	v -= c;
-	    	cost_soldier_step_att[i] = c;
+	        // it absorbs the rounding and the sum still equals units_left.
+	        if (i < total_round - 1) units_now = Mathf.RoundToInt(UnityEngine.Random.Range(0.6f, 1.4f) * units_now);
+	    	units_left -= units_now;
+	    	cost_soldier_step_att[i] = units_now;
 	    }
 
 		int[] cost_soldier_step_def = new int[total_round];
-	    v = (cost_soldier_def + num_soldier_per_unit - 1) / num_soldier_per_unit;
-	    if (cost_total_def + v >= 25 && num_soldier_def - cost_soldier_def > 0) v = 25 - cost_total_def - 1;
+	    units_left = (cost_soldier_def + num_soldier_per_unit - 1) / num_soldier_per_unit;
+	    if (cost_total_def + units_left >= 25 && num_soldier_def - cost_soldier_def > 0) units_left = 25 - cost_total_def - 1;
 	    for (int i = 0; i < total_round; i ++)
 	    {
-	    	int c = v / (total_round - i);
-            if (i < total_round - 1) c = Mathf.RoundToInt(UnityEngine.Random.Range(0.6f, 1.4f) * c);
-	        v -= c;
-	    	cost_soldier_step_def[i] = c;
+	    	int units_now = units_left / (total_round - i);
+            if (i < total_round - 1) units_now = Mathf.RoundToInt(UnityEngine.Random.Range(0.6f, 1.4f) * units_now);
+	        units_left -= units_now;
+	    	cost_soldier_step_def[i] = units_now;
 	    }
 
 		foreach (Animator anim in item_soldier_att_list)
@@ -262,10 +262,10 @@ public class BoxBoardAttCity : MonoBehaviour
 			time_play_sound = time_start;
 			while (true)
 			{
-				float a = (Time.time - time_start) / time_total;
-				if (a >= 1) break;
-				m_pos_att = Vector2.Lerp(pos_att_start, pos_att_target, a);
-				m_pos_def = Vector2.Lerp(pos_def_start, pos_def_target, a);
+				float progress = (Time.time - time_start) / time_total;
+				if (progress >= 1) break;
+				m_pos_att = Vector2.Lerp(pos_att_start, pos_att_target, progress);
+				m_pos_def = Vector2.Lerp(pos_def_start, pos_def_target, progress);
 				group_att.localPosition = GetPosFromXY(m_pos_att);
 				group_def.localPosition = GetPosFromXY(m_pos_def);
 
@@ -288,15 +288,15 @@ public class BoxBoardAttCity : MonoBehaviour
 			time_total = 1;
 			while (true)
 			{
-				float a = (Time.time - time_start) / time_total;
-                if (a >= 1) break;
+				float progress = (Time.time - time_start) / time_total;
+                if (progress >= 1) break;
 				// Triangle wave over one second: 0 to 1 and back, so the groups bob forward 0.15
 				// and return to their clash positions.
-				float _t = (Time.time - time_start) * 1f;
-				float t = _t - Mathf.Floor(_t);
-				t = (t < 0.5f ? t * 2f : (1f - t) * 2f);
-				m_pos_att = Vector2.Lerp(pos_att_start, pos_att_target, t);
-				m_pos_def = Vector2.Lerp(pos_def_start, pos_def_target, t);
+				float elapsed = (Time.time - time_start) * 1f;
+				float wave = elapsed - Mathf.Floor(elapsed);
+				wave = (wave < 0.5f ? wave * 2f : (1f - wave) * 2f);
+				m_pos_att = Vector2.Lerp(pos_att_start, pos_att_target, wave);
+				m_pos_def = Vector2.Lerp(pos_def_start, pos_def_target, wave);
 				group_att.localPosition = GetPosFromXY(m_pos_att);
 				group_def.localPosition = GetPosFromXY(m_pos_def);
 
@@ -357,10 +357,10 @@ public class BoxBoardAttCity : MonoBehaviour
 		float time_goback_total = Vector2.Distance(pos_att_goback_start, pos_att_goback_target) / 1.25f;
 		while (true)
 		{
-			float a = (Time.time - time_goback_start) / time_goback_total;
-			if (a >= 1) break;
-			m_pos_att = Vector2.Lerp(pos_att_goback_start, pos_att_goback_target, a);
-			m_pos_def = Vector2.Lerp(pos_def_goback_start, pos_def_goback_target, a);
+			float progress = (Time.time - time_goback_start) / time_goback_total;
+			if (progress >= 1) break;
+			m_pos_att = Vector2.Lerp(pos_att_goback_start, pos_att_goback_target, progress);
+			m_pos_def = Vector2.Lerp(pos_def_goback_start, pos_def_goback_target, progress);
 			group_att.localPosition = GetPosFromXY(m_pos_att);
 			group_def.localPosition = GetPosFromXY(m_pos_def);
 
@@ -464,9 +464,9 @@ public class BoxBoardAttCity : MonoBehaviour
             if (rate >= 1) break;
             Vector3 pos = Vector3.Lerp(pos_start, pos_target, rate);
             // Parabola peaking at 1 when rate is 0.5 and 0 at both ends, giving the hop height.
-            float a = (1f - (0.5f - rate)*(0.5f - rate)/0.25f) * 1f;
+            float hop_height = (1f - (0.5f - rate)*(0.5f - rate)/0.25f) * 1f;
             // Nudge z toward the camera so the flying soldier draws over the others.
-            obj_anim.transform.localPosition = new Vector3(pos.x, pos.y + a, pos.z - 0.1f);
+            obj_anim.transform.localPosition = new Vector3(pos.x, pos.y + hop_height, pos.z - 0.1f);
             yield return null;
         }
         obj_anim.transform.localPosition = pos_target;
@@ -538,36 +538,36 @@ public class BoxBoardAttCity : MonoBehaviour
     {
         // Each line begins with a type digit: 0 opening, 1 lose, 2 win, 3 draw. Lines starting
         // with '/' and blank lines are skipped, and other first characters are ignored.
-        TextAsset tt = Resources.Load("GameData/Talk/ATTCITY") as TextAsset;
-        string[] ss = tt.text.Split('\n');
+        TextAsset talk_asset = Resources.Load("GameData/Talk/ATTCITY") as TextAsset;
+        string[] lines = talk_asset.text.Split('\n');
         m_talk_begin.Clear();
         m_talk_lose.Clear();
         m_talk_win.Clear();
         m_talk_draw.Clear();
 
-        foreach (string s in ss)
+        foreach (string line in lines)
         {
-            if (s.Trim().Equals("")) continue;
-            if (s[0].Equals('/')) continue;
+            if (line.Trim().Equals("")) continue;
+            if (line[0].Equals('/')) continue;
 
-            switch (s[0])
+            switch (line[0])
             {
                 case '0':
                     // Substring(1) drops the type digit; Trim removes the '\r' that splitting on
                     // '\n' leaves behind.
-                    m_talk_begin.Add(s.Substring(1).Trim());
+                    m_talk_begin.Add(line.Substring(1).Trim());
                     break;
 
                 case '1':
-                    m_talk_lose.Add(s.Substring(1).Trim());
+                    m_talk_lose.Add(line.Substring(1).Trim());
                     break;
 
                 case '2':
-                    m_talk_win.Add(s.Substring(1).Trim());
+                    m_talk_win.Add(line.Substring(1).Trim());
                     break;
 
                 case '3':
-                    m_talk_draw.Add(s.Substring(1).Trim());
+                    m_talk_draw.Add(line.Substring(1).Trim());
                     break;
             }
         }
@@ -589,18 +589,18 @@ public class BoxBoardAttCity : MonoBehaviour
     {
         if (str_list.Count == 0)
         {
-            List<string> res_false = new List<string>();
-            res_false.Add("");
-            res_false.Add("");
-            return res_false;
+            List<string> res_empty = new List<string>();
+            res_empty.Add("");
+            res_empty.Add("");
+            return res_empty;
         }
 
         if (str_list.Count == 1)
         {
-            List<string> res_false = new List<string>();
-            res_false.Add(str_list[0]);
-            res_false.Add(str_list[0]);
-            return res_false;
+            List<string> res_same = new List<string>();
+            res_same.Add(str_list[0]);
+            res_same.Add(str_list[0]);
+            return res_same;
         }
 
         int num_1 = UnityEngine.Random.Range(0, str_list.Count);

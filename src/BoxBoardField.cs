@@ -101,12 +101,12 @@ public class BoxBoardField : MonoBehaviour
         talk_att.transform.parent.gameObject.SetActive(false);
         img_gen_att.gameObject.SetActive(true);
 
-        int id_X = 0;
+        int id_soldier_bandit = 0;
         if (m_gdata_def == null)
         {
             // With no commander data the defender uses a soldier type from 5 to 7, chosen by
             // id_gen_def mod 3.
-            id_X = id_gen_def % 3 + 5;
+            id_soldier_bandit = id_gen_def % 3 + 5;
         }
 
         img_gen_def.sprite = m_gdata_def != null ? Resources.Load<Sprite>(GameData.GetGenPhotoPath(m_gdata_def.id)) : Resources.Load<Sprite>(GameData.GetMountPhotoPath());
@@ -117,10 +117,10 @@ public class BoxBoardField : MonoBehaviour
         img_gen_def.gameObject.SetActive(true);
 
         // HP is shown against a scale of 200, and the bar turns red at half or below.
-        img_hp_att.fillAmount = m_gdata_att.m_hp / 200f;
+        img_hp_att.fillAmount = m_gdata_att.m_hp / (float)GenData.max_hp;
         img_hp_att.color = img_hp_att.fillAmount > 0.5f ? Color.white : Color.red;
         // A defender without commander data always shows a full bar.
-        img_hp_def.fillAmount = m_gdata_def != null ? (m_gdata_def.m_hp / 200f) : 1f;
+        img_hp_def.fillAmount = m_gdata_def != null ? (m_gdata_def.m_hp / (float)GenData.max_hp) : 1f;
         img_hp_def.color = img_hp_def.fillAmount > 0.5f ? Color.white : Color.red;
 
         int soldier_unit_max = 25;
@@ -135,7 +135,7 @@ public class BoxBoardField : MonoBehaviour
         m_pos_def = new Vector2(0, -4);
 
         int id_soldier_att = (int)m_gdata_att.work_id + 1;
-        int id_soldier_def = m_gdata_def != null ? (int)m_gdata_def.work_id + 1 : id_X;
+        int id_soldier_def = m_gdata_def != null ? (int)m_gdata_def.work_id + 1 : id_soldier_bandit;
         // Animation clip names only exist for suffixes 1–7, so any other value falls back to type
         // 1.
         if(id_soldier_att < 1 || id_soldier_att > 7)
@@ -264,14 +264,14 @@ public class BoxBoardField : MonoBehaviour
             time_play_sound = time_start;
             while (true)
             {
-                float add = ((Time.time - time_start) / time_total);
-                if (add >= 1)
+                float progress = ((Time.time - time_start) / time_total);
+                if (progress >= 1)
                 {
                     break;
                 }
 
-                m_pos_att = Vector3.Lerp(pos_att_start, pos_att_target, add);
-                m_pos_def = Vector3.Lerp(pos_def_start, pos_def_target, add);
+                m_pos_att = Vector3.Lerp(pos_att_start, pos_att_target, progress);
+                m_pos_def = Vector3.Lerp(pos_def_start, pos_def_target, progress);
 
                 group_att.transform.localPosition = GetPosFromXY(m_pos_att);
                 group_def.transform.localPosition = GetPosFromXY(m_pos_def);
@@ -279,7 +279,7 @@ public class BoxBoardField : MonoBehaviour
                 if(Time.time >= time_play_sound)
                 {
                     time_play_sound = Time.time + 3.8f;
-                    GameData.PlaySound(24);
+                    GameData.PlaySound((int)GameData.SOUND.MARCH);
                 }
 
 
@@ -287,7 +287,7 @@ public class BoxBoardField : MonoBehaviour
             }
             pos_att_start = GetPosAtt(cost_total_att, cost_total_def);
             pos_def_start = GetPosDef(cost_total_att, cost_total_def);
-            // The clash is shown as a 1 s bob of 0.15 units. The triangle wave in add goes 0→1→0
+            // The clash is shown as a 1 s bob of 0.15 units. The triangle wave goes 0→1→0
             // over one second, so exactly one bounce plays.
             pos_att_target = pos_att_start + new Vector2(0, 0.15f);
             pos_def_target = pos_def_start + new Vector2(0, 0.15f);
@@ -297,16 +297,16 @@ public class BoxBoardField : MonoBehaviour
             {
                 // The check on time_total guards the division, and the loop ends at 1 s of elapsed
                 // time.
-                float add_origin = time_total > 0 ? ((Time.time - time_start) / time_total) : 1;
-                if (add_origin >= 1)
+                float progress = time_total > 0 ? ((Time.time - time_start) / time_total) : 1;
+                if (progress >= 1)
                 {
                     break;
                 }
-                float loop_add_origin = (Time.time - time_start) * 1f;
-                float loop_add_aft = loop_add_origin - Mathf.Floor(loop_add_origin);
-                float add = loop_add_aft < 0.5f ? loop_add_aft * 2 : (1 - loop_add_aft) * 2;
-                 m_pos_att = Vector3.Lerp(pos_att_start, pos_att_target, add);
-                 m_pos_def = Vector3.Lerp(pos_def_start, pos_def_target, add);
+                float elapsed = (Time.time - time_start) * 1f;
+                float phase = elapsed - Mathf.Floor(elapsed);
+                float wave = phase < 0.5f ? phase * 2 : (1 - phase) * 2;
+                 m_pos_att = Vector3.Lerp(pos_att_start, pos_att_target, wave);
+                 m_pos_def = Vector3.Lerp(pos_def_start, pos_def_target, wave);
 
                 group_att.transform.localPosition = GetPosFromXY(m_pos_att);
                 group_def.transform.localPosition = GetPosFromXY(m_pos_def);
@@ -314,7 +314,7 @@ public class BoxBoardField : MonoBehaviour
                 if (Time.time >= time_play_sound)
                 {
                     time_play_sound = Time.time + 3.8f;
-                    GameData.PlaySound(24);
+                    GameData.PlaySound((int)GameData.SOUND.MARCH);
                 }
 
                 yield return null;
@@ -382,14 +382,14 @@ public class BoxBoardField : MonoBehaviour
         float time_goback_total = Vector2.Distance(pos_att_goback_start, pos_att_goback_target) / 1.25f;
         while (true)
         {
-            float add = ((Time.time - time_goback_start) / time_goback_total);
-            if (add >= 1)
+            float progress = ((Time.time - time_goback_start) / time_goback_total);
+            if (progress >= 1)
             {
                 break;
             }
 
-            m_pos_att = Vector3.Lerp(pos_att_goback_start, pos_att_goback_target, add);
-            m_pos_def = Vector3.Lerp(pos_def_goback_start, pos_def_goback_target, add);
+            m_pos_att = Vector3.Lerp(pos_att_goback_start, pos_att_goback_target, progress);
+            m_pos_def = Vector3.Lerp(pos_def_goback_start, pos_def_goback_target, progress);
 
             group_att.transform.localPosition = GetPosFromXY(m_pos_att);
             group_def.transform.localPosition = GetPosFromXY(m_pos_def);
@@ -397,7 +397,7 @@ public class BoxBoardField : MonoBehaviour
             if (Time.time >= time_play_sound)
             {
                 time_play_sound = Time.time + 3.8f;
-                GameData.PlaySound(24);
+                GameData.PlaySound((int)GameData.SOUND.MARCH);
             }
 
             yield return null;
@@ -493,16 +493,16 @@ public class BoxBoardField : MonoBehaviour
         Vector3 pos_target = pos_start + GetPosFromXY(new Vector2(0, is_fly_down ? 6 : -6));
         while (true)
         {
-            float add = ((Time.time - time_start) / time_total);
-            if (add >= 1)
+            float progress = ((Time.time - time_start) / time_total);
+            if (progress >= 1)
             {
                 break;
             }
 
-            Vector3 pos_xy = Vector3.Lerp(pos_start, pos_target, add);
-            // The height is a parabola in add that is 0 at both ends and peaks at 1 when add =
+            Vector3 pos_xy = Vector3.Lerp(pos_start, pos_target, progress);
+            // The height is a parabola in progress that is 0 at both ends and peaks at 1 when progress =
             // 0.5. Subtracting 0.1 from z draws the flying sprite in front of the squads.
-            float height_add = (1f - ((0.5f - add) * (0.5f - add) / 0.25f)) * 1f;
+            float height_add = (1f - ((0.5f - progress) * (0.5f - progress) / 0.25f)) * 1f;
             obj_anim.transform.localPosition = new Vector3(pos_xy.x, pos_xy.y + height_add, pos_xy.z - 0.1f);
 
             yield return null;
@@ -513,15 +513,15 @@ public class BoxBoardField : MonoBehaviour
         time_total = 2f;
         while (true)
         {
-            float add = ((Time.time - time_start) / time_total);
-            if (add >= 1)
+            float progress = ((Time.time - time_start) / time_total);
+            if (progress >= 1)
             {
                 break;
             }
 
             // After landing, the sprite fades out over 2 s and is then hidden. It is destroyed
             // later with the rest of the list.
-            obj_anim.GetComponent<SpriteRenderer>().color = new Color(1f, 1f, 1f, 1f - add);
+            obj_anim.GetComponent<SpriteRenderer>().color = new Color(1f, 1f, 1f, 1f - progress);
 
             yield return null;
         }
@@ -535,15 +535,15 @@ public class BoxBoardField : MonoBehaviour
         float time_total = 0.5f;
         while (true)
         {
-            float add = ((Time.time - time_start) / time_total);
-            if (add >= 1)
+            float progress = ((Time.time - time_start) / time_total);
+            if (progress >= 1)
             {
                 break;
             }
-            img_black.color = new Color(0, 0, 0, is_black ? add : 1 - add);
+            img_black.color = new Color(0, 0, 0, is_black ? progress : 1 - progress);
             yield return null;
         }
-        // The final alpha is set exactly, because the loop exits before add reaches 1.
+        // The final alpha is set exactly, because the loop exits before progress reaches 1.
         img_black.color = new Color(0, 0, 0, is_black ? 1 : 0);
     }
 
@@ -580,7 +580,7 @@ public class BoxBoardField : MonoBehaviour
     {
         // Each line of the file starts with a category digit: 0 is begin, 1 is lose, 2 is win, 3
         // is draw. Lines starting with '/' are skipped, and Substring(1) drops the digit.
-        string[] text_time = ((TextAsset)Resources.Load("GameData/Talk/ATTCITY")).text.Split('\n');
+        string[] lines = ((TextAsset)Resources.Load("GameData/Talk/ATTCITY")).text.Split('\n');
 
         //0 begin
         //1 lose
@@ -592,26 +592,26 @@ public class BoxBoardField : MonoBehaviour
         m_talk_win.Clear();
         m_talk_draw.Clear();
 
-        foreach (string item in text_time)
+        foreach (string line in lines)
         {
-            // Blank lines are skipped here, before item[0] is read.
-            if (item.Trim().Equals("")) continue;
-            if (item[0].Equals('/')) continue;
+            // Blank lines are skipped here, before line[0] is read.
+            if (line.Trim().Equals("")) continue;
+            if (line[0].Equals('/')) continue;
 
-            switch (item[0])
+            switch (line[0])
             {
                 case '0':
-                    m_talk_begin.Add(item.Substring(1).Trim());
+                    m_talk_begin.Add(line.Substring(1).Trim());
                     break;
 
                 case '1':
-                    m_talk_lose.Add(item.Substring(1).Trim());
+                    m_talk_lose.Add(line.Substring(1).Trim());
                     break;
                 case '2':
-                    m_talk_win.Add(item.Substring(1).Trim());
+                    m_talk_win.Add(line.Substring(1).Trim());
                     break;
                 case '3':
-                    m_talk_draw.Add(item.Substring(1).Trim());
+                    m_talk_draw.Add(line.Substring(1).Trim());
                     break;
 
                 // Lines with any other first character are ignored.
@@ -629,8 +629,7 @@ public class BoxBoardField : MonoBehaviour
             return "";
         }
 
-        int num = UnityEngine.Random.Range(0, str_list.Count);
-        return str_list[num];
+        return str_list[UnityEngine.Random.Range(0, str_list.Count)];
     }
 
     private List<string> Get2String(List<string> str_list)
@@ -639,17 +638,17 @@ public class BoxBoardField : MonoBehaviour
         // when none exist.
         if (str_list.Count == 0)
         {
-            List<string> str_list_rail0 = new List<string>();
-            str_list_rail0.Add("");
-            str_list_rail0.Add("");
-            return str_list_rail0;
+            List<string> res_empty = new List<string>();
+            res_empty.Add("");
+            res_empty.Add("");
+            return res_empty;
         }
         if (str_list.Count == 1)
         {
-            List<string> str_list_rail1 = new List<string>();
-            str_list_rail1.Add(str_list[0]);
-            str_list_rail1.Add(str_list[0]);
-            return str_list_rail1;
+            List<string> res_same = new List<string>();
+            res_same.Add(str_list[0]);
+            res_same.Add(str_list[0]);
+            return res_same;
         }
 
         int num1 = UnityEngine.Random.Range(0, str_list.Count);
@@ -661,10 +660,10 @@ public class BoxBoardField : MonoBehaviour
             num2++;
         }
 
-        List<string> rail = new List<string>();
-        rail.Add(str_list[num1]);
-        rail.Add(str_list[num2]);
-        return rail;
+        List<string> res = new List<string>();
+        res.Add(str_list[num1]);
+        res.Add(str_list[num2]);
+        return res;
     }
 
 }

@@ -87,8 +87,8 @@ public class BoxBoardPK : MonoBehaviour
 				this.img_gen_def.gameObject.SetActive(true);
 				// HP bars treat 200 as full; for example 150 hp gives a fill of 0.75 and stays
 				// white, 100 hp gives 0.5 and turns red because the test is strictly above half.
-				img_gen_att_hp.fillAmount = (float)this.m_gdata_att.m_hp / 200f;
-				if ((double)img_gen_att_hp.fillAmount > 0.5)
+				img_gen_att_hp.fillAmount = (float)this.m_gdata_att.m_hp / GenData.max_hp;
+				if (img_gen_att_hp.fillAmount > 0.5)
 				{
 						img_gen_att_hp.color = Color.white;
 				}
@@ -96,8 +96,8 @@ public class BoxBoardPK : MonoBehaviour
 				{
 						img_gen_att_hp.color = Color.red;
 				}
-				img_gen_def_hp.fillAmount = (float)this.m_gdata_def.m_hp / 200f;
-				if ((double)img_gen_def_hp.fillAmount > 0.5)
+				img_gen_def_hp.fillAmount = (float)this.m_gdata_def.m_hp / GenData.max_hp;
+				if (img_gen_def_hp.fillAmount > 0.5)
 				{
 						img_gen_def_hp.color = Color.white;
 				}
@@ -109,14 +109,14 @@ public class BoxBoardPK : MonoBehaviour
 				// starts at y 5 and the defender at y -5, on opposite sides.
 				this.m_pos_att = new Vector2(0f, 5f);
 				this.m_pos_def = new Vector2(0f, -5f);
-				int i = UnityEngine.Random.Range(0, this.prefab_anim_gen_att.Length);
-				Animator item_att = UnityEngine.Object.Instantiate<Animator>(this.prefab_anim_gen_att[i], this.group_item);
+				int prefab_idx_att = UnityEngine.Random.Range(0, this.prefab_anim_gen_att.Length);
+				Animator item_att = UnityEngine.Object.Instantiate<Animator>(this.prefab_anim_gen_att[prefab_idx_att], this.group_item);
 				item_att.transform.localPosition = BoxBoardPK.GetPosFromXY(this.m_pos_att);
 				// Speed 0 freezes each figure on its first frame until the intro lines have been
 				// spoken.
 				item_att.speed = 0f;
-				int j = UnityEngine.Random.Range(0, this.prefab_anim_gen_def.Length);
-				Animator item_def = UnityEngine.Object.Instantiate<Animator>(this.prefab_anim_gen_def[j], this.group_item);
+				int prefab_idx_def = UnityEngine.Random.Range(0, this.prefab_anim_gen_def.Length);
+				Animator item_def = UnityEngine.Object.Instantiate<Animator>(this.prefab_anim_gen_def[prefab_idx_def], this.group_item);
 				item_def.transform.localPosition = BoxBoardPK.GetPosFromXY(this.m_pos_def);
 				item_def.speed = 0f;
 				yield return base.StartCoroutine(this.PlayScreenBlack(false));
@@ -138,13 +138,13 @@ public class BoxBoardPK : MonoBehaviour
 				{
 						// Normalised progress from 0 to 1 over time_total seconds; the loop ends
 						// at 1, so the last Lerp step may stop just short of the target.
-						float num = (Time.time - time_start) / time_total;
-						if (num >= 1f)
+						float progress = (Time.time - time_start) / time_total;
+						if (progress >= 1f)
 						{
 								break;
 						}
-						this.m_pos_att = Vector2.Lerp(pos_att_start, pos_att_target, num);
-						this.m_pos_def = Vector2.Lerp(pos_def_start, pos_def_target, num);
+						this.m_pos_att = Vector2.Lerp(pos_att_start, pos_att_target, progress);
+						this.m_pos_def = Vector2.Lerp(pos_def_start, pos_def_target, progress);
 						item_att.transform.localPosition = BoxBoardPK.GetPosFromXY(this.m_pos_att);
 						item_def.transform.localPosition = BoxBoardPK.GetPosFromXY(this.m_pos_def);
 						// Footstep sound repeats at most every 0.14 seconds, however fast the
@@ -173,8 +173,8 @@ public class BoxBoardPK : MonoBehaviour
 						// The HP bars and positions update halfway through the swing; at rate 1.5
 						// that is about 0.33 seconds.
 						yield return new WaitForSeconds(0.5f / this.m_play_speed_rate);
-						img_gen_att_hp.fillAmount = (float)record.hp_att / 200f;
-						if ((double)img_gen_att_hp.fillAmount > 0.5)
+						img_gen_att_hp.fillAmount = (float)record.hp_att / GenData.max_hp;
+						if (img_gen_att_hp.fillAmount > 0.5)
 						{
 								img_gen_att_hp.color = Color.white;
 						}
@@ -182,8 +182,8 @@ public class BoxBoardPK : MonoBehaviour
 						{
 								img_gen_att_hp.color = Color.red;
 						}
-						img_gen_def_hp.fillAmount = (float)record.hp_def / 200f;
-						if ((double)img_gen_def_hp.fillAmount > 0.5)
+						img_gen_def_hp.fillAmount = (float)record.hp_def / GenData.max_hp;
+						if (img_gen_def_hp.fillAmount > 0.5)
 						{
 								img_gen_def_hp.color = Color.white;
 						}
@@ -224,14 +224,14 @@ public class BoxBoardPK : MonoBehaviour
 				}
 				// If id_gen_win matches neither commander, the defender fills the "win" slots;
 				// that only matters for the draw branch, which never uses those slots by side.
-				bool talk_win_side = id_gen_win == id_gen_att;
-				Text talk_lose = talk_win_side ? talk_def : talk_att;
-				GenData gdata_win = talk_win_side ? this.m_gdata_att : this.m_gdata_def;
-				Animator item_lose = talk_win_side ? item_def : item_att;
-				Vector2 pos_lose = talk_win_side ? this.m_pos_def : this.m_pos_att;
-				Text talk_win = talk_win_side ? talk_att : talk_def;
-				Animator item_win = talk_win_side ? item_att : item_def;
-				Vector2 pos_win = talk_win_side ? this.m_pos_att : this.m_pos_def;
+				bool is_att_win = id_gen_win == id_gen_att;
+				Text talk_lose = is_att_win ? talk_def : talk_att;
+				GenData gdata_win = is_att_win ? this.m_gdata_att : this.m_gdata_def;
+				Animator item_lose = is_att_win ? item_def : item_att;
+				Vector2 pos_lose = is_att_win ? this.m_pos_def : this.m_pos_att;
+				Text talk_win = is_att_win ? talk_att : talk_def;
+				Animator item_win = is_att_win ? item_att : item_def;
+				Vector2 pos_win = is_att_win ? this.m_pos_att : this.m_pos_def;
 				RecordPK record_last = m_record_pk_list[m_record_pk_list.Count - 1];
 				if (record_last.hp_att > 0 && record_last.hp_def > 0)
 				{
@@ -255,12 +255,12 @@ public class BoxBoardPK : MonoBehaviour
 								}
 								item_win.speed = this.m_play_speed_rate;
 								item_lose.speed = this.m_play_speed_rate;
-								Vector2 pos_win_start = (Vector2)BoxBoardPK.GetPosFromXY(pos_win);
-								Vector2 pos_lose_start = (Vector2)BoxBoardPK.GetPosFromXY(pos_lose);
+								Vector2 pos_win_start = BoxBoardPK.GetPosFromXY(pos_win);
+								Vector2 pos_lose_start = BoxBoardPK.GetPosFromXY(pos_lose);
 								// The winner stops at y ±4 while the loser goes to ±6, both moving
 								// toward the loser's own side.
-								Vector2 pos_win_target = (Vector2)BoxBoardPK.GetPosFromXY(new Vector2(0f, (item_win == item_att) ? -4f : 4f));
-								Vector2 pos_lose_target = (Vector2)BoxBoardPK.GetPosFromXY(new Vector2(0f, (item_win == item_att) ? -6f : 6f));
+								Vector2 pos_win_target = BoxBoardPK.GetPosFromXY(new Vector2(0f, (item_win == item_att) ? -4f : 4f));
+								Vector2 pos_lose_target = BoxBoardPK.GetPosFromXY(new Vector2(0f, (item_win == item_att) ? -6f : 6f));
 								time_start = Time.time;
 								// Duration is the loser's screen distance divided by 2, so the
 								// retreat runs at a constant 2 units per second.
@@ -268,13 +268,13 @@ public class BoxBoardPK : MonoBehaviour
 								time_play_sound = time_start;
 								for (; ; )
 								{
-										float num = (Time.time - time_start) / time_total;
-										if (num >= 1f)
+										float progress = (Time.time - time_start) / time_total;
+										if (progress >= 1f)
 										{
 												break;
 										}
-										item_win.transform.localPosition = Vector3.Lerp(pos_win_start, pos_win_target, num);
-										item_lose.transform.localPosition = Vector3.Lerp(pos_lose_start, pos_lose_target, num);
+										item_win.transform.localPosition = Vector3.Lerp(pos_win_start, pos_win_target, progress);
+										item_lose.transform.localPosition = Vector3.Lerp(pos_lose_start, pos_lose_target, progress);
 										if (Time.time >= time_play_sound)
 										{
 												time_play_sound = Time.time + 0.14f;
@@ -290,9 +290,9 @@ public class BoxBoardPK : MonoBehaviour
 						{
 								item_win.speed = 0f;
 								item_lose.speed = 0f;
-								List<string> talk_str_15round2 = this.Get2String(this.m_talk_draw);
-								yield return base.StartCoroutine(this.PlayTalk(talk_att, talk_str_15round2[0]));
-								yield return base.StartCoroutine(this.PlayTalk(talk_def, talk_str_15round2[1]));
+								List<string> talk_str_draw = this.Get2String(this.m_talk_draw);
+								yield return base.StartCoroutine(this.PlayTalk(talk_att, talk_str_draw[0]));
+								yield return base.StartCoroutine(this.PlayTalk(talk_def, talk_str_draw[1]));
 						}
 				}
 				else if (record_last.hp_att <= 0 && record_last.hp_def <= 0)
@@ -352,14 +352,14 @@ public class BoxBoardPK : MonoBehaviour
 				float time_total = 0.5f;
 				for (; ; )
 				{
-						float num = (Time.time - time_start) / time_total;
-						if (num >= 1f)
+						float progress = (Time.time - time_start) / time_total;
+						if (progress >= 1f)
 						{
 								break;
 						}
 						// Linear alpha ramp over 0.5 seconds, toward opaque when is_black is true
 						// and toward clear otherwise.
-						this.img_black.color = new Color(0f, 0f, 0f, is_black ? num : (1f - num));
+						this.img_black.color = new Color(0f, 0f, 0f, is_black ? progress : (1f - progress));
 						yield return null;
 				}
 				// Sets the end alpha exactly, because the loop leaves before progress reaches 1.
@@ -373,11 +373,11 @@ public class BoxBoardPK : MonoBehaviour
 		/// </summary>
 		private static Vector3 GetPosFromXY(Vector2 xy)
 		{
-				float num = 0.64f;
-				float num2 = 0.25f;
+				float scale_x = 0.64f;
+				float scale_y = 0.25f;
 				xy = new Vector2(xy.x, -xy.y);
-				float x = (xy.x + xy.y) * num;
-				float y = (-xy.x + xy.y) * num2;
+				float x = (xy.x + xy.y) * scale_x;
+				float y = (-xy.x + xy.y) * scale_y;
 				float z = (xy.y - xy.x + 10f) / 1000f;
 				return new Vector3(x, y, z);
 		}
@@ -388,7 +388,7 @@ public class BoxBoardPK : MonoBehaviour
 		/// </summary>
 		private void ReadTalkData()
 		{
-				string[] array = (Resources.Load("GameData/Talk/SFTALK") as TextAsset).text.Split(new char[]
+				string[] lines = (Resources.Load("GameData/Talk/SFTALK") as TextAsset).text.Split(new char[]
 				{
 						'\n'
 				});
@@ -398,33 +398,32 @@ public class BoxBoardPK : MonoBehaviour
 				this.m_talk_runaway.Clear();
 				this.m_talk_win.Clear();
 				this.m_talk_killwin.Clear();
-				foreach (string text in array)
+				foreach (string line in lines)
 				{
-						if (!text.Trim().Equals(""))
+						if (!line.Trim().Equals(""))
 						{
-								char c = text[0];
-								if (!c.Equals('/'))
+								char type_char = line[0];
+								if (!type_char.Equals('/'))
 								{
-										c = text[0];
-										switch (c)
+										switch (type_char)
 										{
 										case '0':
-												this.m_talk_begin.Add(text.Substring(1).Trim());
+												this.m_talk_begin.Add(line.Substring(1).Trim());
 												break;
 										case '1':
-												this.m_talk_15round.Add(text.Substring(1).Trim());
+												this.m_talk_15round.Add(line.Substring(1).Trim());
 												break;
 										case '2':
-												this.m_talk_draw.Add(text.Substring(1).Trim());
+												this.m_talk_draw.Add(line.Substring(1).Trim());
 												break;
 										case '3':
-												this.m_talk_runaway.Add(text.Substring(1).Trim());
+												this.m_talk_runaway.Add(line.Substring(1).Trim());
 												break;
 										case '4':
-												this.m_talk_win.Add(text.Substring(1).Trim());
+												this.m_talk_win.Add(line.Substring(1).Trim());
 												break;
 										case '5':
-												this.m_talk_killwin.Add(text.Substring(1).Trim());
+												this.m_talk_killwin.Add(line.Substring(1).Trim());
 												break;
 										}
 								}
@@ -442,7 +441,7 @@ public class BoxBoardPK : MonoBehaviour
 		/// <summary>
 		/// Returns two lines for the two speakers, distinct whenever the list has two or more
 		/// entries. The second index is picked from Count-1 slots and shifted past the first; for
-		/// example with Count 4 and num 2, a pick of 2 or 3 becomes 3 or 4.
+		/// example with Count 4 and a first pick of 2, a second pick of 2 becomes 3.
 		/// </summary>
 		private List<string> Get2String(List<string> str_list)
 		{
@@ -462,16 +461,16 @@ public class BoxBoardPK : MonoBehaviour
 								str_list[0]
 						};
 				}
-				int num = UnityEngine.Random.Range(0, str_list.Count);
-				int num2 = UnityEngine.Random.Range(0, str_list.Count - 1);
-				if (num2 >= num)
+				int idx_1 = UnityEngine.Random.Range(0, str_list.Count);
+				int idx_2 = UnityEngine.Random.Range(0, str_list.Count - 1);
+				if (idx_2 >= idx_1)
 				{
-						num2++;
+						idx_2++;
 				}
 				return new List<string>
 				{
-						str_list[num],
-						str_list[num2]
+						str_list[idx_1],
+						str_list[idx_2]
 				};
 		}
 }

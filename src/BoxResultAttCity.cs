@@ -59,41 +59,41 @@ public class BoxResultAttCity : MonoBehaviour {
         MasterData md_def = GameData.get().GetMasterData(city_data_def.m_owner);
         // Blank every row first so rows left over from a previous, larger battle do not stay
         // visible.
-        foreach (Transform trans_ in group_att) {
-            trans_.Find("txt_name").GetComponent<Text>().text = "";
-            trans_.Find("txt_cost_hp").GetComponent<Text>().text = "";
-            trans_.Find("txt_add_exp").GetComponent<Text>().text = "";
+        foreach (Transform row in group_att) {
+            row.Find("txt_name").GetComponent<Text>().text = "";
+            row.Find("txt_cost_hp").GetComponent<Text>().text = "";
+            row.Find("txt_add_exp").GetComponent<Text>().text = "";
         }
-        foreach (Transform trans_ in group_def) {
-            trans_.Find("txt_name").GetComponent<Text>().text = "";
-            trans_.Find("txt_cost_hp").GetComponent<Text>().text = "";
-            trans_.Find("txt_add_exp").GetComponent<Text>().text = "";
+        foreach (Transform row in group_def) {
+            row.Find("txt_name").GetComponent<Text>().text = "";
+            row.Find("txt_cost_hp").GetComponent<Text>().text = "";
+            row.Find("txt_add_exp").GetComponent<Text>().text = "";
         }
-        int cont_att = 0;
-        int cont_def = 0;
+        int count_att = 0;
+        int count_def = 0;
         for (int i = 0; i < id_gen_att.Length; i++) {
             if (id_gen_att[i] < 0) {
                 continue;
             }
-            cont_att++;
+            count_att++;
         }
         for (int i = 0; i < id_gen_def.Length; i++) {
             if (id_gen_def[i] < 0) {
                 continue;
             }
-            cont_def++;
+            count_def++;
         }
-        // Floor the count at 1 so the 20 / cont divisions below never divide by zero when every
+        // Floor the count at 1 so the 20 / count divisions below never divide by zero when every
         // slot is empty.
-        if (cont_att == 0) {
-            cont_att = 1;
+        if (count_att == 0) {
+            count_att = 1;
         }
-        if (cont_def == 0) {
-            cont_def = 1;
+        if (count_def == 0) {
+            count_def = 1;
         }
-        int cont = 0;
+        int row_idx = 0;
 
-        // cont tracks the next free row, so rows stay packed even when skipped slots sit between
+        // row_idx tracks the next free row, so rows stay packed even when skipped slots sit between
         // valid ids; group_att needs at least as many children as valid commanders.
         for (int i = 0; i < id_gen_att.Length; i++) {
             GenData gen_data = GameData.get().GetGenData(id_gen_att[i]);
@@ -104,31 +104,31 @@ public class BoxResultAttCity : MonoBehaviour {
                 int cost_hp = Random.Range(0, 21) + 20;
                 // Experience is shared across the side: with 3 attackers, 20 / 3 = 6, plus 0 or 1,
                 // gives 6 or 7 each.
-                int add_exp = Random.Range(0, 2) + 20 / cont_att;
+                int add_exp = Random.Range(0, 2) + 20 / count_att;
                 int add_lww = Random.Range(0, 3) + 1;
-                Transform trans_ = group_att.GetChild(cont);
-                trans_.Find("txt_name").GetComponent<Text>().text = MyGameTool.get().StrShow(gen_data.name);
-                trans_.Find("txt_cost_hp").GetComponent<Text>().text = cost_hp.ToString();
-                trans_.Find("txt_add_exp").GetComponent<Text>().text = add_exp.ToString();
-                cont++;
+                Transform row = group_att.GetChild(row_idx);
+                row.Find("txt_name").GetComponent<Text>().text = MyGameTool.get().StrShow(gen_data.name);
+                row.Find("txt_cost_hp").GetComponent<Text>().text = cost_hp.ToString();
+                row.Find("txt_add_exp").GetComponent<Text>().text = add_exp.ToString();
+                row_idx++;
                 gen_data.AddExp(add_exp);
                 gen_data.AddHp(-cost_hp);
                 gen_data.AddLww(lww, add_lww);
             }
         }
-        cont = 0;
+        row_idx = 0;
 
         for (int i = 0; i < id_gen_def.Length; i++) {
             GenData gen_data = GameData.get().GetGenData(id_gen_def[i]);
             if (gen_data != null) {
                 int cost_hp = Random.Range(0, 21) + 20;
-                int add_exp = Random.Range(0, 2) + 20 / cont_def;
+                int add_exp = Random.Range(0, 2) + 20 / count_def;
                 int add_lww = Random.Range(0, 3) + 1;
-                Transform trans_ = group_def.GetChild(cont);
-                trans_.Find("txt_name").GetComponent<Text>().text = MyGameTool.get().StrShow(gen_data.name);
-                trans_.Find("txt_cost_hp").GetComponent<Text>().text = cost_hp.ToString();
-                trans_.Find("txt_add_exp").GetComponent<Text>().text = add_exp.ToString();
-                cont++;
+                Transform row = group_def.GetChild(row_idx);
+                row.Find("txt_name").GetComponent<Text>().text = MyGameTool.get().StrShow(gen_data.name);
+                row.Find("txt_cost_hp").GetComponent<Text>().text = cost_hp.ToString();
+                row.Find("txt_add_exp").GetComponent<Text>().text = add_exp.ToString();
+                row_idx++;
                 gen_data.AddExp(add_exp);
                 gen_data.AddHp(-cost_hp);
                 gen_data.AddLww(lww, add_lww);

@@ -63,22 +63,22 @@ public class BoxResultSf : MonoBehaviour
         CityData target_city = GameData.get().GetCityData(def_data.locate);
 
         // 琢磨一下 等級（兩人不同）
-        int att_lv = Random.Range(0, 6) + 15;
-        int def_lv = Random.Range(0, 6) + 15;
+        int att_add_exp = Random.Range(0, 6) + 15;
+        int def_add_exp = Random.Range(0, 6) + 15;
 
         // 琢磨一個生命
-        int att_cur_hp = att_data.m_hp - hp_att;
-        int def_cur_hp = def_data.m_hp - hp_def;
+        int att_cost_hp = att_data.m_hp - hp_att;
+        int def_cost_hp = def_data.m_hp - hp_def;
 
         SetTeamName(group_att_team_name, att_master.id);
         txt_att_gen_name.text = MyGameTool.get().StrShow(att_data.name);
-        txt_att_hp_down.text = att_cur_hp + "";
-        txt_att_exp_add.text = att_lv + "";
+        txt_att_hp_down.text = att_cost_hp + "";
+        txt_att_exp_add.text = att_add_exp + "";
 
         SetTeamName(group_def_team_name, def_master.id);
         txt_def_gen_name.text = MyGameTool.get().StrShow(def_data.name);
-        txt_def_hp_down.text = def_cur_hp + "";
-        txt_def_exp_add.text = def_lv + "";
+        txt_def_hp_down.text = def_cost_hp + "";
+        txt_def_exp_add.text = def_add_exp + "";
 
         // 計算城池
         bool is_empty_pay = false;
@@ -175,8 +175,7 @@ public class BoxResultSf : MonoBehaviour
             GameData.get().AddGameMessage("@ 名士兵仰慕@， 叛逃加入@軍。", new string[] { num_catch + "", def_data.name, def_master.name });
 
             // 過路費
-            int pay_half = cost_move / 2;
-            cost_move = pay_half;
+            cost_move /= 2;
 
             // 計算錢
             if (cost_move > att_master.m_money)
@@ -195,10 +194,10 @@ public class BoxResultSf : MonoBehaviour
         def_master.AddMoney(cost_move);
 
         // 改資料
-        att_data.AddExp(att_lv);
-        def_data.AddExp(def_lv);
-        att_data.AddHp(-att_cur_hp);
-        def_data.AddHp(-def_cur_hp);
+        att_data.AddExp(att_add_exp);
+        def_data.AddExp(def_add_exp);
+        att_data.AddHp(-att_cost_hp);
+        def_data.AddHp(-def_cost_hp);
 
         // 錢不夠走人
         if (is_empty_pay)
@@ -237,9 +236,9 @@ public class BoxResultSf : MonoBehaviour
 
     void SetResult(Transform group_result, string str)
     {
-        foreach (Transform r in group_result)
+        foreach (Transform child in group_result)
         {
-            r.gameObject.SetActive(r.name.Equals(str));
+            child.gameObject.SetActive(child.name.Equals(str));
         }
     }
 

@@ -86,16 +86,15 @@ public class BoxSelectAttCityGen : MonoBehaviour
         ResetSetData();
 
         // 設置 所屬類型為-1
-        int sort_high = 0;
-        // The field type picks the sort order for the general list. Any other type keeps 0.
+        SortWayID sort_way = SortWayID.Str;
+        // The field type picks the sort order for the general list. Any other type keeps Str (0).
         switch (lww)
         {
-            case FieldLWWID.Water: sort_high = 5; break;
-            case FieldLWWID.Tree: sort_high = 4; break;
-            case FieldLWWID.Ground: sort_high = 3; break;
+            case FieldLWWID.Water: sort_way = SortWayID.WarWater; break;
+            case FieldLWWID.Tree: sort_way = SortWayID.WarTree; break;
+            case FieldLWWID.Ground: sort_way = SortWayID.WarGround; break;
         }
-        SortWayID swid = (SortWayID)sort_high;
-        board_gen_list.Init(m_master_id, -1, swid, false);
+        board_gen_list.Init(m_master_id, GenData.Locate_Master, sort_way, false);
         board_gen_list.SetClickFun(OnBtGenList);
         board_gen_list.Refresh(true);
 
@@ -194,19 +193,19 @@ public class BoxSelectAttCityGen : MonoBehaviour
         // 將 武將顯示
         for (int i = 0; i < id_select_gen_list.Length && i < group_select_gen.childCount; i++)
         {
-            Transform btra = group_select_gen.GetChild(i);
+            Transform slot = group_select_gen.GetChild(i);
             GenData gen = GameData.get().GetGenData(id_select_gen_list[i]);
 
-            btra.GetComponent<Text>().text = MyGameTool.get().StrShow(gen != null ? gen.name : "");
+            slot.GetComponent<Text>().text = MyGameTool.get().StrShow(gen != null ? gen.name : "");
         }
 
         // 陷阱顯示
         for (int i = 0; i < m_mdata.m_trap_use_idx.Length && i < group_select_trap.childCount; i++)
         {
-            Transform btra = group_select_trap.GetChild(i);
+            Transform slot = group_select_trap.GetChild(i);
             TrapData trapd = m_mdata.GetUseTrapData(i);
 
-            btra.GetComponent<Text>().text = MyGameTool.get().StrShow(trapd != null ? trapd.name : "");
+            slot.GetComponent<Text>().text = MyGameTool.get().StrShow(trapd != null ? trapd.name : "");
         }
 
         // 調整士兵數量
@@ -239,14 +238,14 @@ public class BoxSelectAttCityGen : MonoBehaviour
         Refresh();
     }
 
-    void OnBtGenList(short idx)
+    void OnBtGenList(short gen_id)
     {
-        if (isGenInSelect(idx))
+        if (isGenInSelect(gen_id))
         {
             // 武將 取消 選擇
             for (int i = 0; i < id_select_gen_list.Length; i++)
             {
-                if (id_select_gen_list[i] == idx)
+                if (id_select_gen_list[i] == gen_id)
                 {
                     id_select_gen_list[i] = -1;
                     break;
@@ -260,7 +259,7 @@ public class BoxSelectAttCityGen : MonoBehaviour
             {
                 if (id_select_gen_list[i] == -1)
                 {
-                    id_select_gen_list[i] = idx;
+                    id_select_gen_list[i] = gen_id;
                     break;
                 }
             }

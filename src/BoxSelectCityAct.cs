@@ -142,13 +142,13 @@ public class BoxSelectCityAct : MonoBehaviour
 
     void Close()
     {
-        foreach(Transform solc in group_board)
+        foreach(Transform board in group_board)
         {
-            foreach(Transform tbut in solc)
+            foreach(Transform child in board)
             {
                 // Every direct child of every board must have a Button component, otherwise this
                 // throws.
-                tbut.GetComponent<Button>().onClick.RemoveAllListeners();
+                child.GetComponent<Button>().onClick.RemoveAllListeners();
             }
         }
         BoxGameMsg.get().Close();

@@ -66,7 +66,7 @@ public class BoxSelectDefend : MonoBehaviour
         m_cdata = GameData.get().GetCityData(m_city_id);
 
         // The list is built for the city's owner, not the player, and sorted by the Tran stat.
-        board_gen_list.Init(m_cdata.m_owner, -1, SortWayID.Tran, false);
+        board_gen_list.Init(m_cdata.m_owner, GenData.Locate_Master, SortWayID.Tran, false);
 
         Refresh();
     }

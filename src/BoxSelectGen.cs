@@ -139,7 +139,7 @@ public class BoxSelectGen : MonoBehaviour
         img_gen.gameObject.SetActive( true );
         img_gen.sprite = Resources.Load<Sprite>( GameData.GetGenPhotoPath(gdata.id) );
         // Bar full at 200 hp; for example 150 hp fills 0.75.
-        img_hp_gen.fillAmount = ( gdata.m_hp / 200.0f );
+        img_hp_gen.fillAmount = ( gdata.m_hp / (float)GenData.max_hp );
         txt_gen_name.text = MyGameTool.get().StrShow( gdata.name );
         txt_hp.text = gdata.m_hp.ToString();
         txt_str.text = gdata.GetAPWithWeapon().ToString();
@@ -154,9 +154,9 @@ public class BoxSelectGen : MonoBehaviour
         txt_next_exp.text = gdata.GetNextLvupExp();
     }
 
-    private void OnBtGenList(short idx)
+    private void OnBtGenList(short gen_id)
     {
-        this.id_select_gen = idx;
+        this.id_select_gen = gen_id;
         Refresh();
     }
 }

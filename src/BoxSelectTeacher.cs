@@ -59,7 +59,7 @@ public class BoxSelectTeacher : MonoBehaviour
         // Opens on the current advisor so it appears highlighted.
         id_select_gen = m_mdata.id_teacher;
 
-        board_gen_list.Init(m_master_id, -1, SortWayID.Iq, false);
+        board_gen_list.Init(m_master_id, GenData.Locate_Master, SortWayID.Iq, false);
         board_gen_list.SetClickFun(OnBtGenList);
         board_gen_list.Refresh(true);
         Refresh();
@@ -119,7 +119,7 @@ public class BoxSelectTeacher : MonoBehaviour
 
         img_teacher.gameObject.SetActive( true );
         img_teacher.sprite = Resources.Load<Sprite>( GameData.GetGenPhotoPath(gdata.id) );
-        img_hp_teacher.fillAmount = ( gdata.m_hp / 200.0f );
+        img_hp_teacher.fillAmount = ( gdata.m_hp / (float)GenData.max_hp );
         // Bar turns red at half health or less, that is 100 hp or under out of 200.
         img_hp_teacher.color = ( img_hp_teacher.fillAmount > 0.5f ) ? Color.white : Color.red;
         txt_gen_name.text = MyGameTool.get().StrShow( gdata.name );
@@ -136,9 +136,9 @@ public class BoxSelectTeacher : MonoBehaviour
         txt_next_exp.text = gdata.GetNextLvupExp();
     }
 
-    private void OnBtGenList(short idx)
+    private void OnBtGenList(short gen_id)
     {
-        this.id_select_gen = idx;
+        this.id_select_gen = gen_id;
         m_mdata.SetTeacher(id_select_gen);
         Refresh();
     }

@@ -103,18 +103,18 @@ public class BoxSelectTrap : MonoBehaviour
         txt_info.text = MyGameTool.get().StrShow("攻擊力 " + tdata.m_attack.ToString());
 
         int trap_use_empty = -1;
-        int find = -1;
+        int slot_used = -1;
         for( int i=0; i<m_mdata.m_trap_use_idx.Length; i++ )
         {
             // Only the first free slot is kept, so traps fill the use slots from the left.
             if( m_mdata.m_trap_use_idx[i] < 0 && trap_use_empty < 0 )
                 trap_use_empty = i;
             if( m_mdata.m_trap_use_idx[i] == idx_find )
-                find = i;
+                slot_used = i;
         }
 
-        if( find >= 0 )
-            m_mdata.m_trap_use_idx[find] = -1;
+        if( slot_used >= 0 )
+            m_mdata.m_trap_use_idx[slot_used] = -1;
         else if( trap_use_empty >= 0 )
             m_mdata.m_trap_use_idx[trap_use_empty] = idx_find;
         Refresh();

@@ -136,11 +136,11 @@ public class BoxSelectWeapon : MonoBehaviour
 	void OnClickGenNameDefend()
 	{
 		StopAllCoroutines();
-		short idx_now = FindClickGenID();
-		GenData gdata = GameData.get().GetGenData(idx_now);
+		short gen_id = FindClickGenID();
+		GenData gdata = GameData.get().GetGenData(gen_id);
 
 		// Kept so the general's old weapon can be picked up after the swap.
-		short idx_origin = gdata.m_weapon;
+		short id_weapon_origin = gdata.m_weapon;
 		int empty_idx = -1;
 		for (int i = 0; i < m_mdata.m_id_weapon.Length; i++)
 		{
@@ -169,10 +169,10 @@ public class BoxSelectWeapon : MonoBehaviour
 		Refresh(false);
 		// The old weapon is written back into the freed slot and dragged from there; if no slot is
 		// free, the old weapon is overwritten on the general.
-		if (idx_origin >= 0 && empty_idx >= 0)
+		if (id_weapon_origin >= 0 && empty_idx >= 0)
 		{
 			idx_drag = empty_idx;
-			m_mdata.m_id_weapon[idx_drag] = idx_origin;
+			m_mdata.m_id_weapon[idx_drag] = id_weapon_origin;
 			StartCoroutine(PlayDragItem());
 		}
 	}
@@ -189,8 +189,8 @@ public class BoxSelectWeapon : MonoBehaviour
 		group_weapon_list.GetChild(idx_drag).GetComponent<Text>().text = "";
 		while (group_drag.activeSelf)
 		{
-			Vector3 screenMousePos = Camera.main.ScreenToWorldPoint(Input.mousePosition);
-			drag_name.transform.position = screenMousePos;
+			Vector3 pos_mouse = Camera.main.ScreenToWorldPoint(Input.mousePosition);
+			drag_name.transform.position = pos_mouse;
 			// Z is reset to 0 after the world-space move so the label stays on the UI plane.
 			drag_name.transform.localPosition = new Vector3(
 				drag_name.transform.localPosition.x,
@@ -206,16 +206,16 @@ public class BoxSelectWeapon : MonoBehaviour
 	/// </summary>
 	int FindClickListIdx()
 	{
-		Vector3 screenMousePos = Camera.main.ScreenToWorldPoint(Input.mousePosition);
-		float idx_diff = float.MaxValue;
+		Vector3 pos_mouse = Camera.main.ScreenToWorldPoint(Input.mousePosition);
+		float diff_close = float.MaxValue;
 		int idx_now = -1;
 		for (int i = 0; i < group_weapon_list.childCount; i++)
 		{
 			Transform tsf = group_weapon_list.GetChild(i);
-			float diff = Vector3.Distance(screenMousePos, tsf.position);
-			if (diff < idx_diff)
+			float diff = Vector3.Distance(pos_mouse, tsf.position);
+			if (diff < diff_close)
 			{
-				idx_diff = diff;
+				diff_close = diff;
 				idx_now = i;
 			}
 		}
@@ -223,19 +223,19 @@ public class BoxSelectWeapon : MonoBehaviour
 	}
 	short FindClickGenID()
 	{
-		Vector3 screenMousePos = Camera.main.ScreenToWorldPoint(Input.mousePosition);
-		float idx_diff = float.MaxValue;
-		short idx_now = -1;
+		Vector3 pos_mouse = Camera.main.ScreenToWorldPoint(Input.mousePosition);
+		float diff_close = float.MaxValue;
+		short id_find = -1;
 		for (int i = 0; i < group_item.childCount; i++)
 		{
 			Transform tsf = group_item.GetChild(i);
-			float diff = Vector3.Distance(screenMousePos, tsf.position);
-			if (diff < idx_diff)
+			float diff = Vector3.Distance(pos_mouse, tsf.position);
+			if (diff < diff_close)
 			{
-				idx_diff = diff;
-				idx_now = tsf.GetComponent<ItemGenList>().GetId();
+				diff_close = diff;
+				id_find = tsf.GetComponent<ItemGenList>().GetId();
 			}
 		}
-		return idx_now;
+		return id_find;
 	}
 }

@@ -29,28 +29,28 @@ public class EditMap : MonoBehaviour
 		MapDataStruct mdata = ReadMapData.get().getData(id_map);
 		// The map is a 96 by 96 grid stored row-major, so 9216 entries; index 200 is row 2, column
 		// 8.
-		for (int i = 0; i < 9216; i++)
+		for (int i = 0; i < GameData.map_size; i++)
 		{
-			int row = i / 96;
-			int col = i % 96;
+			int row = i / GameData.map_width;
+			int col = i % GameData.map_width;
 			int id = mdata.dataList[i];
 
 			// Tile prefabs are named by the id in hex, such as 26 giving "0x1A"; unknown ids fall
 			// back to "0xother" but keep the hex name.
 			string prefab_name = "0x" + id.ToString("X");
 			Transform prefab = prefab_ground.Find(prefab_name);
-			GameObject _go;
+			GameObject obj_ground;
 			if (prefab == null)
 			{
 				prefab = prefab_ground.Find("0xother");
-				_go = GameObject.Instantiate(prefab.gameObject, tran_ground);
-				_go.name = prefab_name;
+				obj_ground = GameObject.Instantiate(prefab.gameObject, tran_ground);
+				obj_ground.name = prefab_name;
 			}
 			else
 			{
-				_go = GameObject.Instantiate(prefab.gameObject, tran_ground);
+				obj_ground = GameObject.Instantiate(prefab.gameObject, tran_ground);
 			}
-			_go.transform.localPosition = MapController.GetPosFromXY(col, row);
+			obj_ground.transform.localPosition = MapController.GetPosFromXY(col, row);
 		}
 	}
 }
