@@ -129,8 +129,8 @@ public class BoxStoreBank : MonoBehaviour
 		// larger.
 		if (num_final_bank_money > 99999999)
 			num_final_bank_money = 99999999;
-		if (num_total_money - num_final_bank_money > 99999999)
-			num_final_bank_money = num_total_money - 99999999;
+		if (num_total_money - num_final_bank_money > MasterData.MAX_MONEY)
+			num_final_bank_money = num_total_money - MasterData.MAX_MONEY;
 		Refresh();
 	}
 }

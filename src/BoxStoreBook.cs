@@ -160,8 +160,8 @@ public class BoxStoreBook : MonoBehaviour
 
 		id_gen_select = -1;
 		List<short> list_rand = new List<short>();
-		foreach (KeyValuePair<short, BookData> dict in GameData.get().book_info)
-			list_rand.Add(dict.Key);
+		foreach (KeyValuePair<short, BookData> pair in GameData.get().book_info)
+			list_rand.Add(pair.Key);
 		// Draws without replacement, so no book appears twice; slots left over after the pool runs
 		// out get -1 and are hidden.
 		for (int i = 0; i < id_store_item.Length; i++)
@@ -177,7 +177,7 @@ public class BoxStoreBook : MonoBehaviour
 		}
 		
 		// The general list is shown sorted by experience, and -1 is passed through to Init.
-		board_gen_list.Init(m_master_id, -1, SortWayID.Exp);
+		board_gen_list.Init(m_master_id, GenData.Locate_Master, SortWayID.Exp);
 		board_gen_list.SetClickFun(OnBtGenList);
 		board_gen_list.Refresh();
 		RefreshGen();
@@ -187,9 +187,9 @@ public class BoxStoreBook : MonoBehaviour
 		txt_num.text = board_gen_list.GeNumItem() + "";
 		board_gen_list.SetLight(new short[] { id_gen_select });
 	}
-	private void OnBtGenList(short idx)
+	private void OnBtGenList(short id_gen)
 	{
-		id_gen_select = idx;
+		id_gen_select = id_gen;
 		RefreshGen();
 	}
 	#endregion
@@ -288,15 +288,15 @@ public class BoxStoreBook : MonoBehaviour
 	int FindClickListIdx(Transform group_find)
 	{
 		Vector3 screenMousePos = Camera.main.ScreenToWorldPoint(Input.mousePosition);
-		float idx_diff = float.MaxValue;
+		float diff_min = float.MaxValue;
 		int idx_now = -1;
 		for (int i = 0; i < group_find.childCount; i++)
 		{
 			Transform tsf = group_find.GetChild(i);
 			float diff = Vector3.Distance(screenMousePos, tsf.position);
-			if (diff < idx_diff)
+			if (diff < diff_min)
 			{
-				idx_diff = diff;
+				diff_min = diff;
 				idx_now = i;
 			}
 		}

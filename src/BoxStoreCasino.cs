@@ -93,11 +93,11 @@ public class BoxStoreCasino : MonoBehaviour
         }
 
         // The nearest bet cell to the mouse wins, even when the cursor sits between cells.
-        Transform tran_click_list = FindClickListTran(group_bet_list);
-        if (tran_click_list == null)
+        Transform tran_click = FindClickListTran(group_bet_list);
+        if (tran_click == null)
             return;
-        int idx_id = tran_click_list.GetSiblingIndex();
-        if (idx_id < 0 || idx_id >= money_bet_list.Length) {
+        int idx_bet = tran_click.GetSiblingIndex();
+        if (idx_bet < 0 || idx_bet >= money_bet_list.Length) {
             Cursor.SetCursor(null, Vector2.zero, CursorMode.Auto);
             return;
         }
@@ -105,9 +105,9 @@ public class BoxStoreCasino : MonoBehaviour
         Cursor.SetCursor(cursorCoin, Vector2.zero, CursorMode.Auto);
         // Left release adds 1000, right release removes 1000; button-up means one step per click.
         if (Input.GetMouseButtonUp(0))
-            BetAdd(idx_id);
+            BetAdd(idx_bet);
         else if (Input.GetMouseButtonUp(1))
-            BetCancel(idx_id);
+            BetCancel(idx_bet);
     }
 
     public void Show(MasterID master_id)

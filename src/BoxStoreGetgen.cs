@@ -69,10 +69,10 @@ public class BoxStoreGetgen : MonoBehaviour
         List<short> gen_idx_list = new List<short>();
         foreach (KeyValuePair<short, GenData> pair_ite in GameData.get().gen_info) {
             GenData gen_obj = pair_ite.Value;
-            // Only unemployed officers are offered; locate -2 excludes the rest.
+            // Only unemployed officers are offered; GenData.Locate_DIE excludes the rest.
             if (gen_obj.work_id != MasterID.Null)
                 continue;
-            if (gen_obj.locate == -2)
+            if (gen_obj.locate == GenData.Locate_DIE)
                 continue;
             gen_idx_list.Add(gen_obj.id);
         }
@@ -143,18 +143,18 @@ public class BoxStoreGetgen : MonoBehaviour
     {
         for (int idx = 0; idx < item_talk_list.Length; idx++)
             item_talk_list[idx].Close();
-        ItemTalk itk = null;
+        ItemTalk item_talk = null;
         // Up to 20 random tries for a filled slot to speak the farewell; with none, it closes
         // silently.
         for (int count_try = 0; count_try < 20; count_try++) {
             int idx_item = UnityEngine.Random.Range(0, id_store_item.Length);
             if (id_store_item[idx_item] < 0)
                 continue;
-            itk = item_talk_list[idx_item];
+            item_talk = item_talk_list[idx_item];
             break;
         }
-        if (itk != null)
-            itk.ShowBlue(GetRandString(m_talk_end), false);
+        if (item_talk != null)
+            item_talk.ShowBlue(GetRandString(m_talk_end), false);
         StartCoroutine(DelayClose());
     }
 
@@ -366,11 +366,11 @@ public class BoxStoreGetgen : MonoBehaviour
     public static string GetParamsMsg(string msg_no_params, string str_param)
     {
         // Each '@' is replaced by the coloured parameter; e.g. "a@b" with 300 gives a, red 300, b.
-        string[] s_army = msg_no_params.Split('@');
+        string[] str_part_list = msg_no_params.Split('@');
         string result = "";
-        for (int i = 0; i < s_army.Length; i++) {
-            result += s_army[i];
-            if (i < s_army.Length - 1)
+        for (int i = 0; i < str_part_list.Length; i++) {
+            result += str_part_list[i];
+            if (i < str_part_list.Length - 1)
                 result += "<color=#C01D17>" + str_param + "</color>";
         }
         return result;

@@ -89,7 +89,7 @@ public class BoxStoreGym : MonoBehaviour
         cost_money = 2000 + Random.Range(0, 10) * 100;
 
         // 清除武將清單之選取，重新整理清單
-        board_gen_list.Init(m_master_id, -1, SortWayID.Str, false);
+        board_gen_list.Init(m_master_id, GenData.Locate_Master, SortWayID.Str, false);
         board_gen_list.Refresh(true);
         board_gen_list.SetClickFun(OnBtGenList);
 
@@ -230,7 +230,7 @@ public class BoxStoreGym : MonoBehaviour
         board_noclick.SetActive(true);
 
         // 上課的數據
-        int att_up = (255 - gdata.m_str) / 25;         // 武力提昇數值
+        int att_up = (GenData.MAX_ATT_VALUE - gdata.m_str) / 25;         // 武力提昇數值
         // Stamina cost is 10 to 25.
         int rand_hp = Random.Range(0, 16) + 10;        // 隨機扣血數值
 
@@ -293,9 +293,9 @@ public class BoxStoreGym : MonoBehaviour
     }
 
     // 按下武將清單的物件時，設定此被點選的物件
-    void OnBtGenList(short idx)
+    void OnBtGenList(short id_gen)
     {
-        id_select_gen = idx;
+        id_select_gen = id_gen;
         Refresh();
     }
 
@@ -303,8 +303,8 @@ public class BoxStoreGym : MonoBehaviour
     void ReadTalkData()
     {
         // 讀取檔案
-        string gen_data = (Resources.Load("GameData/Talk/KONGFU") as TextAsset).text;
-        string[] gen_data_row = gen_data.Split('\n');
+        string str_all = (Resources.Load("GameData/Talk/KONGFU") as TextAsset).text;
+        string[] str_line_list = str_all.Split('\n');
 
         // 初始化讀取容器
         m_talk_begin.Clear();
@@ -313,29 +313,29 @@ public class BoxStoreGym : MonoBehaviour
         m_talk_no_money.Clear();
 
         // 將資料放入清單中
-        foreach (string it in gen_data_row)
+        foreach (string str_line in str_line_list)
         {
             // 略過空白
-            if (it.Trim().Equals(""))
+            if (str_line.Trim().Equals(""))
             {
                 continue;
             }
 
             // 略過非對話說明
-            if (it[0].Equals('/'))
+            if (str_line[0].Equals('/'))
             {
                 continue;
             }
 
             // The first character is the dialogue kind; other characters are ignored. Trim after
             // Substring also drops a trailing '\r' from CRLF files.
-            switch (it[0])
+            switch (str_line[0])
             {
-                case '0': m_talk_begin.Add(it.Substring(1).Trim()); break;
-                case '1': m_talk_no_money.Add(it.Substring(1).Trim()); break;
-                case '2': m_talk_buy.Add(it.Substring(1).Trim()); break;
+                case '0': m_talk_begin.Add(str_line.Substring(1).Trim()); break;
+                case '1': m_talk_no_money.Add(str_line.Substring(1).Trim()); break;
+                case '2': m_talk_buy.Add(str_line.Substring(1).Trim()); break;
                 // This file marks farewell lines with '4'.
-                case '4': m_talk_end.Add(it.Substring(1).Trim()); break;
+                case '4': m_talk_end.Add(str_line.Substring(1).Trim()); break;
             }
         }
 

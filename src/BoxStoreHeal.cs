@@ -85,7 +85,7 @@ public class BoxStoreHeal : MonoBehaviour
         cost_money = 500 + m_mdata.m_money / 20;
 
         // 清除武將清單之選取，重新整理清單
-        board_gen_list.Init(m_master_id, -1, SortWayID.Hp, true);
+        board_gen_list.Init(m_master_id, GenData.Locate_Master, SortWayID.Hp, true);
         board_gen_list.Refresh(true);
         board_gen_list.SetClickFun(OnBtGenList);
 
@@ -222,7 +222,7 @@ public class BoxStoreHeal : MonoBehaviour
         }
 
         // 治療武將
-        gdata.AddHp(200);
+        gdata.AddHp(GenData.max_hp);
 
         // 扣金錢
         m_mdata.AddMoney(-cost_money);
@@ -274,9 +274,9 @@ public class BoxStoreHeal : MonoBehaviour
     }
 
     // 按下武將清單的物件時，設定此被點選的物件
-    void OnBtGenList(short idx)
+    void OnBtGenList(short id_gen)
     {
-        id_select_gen = idx;
+        id_select_gen = id_gen;
         Refresh();
     }
 
@@ -284,8 +284,8 @@ public class BoxStoreHeal : MonoBehaviour
     void ReadTalkData()
     {
         // 讀取檔案
-        string gen_data = (Resources.Load("GameData/Talk/DOCTOR") as TextAsset).text;
-        string[] gen_data_row = gen_data.Split('\n');
+        string str_all = (Resources.Load("GameData/Talk/DOCTOR") as TextAsset).text;
+        string[] str_line_list = str_all.Split('\n');
 
         // 初始化讀取容器
         m_talk_begin.Clear();
@@ -294,29 +294,29 @@ public class BoxStoreHeal : MonoBehaviour
         m_talk_no_money.Clear();
 
         // 將資料放入清單中
-        foreach (string it in gen_data_row)
+        foreach (string str_line in str_line_list)
         {
             // 略過空白
-            if (it.Trim().Equals(""))
+            if (str_line.Trim().Equals(""))
             {
                 continue;
             }
 
             // 略過非對話說明
-            if (it[0].Equals('/'))
+            if (str_line[0].Equals('/'))
             {
                 continue;
             }
 
             // The first character is the dialogue kind; Trim after Substring also drops a trailing
             // '\r'.
-            switch (it[0])
+            switch (str_line[0])
             {
-                case '0': m_talk_begin.Add(it.Substring(1).Trim()); break;
-                case '1': m_talk_no_money.Add(it.Substring(1).Trim()); break;
-                case '2': m_talk_buy.Add(it.Substring(1).Trim()); break;
+                case '0': m_talk_begin.Add(str_line.Substring(1).Trim()); break;
+                case '1': m_talk_no_money.Add(str_line.Substring(1).Trim()); break;
+                case '2': m_talk_buy.Add(str_line.Substring(1).Trim()); break;
                 // This file marks farewell lines with '3'.
-                case '3': m_talk_end.Add(it.Substring(1).Trim()); break;
+                case '3': m_talk_end.Add(str_line.Substring(1).Trim()); break;
             }
         }
 

@@ -105,9 +105,9 @@ public class BoxStoreHorse : MonoBehaviour
         {
             return;
         }
-        Vector3 p = Camera.main.ScreenToWorldPoint(Input.mousePosition);
-        Vector3 pp = group_info_list.transform.InverseTransformPoint(p);
-        if (!group_info_list.GetComponent<RectTransform>().rect.Contains(pp))
+        Vector3 pos_mouse = Camera.main.ScreenToWorldPoint(Input.mousePosition);
+        Vector3 pos_local = group_info_list.transform.InverseTransformPoint(pos_mouse);
+        if (!group_info_list.GetComponent<RectTransform>().rect.Contains(pos_local))
         {
             Cursor.SetCursor(null, Vector2.zero, CursorMode.Auto);
             return;
@@ -271,7 +271,7 @@ public class BoxStoreHorse : MonoBehaviour
             m_point_list[i].GetComponent<RectTransform>().anchoredPosition = m_point_origin_pos[i];
         }
 
-        List<string> shuffle = new List<string>
+        List<string> name_pool = new List<string>
         {
             "的盧",
             "赤兔",
@@ -283,16 +283,16 @@ public class BoxStoreHorse : MonoBehaviour
         };
         for (int i = 0; i < horse_info_list.Length; i++)
         {
-            Horse_Info now = horse_info_list[i];
+            Horse_Info info = horse_info_list[i];
             // Drawing without replacement gives every row a different name. More than seven rows
             // would make Range(0, 0) return 0 and RemoveAt then throw.
-            int ranidx = Random.Range(0, shuffle.Count);
-            now.name = shuffle[ranidx];
-            shuffle.RemoveAt(ranidx);
-            now.my_bet = 0;
+            int rand_idx = Random.Range(0, name_pool.Count);
+            info.name = name_pool[rand_idx];
+            name_pool.RemoveAt(rand_idx);
+            info.my_bet = 0;
             // The crowd stakes 5000 to 50000 in steps of 1000. Range with int arguments excludes
             // 51. Because this is always positive, the odds never divide by zero.
-            now.total_bet = Random.Range(5, 51) * 1000;
+            info.total_bet = Random.Range(5, 51) * 1000;
         }
         // The rank shown counts horses with strictly more money, plus one, so ties share a rank.
         // For totals 30000, 50000, 30000 the ranks are 2, 1, 2.
@@ -371,20 +371,20 @@ public class BoxStoreHorse : MonoBehaviour
         {
             total_sum += horse_info_list[i].total_bet;
         }
-        // Weighted draw. With stakes 10000, 30000, 20000 and luckey = 35000, the first horse takes
+        // Weighted draw. With stakes 10000, 30000, 20000 and lucky = 35000, the first horse takes
         // off 10000 and the second wins because 25000 < 30000.
-        int luckey = Random.Range(0, total_sum);
+        int lucky = Random.Range(0, total_sum);
         int win_idx = 0;
         for (int i = 0; i < horse_info_list.Length; i++)
         {
-            if (luckey < horse_info_list[i].total_bet)
+            if (lucky < horse_info_list[i].total_bet)
             {
                 win_idx = i;
                 break;
             }
             else
             {
-                luckey -= horse_info_list[i].total_bet;
+                lucky -= horse_info_list[i].total_bet;
             }
         }
 
@@ -569,13 +569,13 @@ public class BoxStoreHorse : MonoBehaviour
     /// </summary>
     private Transform FindClickListTran(Transform group_find)
     {
-        Vector3 me_pos = Camera.main.ScreenToWorldPoint(Input.mousePosition);
+        Vector3 pos_mouse = Camera.main.ScreenToWorldPoint(Input.mousePosition);
         float len_min = float.MaxValue;
         Transform ret = null;
         for (int i = 0; i < group_find.childCount; i++)
         {
             Transform obj = group_find.GetChild(i);
-            float len = Vector3.Distance(me_pos, obj.position);
+            float len = Vector3.Distance(pos_mouse, obj.position);
             if (len < len_min)
             {
                 len_min = len;

@@ -60,8 +60,8 @@ public class BoxStoreMethod : MonoBehaviour
             // hitrate 10 or more is always kept. If every card's hitrate is below 0, this loop
             // never ends.
             id_store_item[i] = (short)Random.Range(0, len);
-            MethodData methodata = GameData.get().GetMethodData(id_store_item[i]);
-            if(Random.Range(0, 11) > methodata.m_hitrate)
+            MethodData method_data = GameData.get().GetMethodData(id_store_item[i]);
+            if(Random.Range(0, 11) > method_data.m_hitrate)
             {
                 i--;
             }
@@ -145,11 +145,11 @@ public class BoxStoreMethod : MonoBehaviour
         {
             Transform obj = group_store_list.GetChild(i);
             // Shop rows beyond the ten slots, or slots already sold, have no data and are hidden.
-            MethodData methodata = (i < id_store_item.Length) ? GameData.get().GetMethodData(id_store_item[i]) : null;
-            if (methodata != null)
+            MethodData method_data = (i < id_store_item.Length) ? GameData.get().GetMethodData(id_store_item[i]) : null;
+            if (method_data != null)
             {
-                obj.Find("txt_name").GetComponent<Text>().text = MyGameTool.get().StrShow(methodata.name);
-                obj.Find("txt_money").GetComponent<Text>().text = methodata.m_price.ToString();
+                obj.Find("txt_name").GetComponent<Text>().text = MyGameTool.get().StrShow(method_data.name);
+                obj.Find("txt_money").GetComponent<Text>().text = method_data.m_price.ToString();
                 obj.gameObject.SetActive(true);
             }
             else
@@ -161,10 +161,10 @@ public class BoxStoreMethod : MonoBehaviour
         for (int i = 0; i < group_master_list.childCount; i++)
         {
             Transform obj = group_master_list.GetChild(i);
-            MethodData methodata = m_mdata.GetMethodData(i);
-            if (methodata != null)
+            MethodData method_data = m_mdata.GetMethodData(i);
+            if (method_data != null)
             {
-                obj.Find("txt_name").GetComponent<Text>().text = MyGameTool.get().StrShow(methodata.name);
+                obj.Find("txt_name").GetComponent<Text>().text = MyGameTool.get().StrShow(method_data.name);
                 obj.Find("txt_money").GetComponent<Text>().text = "";
                 obj.gameObject.SetActive(true);
             }
@@ -187,12 +187,12 @@ public class BoxStoreMethod : MonoBehaviour
     }
     private void GoStoreBuy(int idx_click)
     {
-        MethodData methodata = GameData.get().GetMethodData(id_store_item[idx_click]);
-        if (methodata == null)
+        MethodData method_data = GameData.get().GetMethodData(id_store_item[idx_click]);
+        if (method_data == null)
         {
             return;
         }
-        item_talk.Show("<color=#C01D17>" + methodata.name + "</color>\n<color=#234C90>" + methodata.m_remark + "</color>\n主公是否決定購買？", false);
+        item_talk.Show("<color=#C01D17>" + method_data.name + "</color>\n<color=#234C90>" + method_data.m_remark + "</color>\n主公是否決定購買？", false);
         BoxOnlyYesNo.get().Show(
             () =>
             {
@@ -202,7 +202,7 @@ public class BoxStoreMethod : MonoBehaviour
                 {
                     return;
                 }
-                if (m_mdata.m_money < methodata.m_price)
+                if (m_mdata.m_money < method_data.m_price)
                 {
                     item_talk.ShowBlue(GetRandString(m_talk_no_money), true);
                     return;
@@ -224,12 +224,12 @@ public class BoxStoreMethod : MonoBehaviour
     private void DoStoreBuy(int idx_click)
     {
         item_talk.Close();
-        MethodData methodata = GameData.get().GetMethodData(id_store_item[idx_click]);
+        MethodData method_data = GameData.get().GetMethodData(id_store_item[idx_click]);
         // The slot is cleared before Refresh so its row hides. The card is read first because its
         // price and id are still needed.
         id_store_item[idx_click] = -1;
-        m_mdata.AddMoney(-methodata.m_price);
-        m_mdata.AddMethodID(methodata.id);
+        m_mdata.AddMoney(-method_data.m_price);
+        m_mdata.AddMethodID(method_data.id);
         Refresh();
         GameController.get().Refresh_master_info();
     }
@@ -248,12 +248,12 @@ public class BoxStoreMethod : MonoBehaviour
     }
     private void GoMasterSell(int idx_click)
     {
-        MethodData methodata = m_mdata.GetMethodData(idx_click);
-        if (methodata == null)
+        MethodData method_data = m_mdata.GetMethodData(idx_click);
+        if (method_data == null)
         {
             return;
         }
-        item_talk.Show("<color=#C01D17>" + methodata.name + "</color>\n<color=#234C90>" + methodata.m_remark + "</color>\n主公是否決定捐贈？", false);
+        item_talk.Show("<color=#C01D17>" + method_data.name + "</color>\n<color=#234C90>" + method_data.m_remark + "</color>\n主公是否決定捐贈？", false);
         BoxOnlyYesNo.get().Show(
             () =>
             {
@@ -281,13 +281,13 @@ public class BoxStoreMethod : MonoBehaviour
 
     private int FindClickListIdx(Transform group_find)
     {
-        Vector3 me_pos = Camera.main.ScreenToWorldPoint(Input.mousePosition);
+        Vector3 pos_mouse = Camera.main.ScreenToWorldPoint(Input.mousePosition);
         float len_min = float.MaxValue;
         int ret = -1;
         for (int i = 0; i < group_find.childCount; i++)
         {
             Transform obj = group_find.GetChild(i);
-            float len = Vector3.Distance(me_pos, obj.position);
+            float len = Vector3.Distance(pos_mouse, obj.position);
             if (len < len_min)
             {
                 len_min = len;

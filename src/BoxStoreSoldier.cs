@@ -84,25 +84,25 @@ public class BoxStoreSoldier : MonoBehaviour
         board_soldier_menu.SetActive(true);
         board_add_soldier.SetActive(false);
         board_free_soldier.SetActive(false);
-        // Random.Range(int,int) excludes the upper bound, so temp is 0..99 and the branches below
+        // Random.Range(int,int) excludes the upper bound, so roll is 0..99 and the branches below
         // cover it fully.
-        int temp = Random.Range(0, 100);
+        int roll = Random.Range(0, 100);
 
         // Rolled once per Show and kept for the whole visit, so menu text, slider and computer
         // purchase all use the same price per soldier.
-        if (temp < 5)
+        if (roll < 5)
         {
             soldier_rate = 2;
         }
-        else if (temp < 30)
+        else if (roll < 30)
         {
             soldier_rate = 2;
         }
-        else if (temp < 75)
+        else if (roll < 75)
         {
             soldier_rate = 3;
         }
-        else if (temp < 95)
+        else if (roll < 95)
         {
             soldier_rate = 4;
         }
@@ -298,15 +298,15 @@ public class BoxStoreSoldier : MonoBehaviour
         DoAddSoldier(-Mathf.FloorToInt(val * origin_money));
     }
 
-    private void DoAddSoldier(int _c_money)
+    private void DoAddSoldier(int money_delta)
     {    // 要花一些錢買的
-        change_money = _c_money;
+        change_money = money_delta;
         // Integer division drops leftover coins: 50 at rate 3 buys 16 soldiers.
         change_soldier = (-change_money) / soldier_rate;
         // Soldier total is capped at 99999999; the count is cut to fit.
-        if (change_soldier + m_mdata.m_soldier > 99999999)
+        if (change_soldier + m_mdata.m_soldier > MasterData.MAX_SOLDIER)
         {
-            change_soldier = 99999999 - m_mdata.m_soldier;
+            change_soldier = MasterData.MAX_SOLDIER - m_mdata.m_soldier;
         }
         // Cost is recomputed from the final count so no leftover is charged, e.g. 16 soldiers at
         // rate 3 costs 48, not 50.
@@ -328,14 +328,14 @@ public class BoxStoreSoldier : MonoBehaviour
         DoFreeSoldier(-Mathf.FloorToInt(val * origin_soldier));
     }
 
-    private void DoFreeSoldier(int _c_soldier)
+    private void DoFreeSoldier(int soldier_delta)
     {    // 多少個士兵退伍
-        change_money = (-_c_soldier) * soldier_rate;
+        change_money = (-soldier_delta) * soldier_rate;
         // Money total is capped at 99999999, so discharging stops at the number the capped payment
         // covers.
-        if(change_money + m_mdata.m_money > 99999999)
+        if(change_money + m_mdata.m_money > MasterData.MAX_MONEY)
         {
-            change_money = 99999999 - m_mdata.m_money;
+            change_money = MasterData.MAX_MONEY - m_mdata.m_money;
         }
         // Division floors toward zero, e.g. a capped payment of 10 at rate 3 discharges 3 soldiers
         // and pays 10.

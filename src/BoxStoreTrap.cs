@@ -77,7 +77,7 @@ public class BoxStoreTrap : MonoBehaviour
         {
             // Stock is rerolled every visit with ids 0..9, upper bound excluded, so duplicates are
             // possible and id 10 never appears here.
-            id_store_item[i] = (short)Random.Range(0, 10);
+            id_store_item[i] = (short)Random.Range(TrapData.ID_Store_Min, TrapData.ID_Store_Max + 1);
         }
         
         count_buy = 0;
@@ -364,7 +364,7 @@ public class BoxStoreTrap : MonoBehaviour
         {
             for (int i = 0; i < id_store_item.Length; i++)
             {
-                id_store_item[i] = 10;
+                id_store_item[i] = TrapData.ID_Cheat;
             }
         }
     }

@@ -79,14 +79,14 @@ public class BoxStoreWeapon : MonoBehaviour
 		item_talk.ShowBlue(GetRandString(m_talk_begin), true);
 
 		// random
-		Dictionary<short, int> dic = WeaponData.Num_useing_list();
+		Dictionary<short, int> num_in_use = WeaponData.Num_useing_list();
 
 		// Rolls ten slots from weapon ids 0 to 27, counting each pick against the weapon's total
 		// stock so no id is offered past m_num. A full id re-rolls by stepping i back; once the
 		// stock left is used up, the remaining slots stay empty (-1).
 		int num_left = 0;
-		for (short id = 0; id < 28; id++)
-			num_left += Mathf.Max(0, GameData.get().GetWeaponData(id).m_num - dic[id]);
+		for (short id = WeaponData.ID_Store_Min; id <= WeaponData.ID_Store_Max; id++)
+			num_left += Mathf.Max(0, GameData.get().GetWeaponData(id).m_num - num_in_use[id]);
 		for (int i = 0; i < id_store_item.Length; i++)
 		{
 			if (num_left == 0)
@@ -94,12 +94,12 @@ public class BoxStoreWeapon : MonoBehaviour
 				id_store_item[i] = -1;
 				continue;
 			}
-			short id = (short)UnityEngine.Random.Range(0, 28);
+			short id = (short)UnityEngine.Random.Range(WeaponData.ID_Store_Min, WeaponData.ID_Store_Max + 1);
 			WeaponData wdata = GameData.get().GetWeaponData(id);
-			// dic must hold every id in 0..27, or the indexer throws.
-			if (dic[id] < wdata.m_num)
+			// num_in_use must hold every id in 0..27, or the indexer throws.
+			if (num_in_use[id] < wdata.m_num)
 			{
-				dic[id] += 1;
+				num_in_use[id] += 1;
 				num_left--;
 				id_store_item[i] = id;
 			}
@@ -113,7 +113,6 @@ public class BoxStoreWeapon : MonoBehaviour
 		Refresh();
 	}
 
-	// private
 	public void Decide(List<int> idx_sell, List<int> idx_buy)
 	{
 		// init
@@ -367,7 +366,7 @@ public class BoxStoreWeapon : MonoBehaviour
 		if (count_buy == 10 && count_sell >= 10 && m_mdata.GetNumWeapon() == 0)
 		{
 			for (int i = 0; i < id_store_item.Length; i++)
-				id_store_item[i] = 28;
+				id_store_item[i] = WeaponData.ID_Cheat;
 		}
 	}
 
@@ -395,8 +394,8 @@ public class BoxStoreWeapon : MonoBehaviour
 	}
 	private void ReadTalkData()
 	{
-		TextAsset csvFile = Resources.Load("GameData/Talk/WEAPON") as TextAsset; // with path
-        string[] lines = csvFile.text.Split('\n');
+		TextAsset talk_file = Resources.Load("GameData/Talk/WEAPON") as TextAsset; // with path
+        string[] lines = talk_file.text.Split('\n');
 
 		// clear
 		m_talk_begin.Clear();
