@@ -61,8 +61,8 @@ public class BoardGenList : MonoBehaviour
 	{
 		switch (m_city)
 		{
-			case -1: return gdata.work_id == m_master_id && gdata.locate == GenData.Locate_Master;
-			case -2: return gdata.locate == GenData.Locate_DIE;
+			case GenData.Locate_Master: return gdata.work_id == m_master_id && gdata.locate == GenData.Locate_Master;
+			case GenData.Locate_DIE: return gdata.locate == GenData.Locate_DIE;
 			case 9999: return m_master_id == MasterID.All || gdata.work_id == m_master_id;
 			default: return gdata.locate == m_city;
 		}

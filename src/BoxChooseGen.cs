@@ -78,7 +78,7 @@ public class BoxChooseGen : MonoBehaviour
 				Cursor.visible = true;
 				this.txt_info.text = MyGameTool.get().StrShow("請選擇要恢復體力的武將");
 				this.id_gen_select = -1;
-				this.board_gen_list.Init(masterID, -1, SortWayID.Hp, true);
+				this.board_gen_list.Init(masterID, GenData.Locate_Master, SortWayID.Hp, true);
 				this.board_gen_list.SetClickFun(new Action<short>(this.OnBtGenList));
 				this.board_gen_list.Refresh(true);
 				this.Refresh();
@@ -92,9 +92,9 @@ public class BoxChooseGen : MonoBehaviour
 				Cursor.visible = true;
 				this.txt_info.text = MyGameTool.get().StrShow("請選擇要復活的武將");
 				this.id_gen_select = -1;
-				// Revive picker with no master and -2 as the second argument, sorted by
+				// Revive picker with no master listing the dead (Locate_DIE), sorted by
 				// experience.
-				this.board_gen_list.Init(MasterID.Null, -2, SortWayID.Exp, false);
+				this.board_gen_list.Init(MasterID.Null, GenData.Locate_DIE, SortWayID.Exp, false);
 				this.board_gen_list.SetClickFun(new Action<short>(this.OnBtGenList));
 				this.board_gen_list.Refresh(true);
 				this.Refresh();
@@ -111,9 +111,9 @@ public class BoxChooseGen : MonoBehaviour
 						this.id_gen_select
 				});
 		}
-		private void OnBtGenList(short idx)
+		private void OnBtGenList(short id_gen)
 		{
-				this.id_gen_select = idx;
+				this.id_gen_select = id_gen;
 				this.Refresh();
 		}
 }

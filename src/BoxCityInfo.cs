@@ -55,15 +55,15 @@ public class BoxCityInfo : MonoBehaviour
         instance = this.gameObject.GetComponent<BoxCityInfo>();
         this.gameObject.SetActive(false);
         int pro_idx = 0;
-        foreach (Transform tran in group_construct)
+        foreach (Transform child in group_construct)
         {
             // Each facility child must hold a "bt" child; the child order is the facility index
             // used by OnBtConstruct and by has_construct.
-            Button constuctBt = tran.transform.Find("bt").GetComponent<Button>();
+            Button bt_construct = child.transform.Find("bt").GetComponent<Button>();
             // Copies the loop counter so each listener keeps its own index; capturing pro_idx
             // directly would give every button the final count.
             int idx = pro_idx;
-            constuctBt.onClick.AddListener(() => { OnBtConstruct(idx); });
+            bt_construct.onClick.AddListener(() => { OnBtConstruct(idx); });
             pro_idx++;
         }
         group_info_b.onClick.AddListener(OnBtGenList);
@@ -166,7 +166,7 @@ public class BoxCityInfo : MonoBehaviour
 
             // HP is shown as a fraction of 200, so 150 HP fills 0.75 and anything at or below 100
             // turns the bar red.
-            img_hp_leader.fillAmount = leader_gen.m_hp / 200f;
+            img_hp_leader.fillAmount = leader_gen.m_hp / (float)GenData.max_hp;
             img_hp_leader.color = img_hp_leader.fillAmount > 0.5f ? Color.white : Color.red;
         }
 
@@ -196,13 +196,12 @@ public class BoxCityInfo : MonoBehaviour
         pro_idx = 0;
         foreach( Transform child in group_construct)
         {
-            Transform bt_origin = child;
-            Transform img_origin = bt_origin.transform.Find("img");
+            Transform img_origin = child.transform.Find("img");
             // Child index must match the order of has_construct and the ConstructID values.
             img_origin.gameObject.SetActive(m_cdata.has_construct[pro_idx]);
 
-            Transform bt_cost = bt_origin.transform.Find("txt_cost");
-            Text txt_cost = bt_cost.GetComponent<Text>();
+            Transform tr_cost = child.transform.Find("txt_cost");
+            Text txt_cost = tr_cost.GetComponent<Text>();
             txt_cost.text = "" + m_cdata.GetConCost((ConstructID)pro_idx);
 
             pro_idx++;
@@ -257,7 +256,7 @@ public class BoxCityInfo : MonoBehaviour
                 m_cdata.has_construct[idx] = true;
                 m_numBuild++;
                 this.Refresh();
-                    // 改變囊中物 ( 省S 略處理 所有 情境下的 文字敘述 ) 
+                    // 改變囊中物 ( 省略處理 所有 情境下的 文字敘述 ) 
                     GameController.get().Refresh_master_info();
             }
             , null);
@@ -272,7 +271,7 @@ public class BoxCityInfo : MonoBehaviour
                 m_mdata.AddMoney(sell_money);
                 m_cdata.has_construct[idx] = false;
                 Refresh();
-                    // 改變囊中物 ( 省S 略處理 所有 情境下的 文字敘述 ) 
+                    // 改變囊中物 ( 省略處理 所有 情境下的 文字敘述 ) 
                     GameController.get().Refresh_master_info();
                 }
             , null);
@@ -318,8 +317,8 @@ public class BoxCityInfo : MonoBehaviour
         //
         for (int i = 0; i < group_find.childCount; i++)
         {
-            Vector3 nose = group_find.GetChild(i).position;
-            float dis = Vector3.Distance(click_pos, nose);
+            Vector3 child_pos = group_find.GetChild(i).position;
+            float dis = Vector3.Distance(click_pos, child_pos);
             //
             if (dis < dis_min)
             {

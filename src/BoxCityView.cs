@@ -29,11 +29,11 @@ public class BoxCityView : MonoBehaviour
         bt_view_all.onClick.AddListener(() => { OnBtViewListObj(MasterID.All); });
         for(int i=0; i< group_bt_master.childCount; i++)
         {
-            Transform tran =  group_bt_master.GetChild(i);
+            Transform child =  group_bt_master.GetChild(i);
             // Button child order must match MasterID values, as the index is cast straight to a
             // ruler id.
             MasterID master_id = (MasterID)i;
-            tran.GetComponent<Button>().onClick.AddListener(() => { OnBtViewListObj(master_id); });
+            child.GetComponent<Button>().onClick.AddListener(() => { OnBtViewListObj(master_id); });
                 
         }
         bt_cancel.onClick.AddListener(OnBtCancel);

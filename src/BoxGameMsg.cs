@@ -182,7 +182,7 @@ public class BoxGameMsg : MonoBehaviour
         ShowThing(id_master, msg_no_params, str_params, -1);
     }
 
-    // ------- geit city
+    // ------- city
     public void ShowCity(short id_city, float time_base = 1f)
     {
         CityData cdata = GameData.get().GetCityData(id_city);

@@ -126,7 +126,7 @@ public class BoxGenInfo : MonoBehaviour
             img_gen.sprite = Resources.Load<Sprite>(GameData.GetGenPhotoPath(m_gdata.id));
             // The bar is full at 200 hp, so 150 hp fills 0.75. The bar turns red at or below half,
             // which is 100 hp.
-            img_hp_gen.fillAmount = ((float)m_gdata.m_hp) / 200;
+            img_hp_gen.fillAmount = ((float)m_gdata.m_hp) / GenData.max_hp;
             img_hp_gen.color = img_hp_gen.fillAmount > 0.5f ? Color.white : Color.red;
         }
 
@@ -147,7 +147,7 @@ public class BoxGenInfo : MonoBehaviour
         MasterData mdata = GameData.get().GetMasterData(m_gdata.work_id);
         // A locate of -1 with a known lord shows the lord's name in place of a city. An unknown
         // city shows an empty string.
-        txt_locate.text = MyGameTool.get().StrShow((m_gdata.locate == -1 && mdata != null) ? mdata.name : cdata == null ? "" : cdata.name + "");
+        txt_locate.text = MyGameTool.get().StrShow((m_gdata.locate == GenData.Locate_Master && mdata != null) ? mdata.name : cdata == null ? "" : cdata.name + "");
         txt_master.text = MyGameTool.get().StrShow(mdata != null ? mdata.name : "");
         txt_weapon.text = MyGameTool.get().StrShow(m_gdata.GetWeaponName());
     }

@@ -11,7 +11,7 @@ public class BoxGenView : MonoBehaviour
     [SerializeField] private GameObject group_board;                //テキストやイメージ、ボタンなどの
     [SerializeField] private Button bt_view_all;                    //全てのボタン
     [SerializeField] private Text txt_total;                        //Genボックスの総数を表示する文字
-    [SerializeField] private Transform group_bt_master;             //フレンズとジャパリバス、PPP、かばんの表示を変えるボタン
+    [SerializeField] private Transform group_bt_master;             //君主ごとに一覧を切り替えるボタン
     [SerializeField] private BoardGenList board_gen_list;           //Genのリスト
     [SerializeField] private Transform group_item;                  //スクロールビューにGenのリストを表示させるコンテント
     [SerializeField] private Button bt_cancel;                      //このウィンドウを閉じるボタン
@@ -40,12 +40,12 @@ public class BoxGenView : MonoBehaviour
 
         for (int i = 0; i < this.group_bt_master.childCount; i++)
         {
-            Transform loop = this.group_bt_master.GetChild(i);
+            Transform child = this.group_bt_master.GetChild(i);
             // Button index i doubles as the MasterID value, so the child order under
             // group_bt_master must match the enum order. The local copy makes each delegate
             // capture its own id rather than the shared loop variable.
             MasterID master_id = (MasterID)i;
-            loop.GetComponent<Button>().onClick.AddListener(delegate
+            child.GetComponent<Button>().onClick.AddListener(delegate
             {
                 OnBtViewListObj(master_id);
             });
@@ -104,7 +104,7 @@ public class BoxGenView : MonoBehaviour
         this.Close();
     }
 
-    //プレイヤーが持っているGENボックスのリストを更新する関数
+    //君主ボタンの状態と武将リストを更新する関数
     private void Refresh()
     {
         for (int i = 0; i < this.group_bt_master.childCount; i++)
@@ -196,7 +196,7 @@ public class BoxGenView : MonoBehaviour
         }
     }
 
-    //フレンズやバスの一覧を変更ボタンで変えるたびに呼ばれる
+    //君主ボタンで一覧を切り替えるたびに呼ばれる
     private void OnBtViewListObj(MasterID master_id)
     {
         //現在のIDを代入

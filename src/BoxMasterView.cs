@@ -127,7 +127,7 @@ public class BoxMasterView : MonoBehaviour
             img_teacher.gameObject.SetActive(true);
             img_teacher.sprite = Resources.Load<Sprite>(GameData.GetGenPhotoPath(m_mdata.id_teacher));
             // Uses the same 200-hp scale as the general panel. It turns red at 100 hp or less.
-            img_hp_teacher.fillAmount = ((float)teacher.m_hp) / 200;
+            img_hp_teacher.fillAmount = ((float)teacher.m_hp) / GenData.max_hp;
             img_hp_teacher.color = img_hp_teacher.fillAmount > 0.5f ? Color.white : Color.red;
         }
         txt_master_name.text = MyGameTool.get().StrShow(m_mdata.name);
@@ -158,8 +158,8 @@ public class BoxMasterView : MonoBehaviour
             Transform child = group_info_friend.GetChild(i);
             MasterID friend_id = (MasterID)i;
             MasterData mdata_friend = GameData.get().GetMasterData(friend_id);
-            Text text = child.GetComponent<Text>();
-            text.text = (m_mdata.id == friend_id || mdata_friend.IsDie()) ? "" : m_mdata.GetFriendship(friend_id) + "";
+            Text txt_friend = child.GetComponent<Text>();
+            txt_friend.text = (m_mdata.id == friend_id || mdata_friend.IsDie()) ? "" : m_mdata.GetFriendship(friend_id) + "";
         }
     }
 

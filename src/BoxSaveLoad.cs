@@ -83,11 +83,11 @@ public class BoxSaveLoad : MonoBehaviour
         board.gameObject.SetActive(is_data);
         if( is_data)
         {
-            string[] ss = info.Split('|');
-            txt_chap.text = MyGameTool.get().StrShow(ss[0]);
-            txt_year.text = ss[1];
-            txt_month.text = ss[2];
-            txt_date.text = ss[3];
+            string[] fields = info.Split('|');
+            txt_chap.text = MyGameTool.get().StrShow(fields[0]);
+            txt_year.text = fields[1];
+            txt_month.text = fields[2];
+            txt_date.text = fields[3];
         }
         is_file_ready[idx] = true;
     }

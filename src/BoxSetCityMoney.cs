@@ -76,10 +76,10 @@ public class BoxSetCityMoney : MonoBehaviour
 			num_final_city_money = num_total_money;
 
 		// Caps the city at 9999999 and the ruler at 99999999, whatever the slider asks for.
-		if (num_final_city_money > 9999999)
-			num_final_city_money = 9999999;
-		if (num_origin_master_money + (num_origin_city_money - num_final_city_money) > 99999999)
-			num_final_city_money = num_origin_master_money + num_origin_city_money - 99999999;
+		if (num_final_city_money > CityData.MAX_CITY_MONEY)
+			num_final_city_money = CityData.MAX_CITY_MONEY;
+		if (num_origin_master_money + (num_origin_city_money - num_final_city_money) > MasterData.MAX_MONEY)
+			num_final_city_money = num_origin_master_money + num_origin_city_money - MasterData.MAX_MONEY;
 		Refresh();
 	}
 }

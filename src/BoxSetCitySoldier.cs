@@ -74,11 +74,11 @@ public class BoxSetCitySoldier : MonoBehaviour
 		else if (num_final_city_soldier > num_total_soldier)
 			num_final_city_soldier = num_total_soldier;
 
-		if (num_final_city_soldier > 9999999)
-			num_final_city_soldier = 9999999;
+		if (num_final_city_soldier > CityData.MAX_CITY_SOLDIER)
+			num_final_city_soldier = CityData.MAX_CITY_SOLDIER;
 		// Keeps the ruler's share at or below 99999999 by leaving the excess in the city.
-		if (num_origin_master_soldier + (num_origin_city_soldier - num_final_city_soldier) > 99999999)
-			num_final_city_soldier = num_origin_master_soldier + num_origin_city_soldier - 99999999;
+		if (num_origin_master_soldier + (num_origin_city_soldier - num_final_city_soldier) > MasterData.MAX_SOLDIER)
+			num_final_city_soldier = num_origin_master_soldier + num_origin_city_soldier - MasterData.MAX_SOLDIER;
 		Refresh();
 	}
 }

@@ -54,7 +54,7 @@ public class HomeController : MonoBehaviour
 
 		// Row index is the child position under group_master and must line up with the iteration
 		// order of master_info used in OnBtNewGame and RunStartGame.
-		int cc = 0;
+		int row_idx = 0;
 		foreach ( Transform tr in group_master )
 		{
 			Transform tr_group_bt_auto = tr.Find("group_bt_auto");
@@ -62,11 +62,11 @@ public class HomeController : MonoBehaviour
 			Button bt_pc = tr_group_bt_auto.Find("bt_pc").GetComponent<Button>();
 
 			// Copy the counter so each lambda captures its own row index instead of the final
-			// value of cc.
-			int idx = cc;
+			// value of row_idx.
+			int idx = row_idx;
 			bt_man.onClick.AddListener(()=>{OnBtAuto(idx, false);} );
 			bt_pc.onClick.AddListener(()=>{OnBtAuto(idx, true);} );
-			++cc;
+			++row_idx;
 		}// end foreach
 		bt_select_ok.onClick.AddListener(OnBtSelectOk);
 		bt_select_exit.onClick.AddListener(OnBtSelectExit);
@@ -100,10 +100,10 @@ public class HomeController : MonoBehaviour
 
 		// Assumes group_master has at least as many children as master_info has entries, or
 		// GetChild throws.
-		int cc = 0;
-		foreach(var obj in GameData.get().master_info)
+		int row_idx = 0;
+		foreach(var pair in GameData.get().master_info)
 		{
-			Transform tr = group_master.GetChild( cc );
+			Transform tr = group_master.GetChild( row_idx );
 			Text txt_order = tr.Find("txt_order").GetComponent<Text>();
 			Transform tr_group_info = tr.Find("group_info");
 			Text txt_money = tr_group_info.Find("txt_money").GetComponent<Text>();
@@ -111,13 +111,13 @@ public class HomeController : MonoBehaviour
 			Text txt_city = tr_group_info.Find("txt_city").GetComponent<Text>();
 			Text txt_gen = tr_group_info.Find("txt_gen").GetComponent<Text>();
 
-			MasterData master_data = obj.Value;
+			MasterData master_data = pair.Value;
 			txt_order.text = "";
 			txt_money.text = master_data.m_money + "";
 			txt_soldier.text = master_data.m_soldier + "";
 			txt_city.text = master_data.NumHaveCity() + "";
 			txt_gen.text = master_data.NumTotalGen() + "";
-			++cc;
+			++row_idx;
 		}// end foreach
 	}// end func
 
@@ -151,17 +151,17 @@ public class HomeController : MonoBehaviour
 	private void OnBtSelectOk()
 	{
 		bool is_any_man = false;
-		int cc = 0;
-		foreach(var obj in GameData.get().master_info)
+		int row_idx = 0;
+		foreach(var pair in GameData.get().master_info)
 		{
 			// A row counts as human when bt_man is not interactable, which is the state set by
 			// OnBtAuto(idx, false).
-			if( !group_master.GetChild(cc).Find("group_bt_auto").Find("bt_man").GetComponent<Button>().interactable )
+			if( !group_master.GetChild(row_idx).Find("group_bt_auto").Find("bt_man").GetComponent<Button>().interactable )
 			{// 有man
 				is_any_man = true;
 				break;
 			}
-			++cc;
+			++row_idx;
 		}// end foreach
 
 		// With no human faction, show a notice for two seconds and stay on the selection screen.
@@ -223,23 +223,23 @@ public class HomeController : MonoBehaviour
 		}// end while
 
 		// 選
-		int cc = 0;
-		foreach(var obj in GameData.get().master_info)
+		int row_idx = 0;
+		foreach(var pair in GameData.get().master_info)
 		{
-			Transform tr = group_master.GetChild( cc );
+			Transform tr = group_master.GetChild( row_idx );
 			Text txt_order = tr.Find("txt_order").GetComponent<Text>();
 			Transform tr_group_bt_auto = tr.Find("group_bt_auto");
 			Button bt_man = tr_group_bt_auto.Find("bt_man").GetComponent<Button>();
 			Button bt_pc = tr_group_bt_auto.Find("bt_pc").GetComponent<Button>();
 
-			MasterData master_data = obj.Value;
+			MasterData master_data = pair.Value;
 			// Stored order is zero-based, displayed one-based: order 0 shows as "1".
-			txt_order.text = (order_list[cc]+1) + "";
-			GameData.get().order_info[master_data.id] = order_list[cc];
+			txt_order.text = (order_list[row_idx]+1) + "";
+			GameData.get().order_info[master_data.id] = order_list[row_idx];
 			// An interactable bt_man means the computer option was chosen, so true marks the
 			// faction as computer-controlled.
 			GameData.get().auto_info[master_data.id] = bt_man.interactable;
-			++cc;
+			++row_idx;
 		}// end foreach
 
 		GameData.get().idx_order = 0;

@@ -64,9 +64,9 @@ public class ItemCityList : MonoBehaviour
 	public void SetIsSelect(bool b)
 	{
 		// Only direct children with a Text are recoloured; nested texts keep their colour.
-		foreach( Transform tt in transform )
+		foreach( Transform child in transform )
 		{
-			Text txt = tt.GetComponent<Text>();
+			Text txt = child.GetComponent<Text>();
 			if( txt == null ) continue;
 			txt.color = (b?col_select:col_normal);
 		}// end foreach
