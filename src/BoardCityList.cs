@@ -96,7 +96,7 @@ public class BoardCityList : MonoBehaviour
 		}
 	}
 
-	public int GeNumItem()
+	public int GetNumItem()
 	{
 		return m_items.Count;
 	}

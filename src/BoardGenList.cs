@@ -116,7 +116,7 @@ public class BoardGenList : MonoBehaviour
 		}
 	}
 
-	public int GeNumItem()
+	public int GetNumItem()
 	{
 		return m_items.Count;
 	}

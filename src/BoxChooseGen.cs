@@ -105,7 +105,7 @@ public class BoxChooseGen : MonoBehaviour
 		/// </summary>
 		public void Refresh()
 		{
-				this.txt_num.text = string.Concat(this.board_gen_list.GeNumItem());
+				this.txt_num.text = string.Concat(this.board_gen_list.GetNumItem());
 				this.board_gen_list.SetLight(new short[]
 				{
 						this.id_gen_select

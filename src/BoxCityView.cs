@@ -50,7 +50,7 @@ public class BoxCityView : MonoBehaviour
         // --------
         now_select_id = masterID;
         board_city_list.Init(now_select_id, SortWayCity.Name, true);
-        board_city_list.SetClickFun(OnBtGenList);
+        board_city_list.SetClickFun(OnBtCityList);
         Refresh();
     }
     void Close()
@@ -85,10 +85,10 @@ public class BoxCityView : MonoBehaviour
         bt_view_all.interactable = now_select_id != MasterID.All;
         //
         board_city_list.Refresh(true);
-        txt_total.text = "" + board_city_list.GeNumItem();
+        txt_total.text = "" + board_city_list.GetNumItem();
     }
 
-    void OnBtGenList(short id_city)
+    void OnBtCityList(short id_city)
     {
         // Highlights the chosen city before the detail panel opens; the panel opens read-only,
         // since building defaults to off.

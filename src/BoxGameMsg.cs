@@ -32,7 +32,7 @@ public class BoxGameMsg : MonoBehaviour
         this.transform.SetAsLastSibling();
         this.gameObject.SetActive(true);
         // ==========
-        int len = GetSrtLenthNoRich(msg);
+        int len = GetStrLengthNoRich(msg);
         // Board size follows visible length without rich-text tags: up to 15 characters small, 16
         // to 39 medium, 40 or more big.
         Transform b_select = len <= 15 ? SelectBoard("msg_small")
@@ -269,7 +269,7 @@ public class BoxGameMsg : MonoBehaviour
         return select;
     }
     // 裸字數
-    public  static int GetSrtLenthNoRich(string msg_with_rich)
+    public  static int GetStrLengthNoRich(string msg_with_rich)
     {
         int len = 0;
         for(int i= 0; i< msg_with_rich.Length; i++)

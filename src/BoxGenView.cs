@@ -120,7 +120,7 @@ public class BoxGenView : MonoBehaviour
         this.board_gen_list.Refresh(true);
 
         // Refresh runs before the count is read, so the total shown matches the filtered list.
-        this.txt_total.text = this.board_gen_list.GeNumItem().ToString();
+        this.txt_total.text = this.board_gen_list.GetNumItem().ToString();
     }
 
     //Genのリストのボタンを押した時の処理

@@ -95,7 +95,7 @@ public class BoxSelectCityAct : MonoBehaviour
         bt_go_defcity_base.gameObject.SetActive(true);
 
         bt_go_defcity_fight.onClick.AddListener(OnBtGoDefCityFight);
-        bt_go_defcity_base.onClick.AddListener(OnBtGDefoCityBase);
+        bt_go_defcity_base.onClick.AddListener(OnBtGoDefCityBase);
     }
 
     public void Decide(CityActID _act_id)
@@ -187,7 +187,7 @@ public class BoxSelectCityAct : MonoBehaviour
         Close();
     }
 
-    void OnBtGDefoCityBase()
+    void OnBtGoDefCityBase()
     {
         id_cityact = CityActID.DefSelectCityBase;
         Close();

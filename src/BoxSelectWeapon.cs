@@ -42,7 +42,7 @@ public class BoxSelectWeapon : MonoBehaviour
 		bt_exit.onClick.AddListener(OnBtCancel);
 		group_drag.GetComponent<Button>().onClick.AddListener(OnClickGroupDrag);
 		area_drag_list.onClick.AddListener(OnClickWeaponNameList);
-		area_drag_target.onClick.AddListener(OnClickGenNameDefend);
+		area_drag_target.onClick.AddListener(OnClickGenNameTarget);
 		group_drag.SetActive(false);
 	}
 	public void Show(MasterID master_id)
@@ -133,7 +133,7 @@ public class BoxSelectWeapon : MonoBehaviour
 		idx_drag = now_idx;
 		StartCoroutine(PlayDragItem());
 	}
-	void OnClickGenNameDefend()
+	void OnClickGenNameTarget()
 	{
 		StopAllCoroutines();
 		short gen_id = FindClickGenID();

@@ -55,7 +55,7 @@ public class BoxStoreBook : MonoBehaviour
 		instance = gameObject.GetComponent<BoxStoreBook>();
 		gameObject.SetActive(false);
 
-		area_bt_store.onClick.AddListener(OnClickBtSrore);
+		area_bt_store.onClick.AddListener(OnClickBtStore);
 		bt_gen_exit.onClick.AddListener(OnBtCancel);
 		bt_gen_ok.onClick.AddListener(ShowBook);
 		bt_book_exit.onClick.AddListener(OnBtBookExit);
@@ -184,7 +184,7 @@ public class BoxStoreBook : MonoBehaviour
 	}
 	public void RefreshGen()
 	{
-		txt_num.text = board_gen_list.GeNumItem() + "";
+		txt_num.text = board_gen_list.GetNumItem() + "";
 		board_gen_list.SetLight(new short[] { id_gen_select });
 	}
 	private void OnBtGenList(short id_gen)
@@ -239,7 +239,7 @@ public class BoxStoreBook : MonoBehaviour
 		}
 	}
 
-	void OnClickBtSrore()
+	void OnClickBtStore()
 	{
 		int idx_click = FindClickListIdx(group_store_list);
 		if (idx_click < 0 || idx_click >= id_store_item.Length)

@@ -39,7 +39,7 @@ public class BoxStoreGetgen : MonoBehaviour
         instance = gameObject.GetComponent<BoxStoreGetgen>();
         gameObject.SetActive(false);
 
-        area_bt_store.onClick.AddListener(OnClickBtSrore);
+        area_bt_store.onClick.AddListener(OnClickBtStore);
         bt_exit.onClick.AddListener(OnBtCancel);
 
         for (int idx = 0; (idx<item_talk_list.Length) && (idx<group_talk.childCount); idx++) {
@@ -186,7 +186,7 @@ public class BoxStoreGetgen : MonoBehaviour
     }
 
     // 欲購買 商品
-    void OnClickBtSrore()
+    void OnClickBtStore()
     {
         int idx_click = FindClickListIdx(group_store_list);
         if (idx_click < 0 || idx_click >= id_store_item.Length)

@@ -32,7 +32,7 @@ public class BoxStoreMethod : MonoBehaviour
     {
         instance = gameObject.GetComponent<BoxStoreMethod>();
         gameObject.SetActive(false);
-        area_bt_store.onClick.AddListener(OnClickBtSrore);
+        area_bt_store.onClick.AddListener(OnClickBtStore);
         area_bt_master.onClick.AddListener(OnClickBtMaster);
         bt_exit.onClick.AddListener(OnBtCancel);
     }
@@ -176,7 +176,7 @@ public class BoxStoreMethod : MonoBehaviour
     }
 
 
-    private void OnClickBtSrore()
+    private void OnClickBtStore()
     {
         int select_idx = FindClickListIdx(group_store_list);
         if (select_idx < 0 || select_idx >= id_store_item.Length)

@@ -48,7 +48,7 @@ public class BoxStoreTrap : MonoBehaviour
         instance = gameObject.GetComponent<BoxStoreTrap>();
         gameObject.SetActive(false);
 
-        area_bt_store.onClick.AddListener(OnClickBtSrore);
+        area_bt_store.onClick.AddListener(OnClickBtStore);
         area_bt_master.onClick.AddListener(OnClickBtMaster);
         bt_exit.onClick.AddListener(OnBtCancel);
     }
@@ -235,7 +235,7 @@ public class BoxStoreTrap : MonoBehaviour
         }
     }
 
-    private void OnClickBtSrore()
+    private void OnClickBtStore()
     {
         int idx_click = FindClickListIdx(group_store_list);
         // The nearest row is taken even for a click far from every row. The index is also limited

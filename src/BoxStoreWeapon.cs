@@ -21,7 +21,7 @@ public class BoxStoreWeapon : MonoBehaviour
 		instance = gameObject.GetComponent<BoxStoreWeapon>();
 		gameObject.SetActive(false);
 
-		area_bt_store.onClick.AddListener(OnClickBtSrore);
+		area_bt_store.onClick.AddListener(OnClickBtStore);
 		area_bt_master.onClick.AddListener(OnClickBtMaster);
 		bt_exit.onClick.AddListener(OnBtCancel);
 	}
@@ -79,7 +79,7 @@ public class BoxStoreWeapon : MonoBehaviour
 		item_talk.ShowBlue(GetRandString(m_talk_begin), true);
 
 		// random
-		Dictionary<short, int> num_in_use = WeaponData.Num_useing_list();
+		Dictionary<short, int> num_in_use = WeaponData.Num_using_list();
 
 		// Rolls ten slots from weapon ids 0 to 27, counting each pick against the weapon's total
 		// stock so no id is offered past m_num. A full id re-rolls by stepping i back; once the
@@ -243,7 +243,7 @@ public class BoxStoreWeapon : MonoBehaviour
 		}
 	}
 
-	private void OnClickBtSrore()
+	private void OnClickBtStore()
 	{
 		int idx_click = FindClickListIdx(group_store_list);
 		// Clicks are matched to the nearest row, so the index can reach past the list and must be

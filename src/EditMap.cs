@@ -15,11 +15,11 @@ public class EditMap : MonoBehaviour
 	}
 	private void Start()
 	{
-		RefleshGround(4);
+		RefreshGround(4);
 	}
 
 	// 重新載入地圖
-	private void RefleshGround(int id_map)
+	private void RefreshGround(int id_map)
 	{
 		// hide old
 		foreach (Transform tran in tran_ground)

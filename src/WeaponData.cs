@@ -33,7 +33,7 @@ public class WeaponData
     /// Maps every weapon id to how many masters and generals hold it; negative ids mean an empty
     /// slot.
     /// </summary>
-    public static Dictionary<short, int> Num_useing_list()
+    public static Dictionary<short, int> Num_using_list()
     {
         Dictionary<short, int> ret = new Dictionary<short, int>();
         foreach (var pair in GameData.get().weapon_info)

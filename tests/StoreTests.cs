@@ -405,7 +405,7 @@ public class StoreTests : HostTest
         Run("call BoxStoreWeapon.Show LiuBe");
         Said(W + "item_talk/txt_talk", "WEAPON", '0');
         var store = BoxStoreWeapon.get();
-        var used = WeaponData.Num_useing_list();
+        var used = WeaponData.Num_using_list();
         Assert.All(store.id_store_item.GroupBy(id => id), g => Assert.True(used[g.Key] + g.Count() <= Data.GetWeaponData(g.Key).m_num));
         int row = Enumerable.Range(0, 10).OrderBy(i => Data.GetWeaponData(store.id_store_item[i]).m_price).First();
         WeaponData weapon = Data.GetWeaponData(store.id_store_item[row]);
@@ -418,7 +418,7 @@ public class StoreTests : HostTest
         Assert.Equal(0, Me.GetNumWeapon());
         Assert.Equal(5000 - weapon.m_price + weapon.m_price * 2 / 3, Me.m_money);
         // with three left in the world's stock, the other seven slots stay empty
-        used = WeaponData.Num_useing_list();
+        used = WeaponData.Num_using_list();
         foreach (var w in Data.weapon_info.Values) w.m_num = used[w.id] + (w.id == 0 ? 3 : 0);
         Run("call BoxStoreWeapon.Show LiuBe");
         Assert.Equal(new short[] { -1, -1, -1, -1, -1, -1, -1, 0, 0, 0 }, store.id_store_item.OrderBy(id => id));
