@@ -292,7 +292,7 @@ public class BoxBoardAttCity : MonoBehaviour
                 if (progress >= 1) break;
 				// Triangle wave over one second: 0 to 1 and back, so the groups bob forward 0.15
 				// and return to their clash positions.
-				float elapsed = (Time.time - time_start) * 1f;
+				float elapsed = Time.time - time_start;
 				float wave = elapsed - Mathf.Floor(elapsed);
 				wave = (wave < 0.5f ? wave * 2f : (1f - wave) * 2f);
 				m_pos_att = Vector2.Lerp(pos_att_start, pos_att_target, wave);
@@ -464,7 +464,7 @@ public class BoxBoardAttCity : MonoBehaviour
             if (rate >= 1) break;
             Vector3 pos = Vector3.Lerp(pos_start, pos_target, rate);
             // Parabola peaking at 1 when rate is 0.5 and 0 at both ends, giving the hop height.
-            float hop_height = (1f - (0.5f - rate)*(0.5f - rate)/0.25f) * 1f;
+            float hop_height = 1f - (0.5f - rate)*(0.5f - rate)/0.25f;
             // Nudge z toward the camera so the flying soldier draws over the others.
             obj_anim.transform.localPosition = new Vector3(pos.x, pos.y + hop_height, pos.z - 0.1f);
             yield return null;

@@ -302,7 +302,7 @@ public class BoxBoardField : MonoBehaviour
                 {
                     break;
                 }
-                float elapsed = (Time.time - time_start) * 1f;
+                float elapsed = Time.time - time_start;
                 float phase = elapsed - Mathf.Floor(elapsed);
                 float wave = phase < 0.5f ? phase * 2 : (1 - phase) * 2;
                  m_pos_att = Vector3.Lerp(pos_att_start, pos_att_target, wave);
@@ -502,7 +502,7 @@ public class BoxBoardField : MonoBehaviour
             Vector3 pos_xy = Vector3.Lerp(pos_start, pos_target, progress);
             // The height is a parabola in progress that is 0 at both ends and peaks at 1 when progress =
             // 0.5. Subtracting 0.1 from z draws the flying sprite in front of the squads.
-            float height_add = (1f - ((0.5f - progress) * (0.5f - progress) / 0.25f)) * 1f;
+            float height_add = 1f - ((0.5f - progress) * (0.5f - progress) / 0.25f);
             obj_anim.transform.localPosition = new Vector3(pos_xy.x, pos_xy.y + height_add, pos_xy.z - 0.1f);
 
             yield return null;

@@ -187,7 +187,7 @@ public class BoxResultAttCity : MonoBehaviour {
             md_att.AddMoney(-pay_money);
             md_def.AddMoney(pay_money);
             if (is_exit) {
-                md_att.GenExit((md_def.id));
+                md_att.GenExit(md_def.id);
             }
         }
         float wait_time = GameData.GetMsgWaitTime();

@@ -170,7 +170,7 @@ public class BoxResultField : MonoBehaviour {
             md_att.AddMoney(-pay_money);
             md_def.AddMoney(pay_money);
             if (is_exit) {
-                md_att.GenExit((md_def.id));
+                md_att.GenExit(md_def.id);
             }
         }else if (gen_data_def == null){
             if (id_gen_win == id_gen_att) {

@@ -105,7 +105,7 @@ public class GameData
 		{
 			// Blank lines and lines starting with '/' are skipped. Any other line must hold every
 			// '|' field or indexing temps throws; fields that fail to parse are left at 0.
-			if (line.Trim().Equals("") || line[0].Equals('/') || line[0].Equals('/'))
+			if (line.Trim().Equals("") || line[0].Equals('/'))
 			{
 				continue;
 			}
@@ -165,7 +165,7 @@ public class GameData
 		city_info.Clear();
 		foreach (string line in lines)
 		{
-			if (line.Trim().Equals("") || line[0].Equals('/') || line[0].Equals('/'))
+			if (line.Trim().Equals("") || line[0].Equals('/'))
 			{
 				continue;
 			}
@@ -198,9 +198,6 @@ public class GameData
 				leader.locate = t.id;
 			}
 		}
-		foreach (KeyValuePair<short, CityData> pair in city_info)
-		{
-		}
 	}
 
 	private void InitMasterData(int chap)
@@ -209,7 +206,7 @@ public class GameData
 		master_info.Clear();
 		foreach (string line in lines)
 		{
-			if (line.Trim().Equals("") || line[0].Equals('/') || line[0].Equals('/'))
+			if (line.Trim().Equals("") || line[0].Equals('/'))
 			{
 				continue;
 			}
@@ -280,7 +277,7 @@ public class GameData
 		weapon_info.Clear();
 		foreach (string line in lines)
 		{
-			if (line.Trim().Equals("") || line[0].Equals('/') || line[0].Equals('/'))
+			if (line.Trim().Equals("") || line[0].Equals('/'))
 			{
 				continue;
 			}
@@ -302,7 +299,7 @@ public class GameData
 		trap_info.Clear();
 		foreach (string line in lines)
 		{
-			if (line.Trim().Equals("") || line[0].Equals('/') || line[0].Equals('/'))
+			if (line.Trim().Equals("") || line[0].Equals('/'))
 			{
 				continue;
 			}
@@ -324,7 +321,7 @@ public class GameData
 		book_info.Clear();
 		foreach (string line in lines)
 		{
-			if (line.Trim().Equals("") || line[0].Equals('/') || line[0].Equals('/'))
+			if (line.Trim().Equals("") || line[0].Equals('/'))
 			{
 				continue;
 			}
@@ -347,7 +344,7 @@ public class GameData
 		method_info.Clear();
 		foreach (string line in lines)
 		{
-			if (line.Trim().Equals("") || line[0].Equals('/') || line[0].Equals('/'))
+			if (line.Trim().Equals("") || line[0].Equals('/'))
 			{
 				continue;
 			}
@@ -433,7 +430,6 @@ public class GameData
 	{
 		GenData ga = get().GetGenData(id_gen_att);
 		GenData gd = get().GetGenData(id_gen_def);
-		_ = get().GetCityData(gd.locate);
 		hp_att = ga.m_hp;
 		hp_def = gd.m_hp;
 		// Power is half the weapon-adjusted attack (a quarter when weakened) plus a quarter of HP;
@@ -1172,7 +1168,6 @@ public class GameData
 			// saved.
 			if (!PlayerPrefs.HasKey("option_lang_cn"))
 			{
-				_ = CultureInfo.CurrentCulture;
 				bool lang_cn = area_lang_cn;
 				option_lang_cn = lang_cn;
 				return lang_cn;

@@ -27,7 +27,7 @@ public class ReadTrapToSimp
 	/// <summary>
 	/// Reports only whether get() has already run, and never triggers loading itself.
 	/// </summary>
-	public static bool IsHaveData{ get{ return shared == null ? false : true; } }
+	public static bool IsHaveData{ get{ return shared != null; } }
 
 	//					   繁體 簡體
 	private Dictionary<string,string> dataList = new Dictionary<string,string> ();
