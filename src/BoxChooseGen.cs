@@ -1,7 +1,5 @@
-using System;
 using System.Collections;
 using UnityEngine;
-using UnityEngine.Events;
 using UnityEngine.UI;
 
 public class BoxChooseGen : MonoBehaviour
@@ -30,8 +28,8 @@ public class BoxChooseGen : MonoBehaviour
 		{
 				BoxChooseGen.instance = base.gameObject.GetComponent<BoxChooseGen>();
 				base.gameObject.SetActive(false);
-				this.bt_exit.onClick.AddListener(new UnityAction(this.OnBtCancel));
-				this.bt_ok.onClick.AddListener(new UnityAction(this.Close));
+				this.bt_exit.onClick.AddListener(this.OnBtCancel);
+				this.bt_ok.onClick.AddListener(this.Close);
 		}
 		/// <summary>
 		/// Lets the AI make the pick: input is blocked, the choice is shown, and the box closes
@@ -79,7 +77,7 @@ public class BoxChooseGen : MonoBehaviour
 				this.txt_info.text = MyGameTool.get().StrShow("請選擇要恢復體力的武將");
 				this.id_gen_select = -1;
 				this.board_gen_list.Init(masterID, GenData.Locate_Master, SortWayID.Hp, true);
-				this.board_gen_list.SetClickFun(new Action<short>(this.OnBtGenList));
+				this.board_gen_list.SetClickFun(this.OnBtGenList);
 				this.board_gen_list.Refresh(true);
 				this.Refresh();
 		}
@@ -95,7 +93,7 @@ public class BoxChooseGen : MonoBehaviour
 				// Revive picker with no master listing the dead (Locate_DIE), sorted by
 				// experience.
 				this.board_gen_list.Init(MasterID.Null, GenData.Locate_DIE, SortWayID.Exp, false);
-				this.board_gen_list.SetClickFun(new Action<short>(this.OnBtGenList));
+				this.board_gen_list.SetClickFun(this.OnBtGenList);
 				this.board_gen_list.Refresh(true);
 				this.Refresh();
 		}
@@ -105,7 +103,7 @@ public class BoxChooseGen : MonoBehaviour
 		/// </summary>
 		public void Refresh()
 		{
-				this.txt_num.text = string.Concat(this.board_gen_list.GetNumItem());
+				this.txt_num.text = this.board_gen_list.GetNumItem().ToString();
 				this.board_gen_list.SetLight(new short[]
 				{
 						this.id_gen_select
