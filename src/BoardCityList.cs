@@ -12,20 +12,20 @@ public class BoardCityList : MonoBehaviour
 
 	private MasterID m_master_id;
 	private SortWayCity m_sort;
-	private bool m_flag;
+	private bool m_is_reverse;
 	private Action<short> m_fun_click;
 	private short[] m_light = new short[0];
 	private List<ItemCityList> m_items = new List<ItemCityList>();
 
 	/// <summary>
-	/// What Refresh lists: the ruler's cities (MasterID.All: every city); flag reverses the order.
+	/// What Refresh lists: the ruler's cities (MasterID.All: every city); is_reverse turns the order round.
 	/// The rows it had are cleared.
 	/// </summary>
-	public void Init(MasterID master, SortWayCity sort, bool flag = false)
+	public void Init(MasterID master, SortWayCity sort, bool is_reverse = false)
 	{
 		m_master_id = master;
 		m_sort = sort;
-		m_flag = flag;
+		m_is_reverse = is_reverse;
 		RemoveItem();
 	}
 
@@ -54,14 +54,14 @@ public class BoardCityList : MonoBehaviour
 		SetLight(m_light);
 	}
 
-	// 由大到小, flag 反過來; 同值依 id
+	// 由大到小, is_reverse 反過來; 同值依 id
 	private int Compare(CityData a, CityData b)
 	{
 		int r;
 		if (m_sort == SortWayCity.Name) r = string.CompareOrdinal(b.name, a.name);
 		else if (m_sort == SortWayCity.Leader) r = string.CompareOrdinal(b.GetLeaderGenName(), a.GetLeaderGenName());
 		else r = GetSortValue(b).CompareTo(GetSortValue(a));
-		if (m_flag) r = -r;
+		if (m_is_reverse) r = -r;
 		return r != 0 ? r : a.id.CompareTo(b.id);
 	}
 

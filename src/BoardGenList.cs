@@ -13,22 +13,22 @@ public class BoardGenList : MonoBehaviour
 	private MasterID m_master_id;
 	private int m_city;
 	private SortWayID m_sort;
-	private bool m_flag;
+	private bool m_is_reverse;
 	private Action<short> m_fun_click;
 	private short[] m_light = new short[0];
 	private List<ItemGenList> m_items = new List<ItemGenList>();
 
 	/// <summary>
 	/// What Refresh lists: for city -1 the ruler's generals at his side; -2 the dead; 9999 all the
-	/// ruler's generals (MasterID.All: every general); else those posted in that city. flag reverses
+	/// ruler's generals (MasterID.All: every general); else those posted in that city. is_reverse turns round
 	/// the order. The rows it had are cleared.
 	/// </summary>
-	public void Init(MasterID master, int city, SortWayID sort, bool flag = false)
+	public void Init(MasterID master, int city, SortWayID sort, bool is_reverse = false)
 	{
 		m_master_id = master;
 		m_city = city;
 		m_sort = sort;
-		m_flag = flag;
+		m_is_reverse = is_reverse;
 		RemoveItem();
 	}
 
@@ -68,11 +68,11 @@ public class BoardGenList : MonoBehaviour
 		}
 	}
 
-	// 由大到小, flag 反過來; 同值依 id
+	// 由大到小, is_reverse 反過來; 同值依 id
 	private int Compare(GenData a, GenData b)
 	{
 		int r = m_sort == SortWayID.Name ? string.CompareOrdinal(b.name, a.name) : GetSortValue(b).CompareTo(GetSortValue(a));
-		if (m_flag) r = -r;
+		if (m_is_reverse) r = -r;
 		return r != 0 ? r : a.id.CompareTo(b.id);
 	}
 
