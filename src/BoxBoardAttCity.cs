@@ -603,15 +603,15 @@ public class BoxBoardAttCity : MonoBehaviour
             return res_same;
         }
 
-        int num_1 = UnityEngine.Random.Range(0, str_list.Count);
-        // Pick from one fewer and shift past num_1, so num_2 is uniform over the other indices and
-        // never equals num_1.
-        int num_2 = UnityEngine.Random.Range(0, str_list.Count - 1);
-        if (num_2 >= num_1) num_2 += 1;
+        int idx_1 = UnityEngine.Random.Range(0, str_list.Count);
+        // Pick from one fewer and shift past idx_1, so idx_2 is uniform over the other indices and
+        // never equals idx_1.
+        int idx_2 = UnityEngine.Random.Range(0, str_list.Count - 1);
+        if (idx_2 >= idx_1) idx_2 += 1;
 
         List<string> res = new List<string>();
-        res.Add(str_list[num_1]);
-        res.Add(str_list[num_2]);
+        res.Add(str_list[idx_1]);
+        res.Add(str_list[idx_2]);
 
         return res;
     }

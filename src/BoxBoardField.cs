@@ -651,18 +651,18 @@ public class BoxBoardField : MonoBehaviour
             return res_same;
         }
 
-        int num1 = UnityEngine.Random.Range(0, str_list.Count);
-        // num2 is drawn from one fewer slot and shifted past num1, so the two picks always differ.
-        // For example, with 3 lines and num1 = 1, num2 drawn as 1 becomes 2.
-        int num2 = UnityEngine.Random.Range(0, str_list.Count - 1);
-        if (num2 >= num1)
+        int idx_1 = UnityEngine.Random.Range(0, str_list.Count);
+        // idx_2 is drawn from one fewer slot and shifted past idx_1, so the two picks always differ.
+        // For example, with 3 lines and idx_1 = 1, idx_2 drawn as 1 becomes 2.
+        int idx_2 = UnityEngine.Random.Range(0, str_list.Count - 1);
+        if (idx_2 >= idx_1)
         {
-            num2++;
+            idx_2++;
         }
 
         List<string> res = new List<string>();
-        res.Add(str_list[num1]);
-        res.Add(str_list[num2]);
+        res.Add(str_list[idx_1]);
+        res.Add(str_list[idx_2]);
         return res;
     }
 
